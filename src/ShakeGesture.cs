@@ -19,7 +19,7 @@ internal sealed class ShakeGesture
         var dx = x - lastX;
         if (Math.Abs(dx) < 10) return false;
         // A pause over 1.2 time units since the last reversal restarts the count.
-        if (time - lastTurn > 1.2) { direction = 0; reversals = 0; }
+        if (time - lastTurn > 1.2) { direction = 0; reversals = 0; lastTurn = time; }
         var next = Math.Sign(dx);
         if (direction != 0 && next != direction) { reversals++; lastTurn = time; }
         direction = next;
