@@ -25,7 +25,7 @@ public sealed class CompanionConversation
     /// Mood prompts carry a {0} slot filled with the spoken name; the other kinds are plain text.
     /// </summary>
     public string Question(PetMemory memory) => ActiveKind(memory) switch {
-        CompanionQuestionKind.Fact => Friendship.Questions.FirstOrDefault(q => q.Field == memory.PendingFact).Prompt
+        CompanionQuestionKind.Fact => Friendship.Questions.FirstOrDefault(q => q.Key == memory.PendingFact).Question
             ?? "What would you like me to remember?",
         CompanionQuestionKind.Name => Variant(NameQuestions, memory.QuestionPromptVariant),
         CompanionQuestionKind.Mood => string.Format(Variant(MoodQuestions, memory.QuestionPromptVariant), memory.SpokenName),
@@ -98,20 +98,20 @@ public sealed class CompanionConversation
         // unanswered and not declined.
         if ((!string.IsNullOrWhiteSpace(memory.HumanName) || memory.DeclinedQuestions.Contains("Name")) && memory.QuestionSequence >= 3 && memory.QuestionSequence % 2 == 1)
         {
-            var available = Friendship.Questions.Where(q => !memory.PlayerFacts.ContainsKey(q.Field) && !memory.DeclinedQuestions.Contains(q.Field)).ToArray();
+            var available = Friendship.Questions.Where(q => !memory.PlayerFacts.ContainsKey(q.Key) && !memory.DeclinedQuestions.Contains(q.Key)).ToArray();
             // FactCursor rotates through the remaining facts so the same one is not always asked
             // first.
-            if (available.Length > 0) { var next = available[memory.FactCursor++ % available.Length]; memory.PendingFact = next.Field; kind = CompanionQuestionKind.Fact; }
+            if (available.Length > 0) { var next = available[memory.FactCursor++ % available.Length]; memory.PendingFact = next.Key; kind = CompanionQuestionKind.Fact; }
         }
         // A declined kind falls back to the first open fact, then mood, then company; if all are
         // declined nothing is asked, but the automatic schedule still moves on so the check does
         // not repeat every update.
         if (memory.DeclinedQuestions.Contains(kind.ToString()))
         {
-            var alternative = Friendship.Questions.FirstOrDefault(q => !memory.PlayerFacts.ContainsKey(q.Field) && !memory.DeclinedQuestions.Contains(q.Field));
-            // Friendship.Questions holds structs, so a missing match shows up as a null Field
+            var alternative = Friendship.Questions.FirstOrDefault(q => !memory.PlayerFacts.ContainsKey(q.Key) && !memory.DeclinedQuestions.Contains(q.Key));
+            // Friendship.Questions holds structs, so a missing match shows up as a null Key
             // instead of a null item.
-            if (alternative.Field != null) { kind = CompanionQuestionKind.Fact; memory.PendingFact = alternative.Field; }
+            if (alternative.Key != null) { kind = CompanionQuestionKind.Fact; memory.PendingFact = alternative.Key; }
             else if (!memory.DeclinedQuestions.Contains("Mood")) kind = CompanionQuestionKind.Mood;
             else if (!memory.DeclinedQuestions.Contains("Company")) kind = CompanionQuestionKind.Company;
             else { if (automatic) AdvanceAutomaticSchedule(memory); return; }

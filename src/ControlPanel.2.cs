@@ -73,7 +73,7 @@ public sealed partial class ControlPanel : Window
             gracePicker.IsDropDownOpen = false;
             tested.Add("Grace Mode uses a dark custom dropdown with readable cream text, padded rows, and distinct hover and selected states independent of the Windows theme");
             // A null, blank or "Ready" tag all count as failure.
-            if (companionPicker.Tag is not string friendSummary || string.IsNullOrWhiteSpace(friendSummary) || friendSummary.Contains("Ready", StringComparison.OrdinalIgnoreCase))
+            if (chooser.Tag is not string friendSummary || string.IsNullOrWhiteSpace(friendSummary) || friendSummary.Contains("Ready", StringComparison.OrdinalIgnoreCase))
                 throw new Exception("Collapsed companion picker exposed a status badge instead of its compact selected label");
             tested.Add("The collapsed companion picker shows only the selected friend's compact name and animal label");
             var care = ShowCareWindowForTest();

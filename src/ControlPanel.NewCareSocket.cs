@@ -103,9 +103,9 @@ public sealed partial class ControlPanel
         goalsPanel.Children.Add(streaks);
         var cards=new Grid{Margin=new Thickness(0,0,0,9)};
         for(int c=0;c<3;c++) cards.ColumnDefinitions.Add(new ColumnDefinition());
-        cards.Children.Add(Card("♨","MEAL STREAK",CareAction.Fed,Art.Gold,today));
-        var cuddleCard=Card("♥","CUDDLE STREAK",CareAction.Petted,Color.FromRgb(239,137,174),today); Grid.SetColumn(cuddleCard,1); cards.Children.Add(cuddleCard);
-        var playCard=Card("★","PLAY STREAK",CareAction.Played,Art.Cyan,today); Grid.SetColumn(playCard,2); cards.Children.Add(playCard);
+        cards.Children.Add(Habit("♨","MEAL STREAK",CareAction.Fed,Art.Gold,today));
+        var cuddleCard=Habit("♥","CUDDLE STREAK",CareAction.Petted,Color.FromRgb(239,137,174),today); Grid.SetColumn(cuddleCard,1); cards.Children.Add(cuddleCard);
+        var playCard=Habit("★","PLAY STREAK",CareAction.Played,Art.Cyan,today); Grid.SetColumn(playCard,2); cards.Children.Add(playCard);
         goalsPanel.Children.Add(cards);
         var cleanup=new Grid();
         cleanup.ColumnDefinitions.Add(new ColumnDefinition{Width=new GridLength(34)});

@@ -23,7 +23,7 @@ public sealed partial class ControlPanel : Window {
         }
         ApplySectionState(journalCard, journalCollapseButton, false);
         ApplySectionState(goalsCard, goalsCollapseButton, false);
-        var main=(StackPanel)((ScrollViewer)Content).Content; settingsExpander.IsExpanded=false; Shot(main,"main-ui.png"); settingsExpander.IsExpanded=true; Shot((FrameworkElement)settingsExpander.Content,"settings.png");
+        var main=(StackPanel)((ScrollViewer)Content).Content; settingsExpander.IsExpanded=false; SnapshotToPng(main,"main-ui.png",directory); settingsExpander.IsExpanded=true; SnapshotToPng((FrameworkElement)settingsExpander.Content,"settings.png",directory);
     }
 
     private void OpenDeveloperPanel() {
@@ -192,13 +192,13 @@ public sealed partial class ControlPanel : Window {
             // The previous announced level is passed so a jump across several levels at once can
             // still trigger the level 10 celebration.
             if (Friendship.ShouldCelebrateAutomation(previousLevel,memory.Level)) Friendship.Show("Congratulations — Bond Level 10!",
-                "You and Hazel reached Bond Level 10! Your Automation Pack is unlocked.\n\nWater fountain • Robot vacuum • Food dispenser\n\nAll three are ready to use in your cabinet.\n\nThank you for playing my game, please don't stress, use these to help care for Hazel. - Love Robin.", workArea: HazelScreenWorkArea(), requireAcknowledgement: true);
+                "You and Hazel reached Bond Level 10! Your Automation Pack is unlocked.\n\nWater fountain • Robot vacuum • Food dispenser\n\nAll three are ready to use in your cabinet.\n\nThank you for playing my game, please don't stress, use these to help care for Hazel. - Love Robin.", workArea: HazelScreenWorkArea(), nonActivating: false);
             Save();
         }
         // The save comes before the message, so the thank-you mark is stored even if the app
         // closes while the popup is open.
         if (Friendship.TryMarkLevel50ThankYou(memory)) { Save(); Friendship.Show("A little thank-you from Robin",
-            "You made it all the way to level 50.\n\nWhen I started making Pixel Paws, I hoped this little hedgehog might make someone's day a little softer. You gave her a place on your screen, cared for her, and kept coming back. That means more to me than I can fit into a little popup.\n\nThank you for spending your time with something I made, and for sticking with Hazel and me through this chapter. I hope she's brought you a smile, a moment of calm, or some company when you needed it.\n\nYou've reached the last unlock, but you haven't reached goodbye. Hazel is still here, and this little corner is still yours.\n\nFrom the bottom of my heart, thank you for playing my game.\n\nLove,\nRobin", workArea: HazelScreenWorkArea(), requireAcknowledgement: true); }
+            "You made it all the way to level 50.\n\nWhen I started making Pixel Paws, I hoped this little hedgehog might make someone's day a little softer. You gave her a place on your screen, cared for her, and kept coming back. That means more to me than I can fit into a little popup.\n\nThank you for spending your time with something I made, and for sticking with Hazel and me through this chapter. I hope she's brought you a smile, a moment of calm, or some company when you needed it.\n\nYou've reached the last unlock, but you haven't reached goodbye. Hazel is still here, and this little corner is still yours.\n\nFrom the bottom of my heart, thank you for playing my game.\n\nLove,\nRobin", workArea: HazelScreenWorkArea(), nonActivating: false); }
 
         // Durations of an hour or more show tenths of hours, shorter ones show whole minutes
         // rounded down; 5400 seconds gives "1.5 hours" and 150 seconds gives "2 minutes".

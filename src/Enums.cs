@@ -21,9 +21,9 @@ public enum ItemKind
 {
     Bed, Snack, Ball, Plant, Jingle, TrashBin, Poop, Keepsake, Strawberry, Apple, Water, Coffee, FoodBowl, TrashLid, Mop, Puddle,
     Blanket, House, Cushion, Plush, AutoFeeder, Fountain, Roomba, RoombaDock, HideLog, MushroomPerch, LeafPile, PlayTunnel, NightLight,
-    WalkingPad, PrincessDress, PrincessCrown
+    WalkingPad, PrincessDress, PrincessCrown, CatWands, Laser
 }
 
 public enum Mode { Companion, Countdown, Battle, Victory, Defeat, Paused }
 
-public enum PetEmote { None, Heart, Sparkles, Happy, Sleepy, Snack, Play, Curious, Proud, Idea, Music, Leaf, Grumpy }
+public enum PetEmote { None, Heart, Sparkles, Happy, Sleepy, Snack, Play, Curious, Proud, Idea, Music, Leaf, Grumpy, Squeak }

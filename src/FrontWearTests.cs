@@ -171,7 +171,7 @@ static class FrontWearTests
             for (int i = 0; i < cells.Count; i++)
             {
                 int x = (i % Columns) * Cell, y = (i / Columns) * (Cell + Label);
-                Art.Text(c, cells[i].label, x + 4, y + 5, 10, Art.Paper, maximum: 2000);
+                Art.Text(c, cells[i].label, x + 4, y + 5, 10, Art.Paper, maxWidth: 2000);
                 c.DrawImage(cells[i].image, new Rect(x, y + Label, Cell, Cell));
             }
         }

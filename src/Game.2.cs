@@ -9,8 +9,8 @@ public sealed class Game
 {
     private readonly Random random;
     public readonly CompanionConversation Conversation;
-    public Mode Mode = Mode.Menu;
-    private Mode previousMode = Mode.Menu;
+    public Mode Mode = Mode.Companion;
+    private Mode previousMode = Mode.Companion;
     public bool Hedgehog = true;
     public readonly HedgehogBrain Pet = new();
     public double Time;
@@ -55,7 +55,7 @@ public sealed class Game
     private double reactionUntil;
 
     public void Jingle() => Cue?.Invoke("jingle");
-    public void EatingSound() => Sound(Pet.Kind == CompanionKind.Frog ? EatingSounds.NextCue(Pet.Memory) : "nibble");
+    public void EatingSound() => Sound(Pet.Kind == CompanionKind.Hedgehog ? EatingSounds.NextCue(Pet.Memory) : "nibble");
     public void Sound(string cue) { if (Pet.Asleep && cue is "bounce" or "land" or "step" or "snuffle" or "purr") return; Cue?.Invoke(cue); }
     public bool IsCombat => Mode is Mode.Countdown or Mode.Battle;
     public Rect Arena => new(30, 155, Math.Max(300, Width - 60), Math.Max(250, Height - 195));
@@ -138,7 +138,7 @@ public sealed class Game
     {
         Width = Math.Max(640, width); Height = Math.Max(480, height); Ground = ground;
         // Only the idle pet is clamped on resize. Battle positions are recomputed every frame.
-        if (Mode == Mode.Menu) Boss = new(Math.Clamp(Boss.X, 44, Width - 44), Math.Clamp(Boss.Y, 40, Ground - 32));
+        if (Mode == Mode.Companion) Boss = new(Math.Clamp(Boss.X, 44, Width - 44), Math.Clamp(Boss.Y, 40, Ground - 32));
     }
     public void Say(string message, double seconds = 4, bool bypassCooldown = false)
     {
@@ -146,7 +146,7 @@ public sealed class Game
         // set. Without bypassCooldown it is also dropped during the memory's quiet window, while
         // another bubble is showing, or before the next cooldown ends. Other modes always accept
         // the message.
-        if (Mode == Mode.Menu && (Pet.QuietTogetherActive || !bypassCooldown && (Pet.Memory.ActiveSeconds < Pet.Memory.QuietCompanionUntil || Time < visibleBubbleUntil || Time < nextCompanionBubbleAt))) return;
+        if (Mode == Mode.Companion && (Pet.QuietTogetherActive || !bypassCooldown && (Pet.Memory.ActiveSeconds < Pet.Memory.QuietCompanionUntil || Time < visibleBubbleUntil || Time < nextCompanionBubbleAt))) return;
         // A conversation line in Companion mode clears any visible or reserved bubble so that it
         // replaces the bubble at once.
         if (Mode == Mode.Companion && bypassCooldown) { visibleBubbleKey = visibleBubbleMessage = ""; visibleBubbleUntil = 0; reservedSpeechUntil = 0; }
@@ -157,7 +157,7 @@ public sealed class Game
         // Reserving the speech end lets ShouldShowCompanionBubble recognise this exact message as
         // a reaction, so it can skip the cooldown once. The next cooldown is drawn at the same
         // time.
-        if (Mode == Mode.Menu) { reservedSpeechUntil = MessageUntil; nextCompanionBubbleAt = Time + NextBubbleCooldown(); }
+        if (Mode == Mode.Companion) { reservedSpeechUntil = MessageUntil; nextCompanionBubbleAt = Time + NextBubbleCooldown(); }
     }
     public void SayConversation(string message, double seconds = 4) => Say(message, seconds, true);
     /// <summary>
@@ -201,7 +201,7 @@ public sealed class Game
     public bool ShouldShowCompanionBubble(string key, double requestedUntil)
     {
         // In Quiet Together, non-reaction speech and meaning bubbles remain disabled.
-        if (Mode != Mode.Menu || Pet.QuietTogetherActive && Time >= reactionUntil || Time >= requestedUntil) return false;
+        if (Mode != Mode.Companion || Pet.QuietTogetherActive && Time >= reactionUntil || Time >= requestedUntil) return false;
         // Returns true when the same key asks again while it is still on screen, so a visible
         // bubble keeps showing without restarting the cooldown.
         if (key == visibleBubbleKey && Time < visibleBubbleUntil) return true;
@@ -259,7 +259,7 @@ public sealed class Game
 
     public void VisitWindow(Rect? window)
     {
-        if (Mode != Mode.Menu) return;
+        if (Mode != Mode.Companion) return;
         // A hedgehog never climbs windows; only the next visit time is pushed back.
         if (Hedgehog) { NextWindowVisit = Time + 22; return; }
         platform = window; walkStage = window != null ? 1 : 0; NextWindowVisit = Time + 18;
@@ -275,7 +275,7 @@ public sealed class Game
             Sparks.Add(new Spark { P = p, V = new Vector(Math.Cos(a) * s, Math.Sin(a) * s), Life = life, MaxLife = life, Color = color });
         }
     }
-    public void Update(double dt, Point cursor)
+    public void Update(double dt, Point cursor = default)
     {
         if (Mode == Mode.Paused) return;
         // dt is capped at 50 ms, so a long stall advances the simulation by at most one small step
@@ -294,7 +294,7 @@ public sealed class Game
             if (spark.Life <= 0) Sparks.RemoveAt(i);
         }
 
-        if (Mode == Mode.Menu)
+        if (Mode == Mode.Companion)
         {
             // In hedgehog mode the pet brain, room and conversation drive movement; Walk is used
             // only otherwise.
@@ -311,7 +311,7 @@ public sealed class Game
             if (StateTime >= 3) { Mode = Mode.Battle; StateTime = 0; Say("PHASE 01 / Minor inconvenience", 3); Cue?.Invoke("phase"); }
             return;
         }
-        if (Mode is Mode.Won or Mode.Lost) return;
+        if (Mode is Mode.Victory or Mode.Defeat) return;
         BattleTime += dt;
         Boss = new Point(Width / 2 + Math.Sin(BattleTime * .65) * Math.Min(Width * .26, 340), 240 + Math.Sin(BattleTime * 1.1) * 34);
         FacingRight = Math.Cos(BattleTime * .65) > 0;
@@ -414,7 +414,7 @@ public sealed class Game
     }
     private void Finish(bool victory)
     {
-        Mode = victory ? Mode.Won : Mode.Lost; StateTime = 0; Shots.Clear(); Firing = false;
+        Mode = victory ? Mode.Victory : Mode.Defeat; StateTime = 0; Shots.Clear(); Firing = false;
         Say(victory ? "Fine. You may keep the desktop." : "The taskbar sends its regards.", 60);
         if (victory) { Wins++; Burst(Boss, 100, 3); Won?.Invoke(); }
         Cue?.Invoke(victory ? "win" : "lose");

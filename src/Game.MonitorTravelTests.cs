@@ -27,11 +27,11 @@ static class MonitorTravelTests
    vacuum.Room.Use(robot,vacuum); bool allowed=true; bool onTarget=false;
    // Every step checks the robot's point against the allowed area and stops once both messes are
    // gone and the robot is idle.
-   for(int step=0;step<10000;step++){vacuum.Time+=.05; vacuum.Room.Update(.05,vacuum); var point=new Point(robot.X,robot.Floor(vacuum.Ground)-15); allowed&=vacuum.IsPetPointAllowed(point); onTarget|=vacuum.PetAreaAt(point)==areas[1]; if(!vacuum.Room.Items.Contains(poop) && !vacuum.Room.Items.Contains(puddle) && robot.CleanerMode==CleanerMode.Idle)break;}
+   for(int step=0;step<10000;step++){vacuum.Time+=.05; vacuum.Room.Update(.05,vacuum); var point=new Point(robot.X,robot.Floor(vacuum.Ground)-15); allowed&=vacuum.IsPetPointAllowed(point); onTarget|=vacuum.PetAreaAt(point)==areas[1]; if(!vacuum.Room.Items.Contains(poop) && !vacuum.Room.Items.Contains(puddle) && robot.CleanerMode==CleanerMode.Docked)break;}
    check(onTarget && allowed,"Vacuum travels to the other selected monitor without crossing forbidden desktop space");
    check(!vacuum.Room.Items.Contains(poop) && !vacuum.Room.Items.Contains(puddle),"Vacuum cleans both solid and wet messes on another monitor");
    // Returning within one unit of the dock's X counts as docked.
-   check(robot.CleanerMode==CleanerMode.Idle && Math.Abs(robot.X-dock.X)<1,"Vacuum returns to its original dock after cross-monitor cleanup");
+   check(robot.CleanerMode==CleanerMode.Docked && Math.Abs(robot.X-dock.X)<1,"Vacuum returns to its original dock after cross-monitor cleanup");
   }
 
   // With only one monitor selected, the remaining checks confirm the other monitor's items and

@@ -60,7 +60,7 @@ internal const double HazelRenderScale=.7, HazelGroundAnchorOffset=32d;
       double layer=Game.Pet.Pose==PetPose.Dig?v:Game.Pet.Pose==PetPose.Emerging?emergeT:Game.Pet.Pose==PetPose.EmergeSettle?1:-1;
       // Leaving the house reuses the emerge pose, and sleeping while held overrides the current
       // pose with sleep.
-      var drawPose=Game.Pet.HouseExiting?PetPose.Emerge:Game.Pet.SleepingWhileHeld?PetPose.Sleep:Game.Pet.Pose;
+      var drawPose=Game.Pet.HouseExiting?PetPose.Emerging:Game.Pet.SleepingWhileHeld?PetPose.Sleep:Game.Pet.Pose;
       var bodyPivot=Game.Boss+new Vector(0,pivotX);
       // A backpack marked as behind is drawn before the body so the body covers it; otherwise it
       // is drawn after the body further down.
@@ -84,7 +84,7 @@ internal const double HazelRenderScale=.7, HazelGroundAnchorOffset=32d;
       Game.ShouldShowCompanionBubble($"dream:{Game.Pet.DreamText}:{Game.Pet.DreamUntilForRender:R}",Game.Pet.DreamUntilForRender), emote=!speech && !thought && !dream && Game.Pet.Emote!=PetEmote.None && !Game.Pet.Burrowing && Game.ShouldShowCompanionBubble($"emote:{Game.Pet.Emote}:{Game.Pet.EmoteUntilForRender:R}",Game.Pet.EmoteUntilForRender);
       if(speech)Bubble(dc,Game.VisibleCompanionBubbleMessage,CompanionFaceAnchor(),280);else if(thought)WantedItemBubble(dc,Game.Pet.ThoughtItem!.Value,Game.Boss);else if(dream)DreamBubble(dc,Game.Pet.DreamText,Game.Pet.DreamNeedsCare,Game.Boss);else if(emote)HedgehogArt.DrawEmote(dc,Game.Boss,Game.Pet.Emote,Game.Time,new Size(w,h));
       if(Game.Time<Game.Pet.SpinDashAchievementUntilForRender)SpinDashAchievement(dc,w,h);
-      }else Art.Goblin(dc,Game.Boss,4,Art.Skins[Game.Skin],Game.Time,Game.FacingRight,climbing:Game.Climbing); if(Game.Mode==Mode.Paused)Bubble(dc,"Paused · Ctrl + Shift + P to resume",CompanionFaceAnchor(),290); }
+      }else Art.Goblin(dc,Game.Boss,4,Art.Skins[Game.Skin],Game.Time,Game.FacingRight,climb:Game.Climbing); if(Game.Mode==Mode.Paused)Bubble(dc,"Paused · Ctrl + Shift + P to resume",CompanionFaceAnchor(),290); }
   else { Art.Box(dc,new Rect(0,0,w,h),Art.Ink,.78); var a=Game.Arena; for(double x=a.Left;x<a.Right;x+=44)for(double y=a.Top;y<a.Bottom;y+=44)Art.Box(dc,new Rect(x,y,2,2),Art.Paper,.09); Art.Box(dc,a,Art.Ink,.05,strokeWidth:8,stroke:Color.FromRgb(65,80,85)); Hud(dc,w);
    // The halo radius pulses between 72 and 84 pixels around the goblin.
    if(Game.Mode!= Mode.Victory){ var c=Game.Phase==3?Art.Coral:Game.Phase==2?Art.Gold:Art.Skins[Game.Skin]; dc.DrawEllipse(null,new Pen(Art.Brush(c,.15),2),Game.Boss,78+Math.Sin(Game.Time*3)*6,78+Math.Sin(Game.Time*3)*6); Art.Goblin(dc,Game.Boss,7,c,Game.Time,Game.FacingRight,true,Game.HitFlash>0); }

@@ -39,7 +39,7 @@ internal sealed class HazelAnimationCard(HazelAnimationCardSpec spec) : Framewor
             // t runs 0 to 1 across the card so the first tile starts nesting and the last is fully
             // asleep; a single sample shows the end state.
             double t = spec.Samples <= 1 ? 1 : index / (double)(spec.Samples - 1);
-            var pose = t < .58 ? PetPose.Nest : PetPose.Sleep;
+            var pose = t < .58 ? PetPose.Curl : PetPose.Sleep;
             // Nest scale grows from 0 to 1.10 over the first 58 percent, then sleep continues from
             // 1.2 and rises by 0.25 per unit of t, about 1.3 at t = 1.
             double scale = t < .58 ? t / .58 * 1.10 : 1.2 + (t - .58) * .25;

@@ -222,7 +222,7 @@ public sealed partial class HedgehogBrain {
         else if (!Falling && !Exploring) Set(PetPose.Walk);
         // Facing follows the throw direction, not the ball's current position.
         g.FacingRight = throwVelocity.X >= 0;
-        g.Say(Kind == Hedgehog.Sam ? Dialogue.Pick(voice, Dialogue.BallChase) : "Ball chase!", 3.5);
+        g.Say(Kind == CompanionKind.Hedgehog ? Dialogue.Pick(voice, Dialogue.BallChase) : "Ball chase!", 3.5);
         g.Sound("chirp");
     }
     private void StartCoffeeBoost(Game g) {
@@ -513,7 +513,7 @@ public sealed partial class HedgehogBrain {
                 }
                 // Containers stay in the room and refill by type; other foods are consumed and
                 // removed.
-                if (finishedFood is ItemKind.FoodBowl or ItemKind.WaterBowl or ItemKind.Coffee or ItemKind.AutoFeeder or ItemKind.Fountain) {
+                if (finishedFood is ItemKind.FoodBowl or ItemKind.Water or ItemKind.Coffee or ItemKind.AutoFeeder or ItemKind.Fountain) {
                     item.InUse = false;
                     if (finishedFood == ItemKind.AutoFeeder) {
                         item.Filled = true; item.FeederUses++;

@@ -119,7 +119,7 @@ public sealed partial class HedgehogBrain
         blanket.ClothImpact=0;blanket.ClothSettleUntil=0;
         g.Room.PinBlanketForPet(blanket,g,new(g.Boss.X+(g.FacingRight?31:-31),g.Boss.Y+7));
         Set(PetPose.BlanketDrag);
-        Emote=afterWake?PetEmote.Heart:PetEmote.Star;emoteUntil=g.Time+4;
+        Emote=afterWake?PetEmote.Heart:PetEmote.Sparkles;emoteUntil=g.Time+4;
         g.Say(Dialogue.Pick(voice,afterWake?Dialogue.WakeBlanketPlay:Dialogue.BlanketPlay),5,false);
         g.Sound("play");
         g.Room.LayoutChanged();

@@ -203,11 +203,11 @@ public sealed partial class HedgehogBrain
         if (Math.Abs(x-g.Boss.X)<180) x=g.Boss.X<area.Left+area.Width/2 ? area.Right-70 : area.Left+70;
         BeginBurrow(g,new Point(x,g.Ground-32));
     }
-    public void Nap(Game g, bool exhausted=false, bool requested=false)
+    public void Nap(Game g, bool exhausted=false, bool openEnded=true)
     {
         if ((!exhausted && Exploring) || Held || Falling || Asleep || Burrowing || SpinDashActive) return;
         // A requested nap lasts 600. A value of -1 marks the nap as not requested.
-        requestedNapRemaining=requested ? 600 : -1;
+        requestedNapRemaining=openEnded ? 600 : -1;
         if (BackpackLocked(g))
             PauseBackpackForUserAction(g);
         if (exhausted) { CollapseAsleep(g,true); return; }
@@ -265,7 +265,7 @@ public sealed partial class HedgehogBrain
     }
     private PetItem ChooseSleepSpot(Game g)
     {
-        List<PetItem> spots = g.Room.Items.Where(i=>i.Kind==ItemKind.Fridge || i.Kind==ItemKind.Bed || i.Kind==ItemKind.SleepingBag)
+        List<PetItem> spots = g.Room.Items.Where(i=>i.Kind==ItemKind.House || i.Kind==ItemKind.Bed || i.Kind==ItemKind.Cushion)
             .Where(i=>!i.Falling && !i.Dragging && g.IsPetPointAllowed(new Point(i.X,i.Floor(g.Ground)-1))).ToList();
         return spots.Count==0 ? null : spots[SleepChoiceIndexForTest(random.NextDouble(),spots.Count)];
     }

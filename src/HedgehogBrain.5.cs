@@ -225,7 +225,7 @@ namespace JaldeVik
             if (TryMonitorVisit(g) || TryAutonomousWindowVisit(g)) return;
             if (Kind == CompanionKind.Owl && g.Time >= nextWord) { TeachWord(g); return; }
             if (Kind == CompanionKind.Treefrog && HuntFly(g, dt)) return;
-            if ((Kind is CompanionKind.Newt or CompanionKind.Salamander) && CursorPlay(g, dt, mouse, mouseSpeed)) return;
+            if ((Kind is CompanionKind.Kitty or CompanionKind.Dinosaur) && CursorPlay(g, dt, mouse, mouseSpeed)) return;
             if (g.Time >= nextScaredAt) BeginScared(g);
             if (scaredUntil > g.Time)
             {

@@ -53,7 +53,7 @@ public sealed partial class HedgehogBrain
 
     bool CursorPlay(Game g, double dt, Point mouse, double mouseSpeed)
     {
-        if (Pose is PetPose.Lunge or PetPose.Strike)
+        if (Pose is PetPose.Swat or PetPose.Chew)
         {
             var speed = Kind == CompanionKind.Dinosaur ? 190 : 155;
             var dx = Math.Clamp(actionTarget.X - g.Boss.X, -speed * dt, speed * dt);
@@ -69,7 +69,7 @@ public sealed partial class HedgehogBrain
         if (g.Time < nextSpeciesAction || distance >= (Kind == CompanionKind.Kitty ? 270 : 360) ||
             (Kind != CompanionKind.Dinosaur && mouseSpeed <= 350)) return false;
         actionTarget = mouse;
-        Set(Kind == CompanionKind.Kitty ? PetPose.Lunge : PetPose.Strike);
+        Set(Kind == CompanionKind.Kitty ? PetPose.Swat : PetPose.Chew);
         g.Say(Kind == CompanionKind.Kitty ? "Cursor pounce! You wiggled it first." : "CHOMP! The cursor escaped this time.", 3);
         g.Sound("play");
         return true;
@@ -169,7 +169,7 @@ public sealed partial class HedgehogBrain
         var top = Math.Max(area.Top + 60, r.Top - 32);
         var floor = g.PetGroundAt(new Point(side, r.Bottom));
         double x = side, deskY = floor - 32;
-        if (stage == 1 && Math.Abs(g.Boss.X - side) < 2) { stage = 2; jumpStart = g.Boss; Set(Kind == CompanionKind.Treefrog ? PetPose.LongJump : PetPose.Hop); }
+        if (stage == 1 && Math.Abs(g.Boss.X - side) < 2) { stage = 2; jumpStart = g.Boss; Set(Kind == CompanionKind.Treefrog ? PetPose.Jump : PetPose.Climb); }
         var rise = jumpStart.Y - top;
         // Only a treefrog with a rise of 5–520 px leaps straight to the top. Other kinds, or rises
         // out of range, climb up to the top and then pull up (stage 5).
@@ -440,7 +440,7 @@ public sealed partial class HedgehogBrain
     {
         ClearToy(); TargetItem = null; g.Boss = exit; Set(PetPose.Sniff);
         nextNewToyVisit = g.Time + 120 + random.Next(121);
-        g.Room.Complete(CareAction.Played, g, item.Kind, recordCare: true); ResumePausedBackpack(g); g.Room.LayoutChanged();
+        g.Room.Complete(CareAction.Played, g, item.Kind, playerRequested: true); ResumePausedBackpack(g); g.Room.LayoutChanged();
     }
     internal bool TryNewToyVisit(Game g)
     {
@@ -481,7 +481,7 @@ public sealed partial class HedgehogBrain
             item.Worn = item.InUse = true; dressingItem = null;
             // Accessory dress-ups have no action bubble or care animation.
             TargetItem = null; Set(PetPose.Sniff);
-            g.Room.Complete(CareAction.Played, g, item.Kind, recordCare: true);
+            g.Room.Complete(CareAction.Played, g, item.Kind, playerRequested: true);
             ResumePausedBackpack(g);
             RoyalWear.Sync(g); g.Room.LayoutChanged();
         }

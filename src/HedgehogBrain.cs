@@ -6,7 +6,7 @@ namespace JaldeVik;
 public sealed partial class HedgehogBrain
 {
  public CompanionKind Kind{get;private set;}=CompanionKind.Hedgehog; public PetPose Pose=PetPose.Land; public PetPose PreviousPose{get;private set;}=PetPose.Land; public CompanionProfile Profile=>Companions.Get(Kind); public PetEmote Emote{get;private set;}=PetEmote.None;
- double nextNap; public double PoseTime,TransitionTime,TransitionLength,HoleLife,StepDistance,ExitHoleLife; public Point Hole,ExitHole; Point burrowDestination,bedPosition;
+ public double PoseTime,TransitionTime,TransitionLength,HoleLife,StepDistance,ExitHoleLife; public Point Hole,ExitHole; Point burrowDestination,bedPosition;
  const double HideLogOpeningOffset=48,HideLogExitOffset=96;
  const double HideLogStepUp=10,HideLogInteriorStartOffset=18;
  internal const double HideLogOpeningOffsetForTest=HideLogOpeningOffset;

@@ -100,7 +100,7 @@ public sealed class Overlay : Window {
 		game.Ground = game.GroundAt(game.Boss);
 		SourceInitialized += (_, _) => AttachNativeWindow();
 		MouseLeftButtonDown += (_, e) => {
-			if (game.Mode is Mode.Won or Mode.Lost) {
+			if (game.Mode is Mode.Victory or Mode.Defeat) {
 				Point point = e.GetPosition(view);
 				if (view.BackButton.Contains(point)) {
 					ReturnToCompanion();

@@ -904,7 +904,7 @@ public sealed class PetRoom
         var variant=CompanionKeepsakes.VisualIndex(g.Pet.Kind,s);
         double x=Math.Clamp(g.Boss.X+(g.FacingRight?48:-48),30,g.Width-30);
         Items.Add(new(){Kind=ItemKind.Keepsake,Label=s,Variant=variant,X=x,Y=Math.Max(80,g.Boss.Y+8),Falling=true});
-        string foundLine=g.Pet.Kind==CompanionKind.Hazel
+        string foundLine=g.Pet.Kind==CompanionKind.Hedgehog
             ? string.Format(Dialogue.Pick(voice,Dialogue.KeepsakeFound),s)
             : CompanionKeepsakes.FoundLine(g.Pet.Kind,s);
         HeartsUntil=g.Time+4;g.Say(foundLine+" Click the tagged parcel to save it in our Friendship Journal.",8,false);g.Sound("chirp");Changed?.Invoke();
@@ -1317,7 +1317,7 @@ public sealed class PetRoom
             g.Say(CompanionVoice.Pick(g.Pet.Kind,
                 item!=null && PetItem.IsDrink(item.Value)?"drink":"food",voice),5,false);
         else if(action==CareAction.Petted)
-            g.Say(g.Pet.Kind==CompanionKind.Hazel
+            g.Say(g.Pet.Kind==CompanionKind.Hedgehog
                 ? Dialogue.Pick(voice,firstToday?Dialogue.PetFirst:Dialogue.PetAgain)
                 : CompanionVoice.Pick(g.Pet.Kind,"pet",voice),5,false);
         else g.Say(CompanionVoice.Pick(g.Pet.Kind,"play",voice),5,false);
@@ -1343,7 +1343,7 @@ public sealed class PetRoom
         g.Pet.Memory.Moments??=new();
         // The newest moment from an earlier day; today's moments are left out.
         var last=g.Pet.Memory.Moments.Where(m=>m.Date<CareDiary.Today).OrderByDescending(m=>m.Date).FirstOrDefault();
-        g.Say(g.Pet.Kind!=CompanionKind.Hazel
+        g.Say(g.Pet.Kind!=CompanionKind.Hedgehog
             ? Diary.LastVisit==null
                 ? $"Meet {g.Pet.Profile.Name}, your new {g.Pet.Profile.Animal.ToLowerInvariant()} friend!"
                 : last==null?g.Pet.Profile.Name+" missed you. Welcome back!":

@@ -135,7 +135,7 @@ public sealed partial class HedgehogBrain
         else if (Memory.Joy < 28)
             Set(PetPose.Stretch);
         else
-            Set(pick < 42 ? PetPose.Sniff : pick < 78 ? PetPose.Look : PetPose.Stretch);
+            Set(pick < 42 ? PetPose.Sniff : pick < 78 ? PetPose.Groom : PetPose.Stretch);
         nextIdlePerformance = g.Time + 26 + random.Next(36);
     }
 
@@ -467,7 +467,7 @@ public sealed partial class HedgehogBrain
                g.Time - petClickTimes.Peek() > 20)
             petClickTimes.Dequeue();
         petClickTimes.Enqueue(g.Time);
-        return Kind == PetKind.Hazel &&
+        return Kind == CompanionKind.Hedgehog &&
             petClickTimes.Count >= 100;
     }
 

@@ -49,7 +49,7 @@ internal static class TeddyCupTests
                     eg.Room.Use(item, eg);
                     // Steps up to 100 ticks of 0.05 s, which is 5 s, waiting for the pet to start
                     // drinking or eating.
-                    for (int step = 0; step < 100 && eg.Pet.Pose != PetPose.Drinking && eg.Pet.Pose != PetPose.Eating; step++)
+                    for (int step = 0; step < 100 && eg.Pet.Pose != PetPose.Drink && eg.Pet.Pose != PetPose.Eat; step++)
                         eg.Update(.05, default);
                     Check(eg.Pet.CareBackpackBehindForRender && ReferenceEquals(eg.Pet.CareBackpackForRender, plush),
                         $"{kind}, facing {facingRight}: bear enters rear layer while drinking");

@@ -48,7 +48,7 @@ internal static class UiTheme
     }
 }
 
-internal enum HazelCardKind { Pose, Sprint, BedRest, HouseSleep }
+internal enum HazelCardKind { Pose, Sprint, BedRest, HouseSleep, PuppyRest }
 
 internal static class V3ReleaseTests
 {
