@@ -20,7 +20,7 @@ internal static class NewToyArt
     /// BitmapCacheOption.OnLoad reads the whole image at creation so the stream is not held
     /// afterwards.
     /// </summary>
-    private static BitmapSource Load(string name) =>
+    internal static BitmapSource Load(string name) =>
         BitmapFrame.Create(new Uri("pack://application:,,,/PixelPawsV3;component/Assets/" + name),
             BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.OnLoad);
 
