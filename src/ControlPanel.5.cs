@@ -269,6 +269,7 @@ public sealed partial class ControlPanel : Window
         // The overlay is shown before Refresh and before the timer starts, so the first updates
         // have a visible companion.
         overlay.Show();
+        overlay.ActivatePet();
         Refresh();
         careTimer.Start();
         // Side windows reopen only if they were open when data was last saved.

@@ -178,10 +178,9 @@ public sealed partial class ControlPanel
         // although the tutorial step and the save have already happened.
         if(!overlay.Active) overlay.ActivatePet();
         if(!overlay.Active) return;
-        // Convert screen coordinates to overlay coordinates by subtracting the virtual-screen
-        // origin. That origin can be negative when a monitor sits to the left of or above the
-        // primary one.
-        var desktop=new Point(screen.X-SystemParameters.VirtualScreenLeft,screen.Y-SystemParameters.VirtualScreenTop);
+        // The cursor arrives in physical screen pixels; the overlay converts it to its own
+        // coordinates, as TryStoreInCabinet converts back, so placement holds at any display scale.
+        var desktop=overlay.PointFromScreen(screen);
         game.Room.DeployAt(kind,game,desktop);
         game.Sound(kind==ItemKind.Ball?"bounce":"land");
     }

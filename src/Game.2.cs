@@ -142,7 +142,7 @@ public sealed class Game
     }
     public void Say(string message, double seconds = 4, bool bypassCooldown = false)
     {
-        // In Menu mode, speech is dropped while Quiet Together is active, even with bypassCooldown
+        // In Companion mode, speech is dropped while Quiet Together is active, even with bypassCooldown
         // set. Without bypassCooldown it is also dropped during the memory's quiet window, while
         // another bubble is showing, or before the next cooldown ends. Other modes always accept
         // the message.

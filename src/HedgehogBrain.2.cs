@@ -472,7 +472,7 @@ public sealed partial class HedgehogBrain {
             return FernNibbleStep(g, item);
         else if (item.Kind == ItemKind.HideLog) return HideLogStep(g, dt, item);
         else if (NewToyArt.IsToy(item.Kind)) return BeginNewToy(g, item);
-        else if (PetItem.IsFood(item.Kind)) {
+        else if (PetItem.IsFood(item.Kind) || PetItem.IsDrink(item.Kind)) {
             // An empty item ends at once; feeders with servings left say they are waiting rather
             // than empty.
             if (!item.Filled) { FinishItem(g); g.Say(Dialogue.Pick(voice, item.Kind == ItemKind.FoodBowl ? Dialogue.EmptyBowl : item.Kind == ItemKind.AutoFeeder ? item.Servings > 0 ? Dialogue.FeederWaiting : Dialogue.FeederEmpty : Dialogue.EmptyDrink), 4); return true; }

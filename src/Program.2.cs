@@ -271,8 +271,7 @@ public static class Program
                 timer.Tick += (_, _) => { try { checks.Add(panel.SmokeStep(step++)); if (step >= 6) { timer.Stop(); if (args.Length > 1) File.WriteAllText(args.Last(), JsonSerializer.Serialize(new { ok = true, checks }, new JsonSerializerOptions { WriteIndented = true })); panel.Quit(); } } catch (Exception ex) { timer.Stop(); if (args.Length > 1) File.WriteAllText(args.Last(), JsonSerializer.Serialize(new { ok = false, checks, error = ex.ToString() })); app.Shutdown(1); } };
                 timer.Start();
             }
-            app.Run(panel);
-            return 0;
+            return app.Run(panel);
         }
         finally { mutex.Dispose(); }
     }
