@@ -89,7 +89,7 @@ public sealed partial class HedgehogBrain
  /// Yawn counts as resting here but not in Asleep, so the bed stays drawn through the yawn before
  /// sleep and the yawn after it.
  /// </summary>
- internal PetItem RestingBedForRender=>!HouseExiting&&Pose is PetPose.Sleep or PetPose.Curl or PetPose.Yawn?restingBed:null;
+ internal PetItem RestingBedForRender=>!HouseExiting&&Pose is PetPose.Sleep or PetPose.Curl or PetPose.Yawn or PetPose.Wake?restingBed:null;
  public bool ActiveExercise=>Pose is PetPose.Follow or PetPose.Play or PetPose.BallPlay or PetPose.BellPlay or PetPose.Jump or PetPose.Hunt or PetPose.Swat or PetPose.Chew or PetPose.PlushPlay or PetPose.PlushCarry or PetPose.SpinDash||ChasingBall||Running;
  public bool DreamNeedsCare{get;private set;}
  public ItemKind? ThoughtItem{get;private set;}
