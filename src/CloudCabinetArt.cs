@@ -46,18 +46,8 @@ internal static class CloudCabinetArt
         Art.Box(d, wall, Dark, 1, 8, Edge, 1.5);
         Art.Box(d, new Rect(wall.X + 1, wall.Y + 1, wall.Width - 2, Math.Min(14, wall.Height)), Colors.Black, .22, 7);
         foreach (var (hinge, outer) in new[] { (body.X, 2.0), (body.Right, width - 2) })
-        {
-            var geometry = new StreamGeometry();
-            using (var g = geometry.Open())
-            {
-                g.BeginFigure(new Point(hinge, wall.Y), true, true);
-                g.LineTo(new Point(outer, wall.Y - 12), true, false);
-                g.LineTo(new Point(outer, wall.Bottom + 12), true, false);
-                g.LineTo(new Point(hinge, wall.Bottom), true, false);
-            }
-            geometry.Freeze();
-            d.DrawGeometry(Art.Brush(Cloud), new Pen(Art.Brush(Edge), 2), geometry);
-        }
+            d.DrawGeometry(Art.Brush(Cloud), new Pen(Art.Brush(Edge), 2),
+                RoomArt.Polygon(new(hinge, wall.Y), new(outer, wall.Y - 12), new(outer, wall.Bottom + 12), new(hinge, wall.Bottom)));
         return wall;
     }
 

@@ -69,10 +69,7 @@ internal static class HedgehogArt
         if (emote == PetEmote.None) return;
         var c = new Point(Math.Clamp(pet.X, 26, Math.Max(26, canvas.Width - 26)), Math.Clamp(pet.Y - 62 + Math.Sin(time * 3) * 2, 26, Math.Max(26, canvas.Height - 26)));
         Art.Box(d, new Rect(c.X - 22, c.Y - 20, 44, 40), Art.Paper, .96, 12, Color.FromRgb(58, 76, 78), 1.5);
-        var tail = new StreamGeometry();
-        using (var g = tail.Open()) { g.BeginFigure(new Point(c.X - 5, c.Y + 19), true, true); g.LineTo(new Point(c.X + 5, c.Y + 19), true, false); g.LineTo(new Point(c.X, c.Y + 27), true, false); }
-        tail.Freeze();
-        d.DrawGeometry(Art.Brush(Art.Paper, .96), null, tail);
+        d.DrawGeometry(Art.Brush(Art.Paper, .96), null, RoomArt.Polygon(new(c.X - 5, c.Y + 19), new(c.X + 5, c.Y + 19), new(c.X, c.Y + 27)));
         if (PixelV2Assets.DrawCell(d, PixelV2Assets.Emoji, (int)emote, 0, new Rect(c.X - 16, c.Y - 16, 32, 32))) return;
         d.PushTransform(new TranslateTransform(c.X, c.Y + 4));
         d.PushTransform(new ScaleTransform(.42, .42));

@@ -95,7 +95,8 @@ internal static class RoomArt
         _ => Color.FromRgb(166, 190, 190)
     };
 
-    private static Geometry Polygon(params Point[] points)
+    /// <summary>A closed, filled outline through the points, frozen for drawing.</summary>
+    internal static Geometry Polygon(params Point[] points)
     {
         var geometry = new StreamGeometry();
         using (var g = geometry.Open()) { g.BeginFigure(points[0], true, true); for (var i = 1; i < points.Length; i++) g.LineTo(points[i], true, false); }
