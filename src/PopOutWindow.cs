@@ -117,7 +117,7 @@ internal abstract class PopOutWindow : Window
     }
 
     /// <summary>The font size never goes below 13; bold picks the heading font as well.</summary>
-    protected static TextBlock Label(string text, double size, Color color, bool bold = false) => new() { Text = text, FontFamily = bold ? UiTheme.Heading : UiTheme.Body, FontSize = Math.Max(13, size), Foreground = Art.Brush(color), FontWeight = bold ? FontWeights.Bold : FontWeights.Normal, TextWrapping = TextWrapping.Wrap };
+    protected static TextBlock Label(string text, double size, Color color, bool bold = false) => TogetherWindow.Text(text, size, color, bold);
 
     static CheckBox Check(string text) => new() { Content = text, Foreground = Art.Brush(Art.Paper), Margin = new Thickness(0, 2, 14, 4) };
 

@@ -15,7 +15,7 @@ internal sealed class ReminderManagerWindow : Window
     readonly Action save;
     readonly StackPanel list = new() { Margin = new(0, 14, 0, 0) };
     readonly TextBox text = Field(120), time = Field(12);
-    readonly TextBlock message = Text("", 12, Art.Coral, top: 8);
+    readonly TextBlock message = TogetherWindow.Text("", 12, Art.Coral, top: 8);
     // Repeat values paired with their labels; the first is checked by default.
     readonly (string Value, RadioButton Choice)[] repeats =
         [("Once", Choice("Once")), ("Daily", Choice("Every day")), ("Weekly", Choice("Every week"))];
@@ -35,13 +35,13 @@ internal sealed class ReminderManagerWindow : Window
         FontFamily = UiTheme.Body;
 
         var root = new StackPanel { Margin = new(20) };
-        root.Children.Add(Text("⏰  REMINDERS", 18, Color.FromRgb(246, 177, 201), true));
-        root.Children.Add(Text("Hazel pops up with your note at the time you choose.", 11, Color.FromRgb(181, 202, 199), top: 6));
+        root.Children.Add(TogetherWindow.Text("⏰  REMINDERS", 18, Color.FromRgb(246, 177, 201), true));
+        root.Children.Add(TogetherWindow.Text("Hazel pops up with your note at the time you choose.", 11, Color.FromRgb(181, 202, 199), top: 6));
         root.Children.Add(list);
-        root.Children.Add(Text("NEW REMINDER", 11, Art.Cyan, true, 18));
-        root.Children.Add(Text("What should Hazel remind you of?", 12, Art.Paper, top: 8));
+        root.Children.Add(TogetherWindow.Text("NEW REMINDER", 11, Art.Cyan, true, 18));
+        root.Children.Add(TogetherWindow.Text("What should Hazel remind you of?", 12, Art.Paper, top: 8));
         root.Children.Add(text);
-        root.Children.Add(Text("At what time?", 12, Art.Paper, top: 8));
+        root.Children.Add(TogetherWindow.Text("At what time?", 12, Art.Paper, top: 8));
         time.Text = DateTime.Now.AddHours(1).ToString("t");
         root.Children.Add(time);
         var repeatRow = new WrapPanel { Margin = new(0, 10, 0, 0) };
@@ -74,7 +74,7 @@ internal sealed class ReminderManagerWindow : Window
     void Refresh()
     {
         list.Children.Clear();
-        if (reminders.Count == 0) list.Children.Add(Text("No reminders yet.", 12, Color.FromRgb(180, 191, 190)));
+        if (reminders.Count == 0) list.Children.Add(TogetherWindow.Text("No reminders yet.", 12, Color.FromRgb(180, 191, 190)));
         foreach (var reminder in reminders.OrderBy(r => r.At).ToList())
         {
             var row = new Grid();
@@ -86,7 +86,7 @@ internal sealed class ReminderManagerWindow : Window
                 "Weekly" => $"Every {reminder.At:dddd} · {reminder.At:t}",
                 _ => $"{reminder.At:ddd, MMM d} · {reminder.At:t}"
             };
-            row.Children.Add(new StackPanel { Children = { Text(reminder.Text, 12, Color.FromRgb(255, 235, 218), true), Text(when, 10, Color.FromRgb(180, 191, 190), top: 3) } });
+            row.Children.Add(new StackPanel { Children = { TogetherWindow.Text(reminder.Text, 12, Color.FromRgb(255, 235, 218), true), TogetherWindow.Text(when, 10, Color.FromRgb(180, 191, 190), top: 3) } });
             var delete = Button("Delete", false);
             delete.Height = 34; delete.Margin = new(10, 0, 0, 0); delete.Padding = new(12, 0, 12, 0);
             delete.VerticalAlignment = VerticalAlignment.Center;
@@ -115,12 +115,5 @@ internal sealed class ReminderManagerWindow : Window
         Background = Art.Brush(primary ? Color.FromRgb(70, 100, 78) : Color.FromRgb(58, 54, 64)),
         Foreground = Art.Brush(Art.Paper), BorderBrush = Art.Brush(Color.FromRgb(88, 78, 96)), BorderThickness = new(1),
         FontWeight = FontWeights.SemiBold, Cursor = Cursors.Hand
-    };
-
-    /// <summary>Sizes below 13 render at 13, as in TogetherWindow.</summary>
-    static TextBlock Text(string value, double size, Color color, bool bold = false, double top = 0) => new()
-    {
-        Text = value, FontFamily = bold ? UiTheme.Heading : UiTheme.Body, FontSize = Math.Max(13, size), Foreground = Art.Brush(color),
-        FontWeight = bold ? FontWeights.Bold : FontWeights.Normal, TextWrapping = TextWrapping.Wrap, Margin = new(0, top, 0, 0)
     };
 }

@@ -328,7 +328,7 @@ internal sealed class TogetherWindow : Window
     /// <summary>
     /// Font size has a floor of 13, so the 10 to 12 sizes requested elsewhere all render at 13.
     /// </summary>
-    private static TextBlock Text(string value, double size, Color color, bool bold = false, double top = 0) => new()
+    internal static TextBlock Text(string value, double size, Color color, bool bold = false, double top = 0) => new()
     {
         Text = value,
         FontFamily = bold ? UiTheme.Heading : UiTheme.Body,
