@@ -84,7 +84,7 @@ public sealed partial class ControlPanel : Window {
             try {
                 // The new process receives this process id after "--restart-after", which lets it
                 // wait for this instance to exit before starting.
-                var startInfo = new ProcessStartInfo(Path.Combine(AppContext.BaseDirectory, "PixelPawsV3.exe")) { WorkingDirectory=AppContext.BaseDirectory, UseShellExecute=false, CreateNoWindow=true, WindowStyle=ProcessWindowStyle.Hidden }; startInfo.ArgumentList.Add("--restart-after"); startInfo.ArgumentList.Add(Environment.ProcessId.ToString());
+                var startInfo = new ProcessStartInfo(Path.Combine(AppContext.BaseDirectory, "PixelPawsV3.exe")) { WorkingDirectory=AppContext.BaseDirectory, UseShellExecute=false, CreateNoWindow=true }; startInfo.ArgumentList.Add("--restart-after"); startInfo.ArgumentList.Add(Environment.ProcessId.ToString());
                 if(Process.Start(startInfo) is null) throw new IOException("Pixel Paws could not restart.");
             } catch { ProgressReset.Write(savePath, current); suppressSave = false; throw; }
             forceQuit = true; Close();
@@ -129,6 +129,8 @@ public sealed partial class ControlPanel : Window {
         // without competing with the icon.
         statusMedallion.Background = Art.Brush(Color.FromArgb(52, accent.R, accent.G, accent.B));
         friendToggleButton.Content = hidden ? "Show friend  ·  F6" : "Hide friend  ·  F6";
+        // The mascot's mood label reads the pet as it is now, so it is redrawn with the status.
+        mascot.InvalidateVisual();
     }
     internal static Border CompanionChoiceCard(CompanionProfile profile, bool available) {
         var grid = new Grid { MinHeight = 46, ClipToBounds = false };

@@ -129,7 +129,7 @@ namespace JaldeVik
                 return;
             }
             if (Pose == PetPose.Cuddle) { if (PoseTime > 2) Set(PetPose.Sniff); return; }
-            if (Pose is PetPose.Groom or PetPose.Spin or PetPose.Lift or PetPose.League)
+            if (Pose is PetPose.Groom or PetPose.Yawn or PetPose.Stretch)
             {
                 // Grooming lasts 3.2 s and the other scenes 2.7 s. Once a scene ends, the same
                 // frame falls through to normal behaviour.
@@ -250,7 +250,7 @@ namespace JaldeVik
             if (!Memory.GraceActive && Kind == CompanionKind.Hedgehog && Memory.ActiveSeconds >= Memory.NextHazelismAt && !g.Conversation.Waiting(Memory)) { ShareHazelism(g); return; }
             // An idle performance that starts a timed scene ends the frame. Otherwise behaviour
             // continues below.
-            if (g.Time >= nextIdlePerformance) { PerformIdle(g); if (Pose is PetPose.Groom or PetPose.Spin or PetPose.Lift or PetPose.League or PetPose.Rest) return; }
+            if (g.Time >= nextIdlePerformance) { PerformIdle(g); if (Pose is PetPose.Groom or PetPose.Yawn or PetPose.Stretch or PetPose.Rest) return; }
             if (g.Time >= nextDig && (Kind == CompanionKind.Hedgehog || Kind == CompanionKind.Owl || Kind == CompanionKind.Otter)) { Dig(g); return; }
             if (g.Time >= nextAmbientSound) { g.Sound("snuffle"); nextAmbientSound = g.Time + 38 + random.Next(55); }
             Compliment(g);

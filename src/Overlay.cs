@@ -597,7 +597,6 @@ public sealed class Overlay : Window {
 			itemInputs[id].Close();
 			itemInputs.Remove(id);
 		}
-		bool raisePet = false;
 		foreach (PetItem item in game.Room.Items) {
 			if (RoyalWear.Worn(item)) {
 				if (itemInputs.TryGetValue(item.Id, out InteractionWindow? wornInput)) {
@@ -696,9 +695,6 @@ public sealed class Overlay : Window {
 					},
 					PetRoom.CanPutAway(item) ? () => game.Room.TryPutAway(item, game) : null);
 				itemInputs[item.Id] = input;
-				// A newly created or newly shown window may stack above the pet's, so the pet
-				// window is raised afterwards to stay clickable on top.
-				raisePet = true;
 			}
 			if (item == game.Pet.WornTeddy) {
 				if (game.Pet.Burrowing || game.Pet.Falling) {
@@ -720,16 +716,13 @@ public sealed class Overlay : Window {
 				if (RegionCovered(bounds)) {
 					input.Suspend();
 				} else {
-					if (!input.IsVisible) {
-						raisePet = true;
-					}
 					input.Place(bounds);
 				}
 			}
 		}
-		if (raisePet) {
-			petInput.Raise();
-		}
+		// Every item window raises itself when it is placed, so the pet window is raised after
+		// them all to stay clickable on top.
+		petInput.Raise();
 	}
 
 	/// <summary>

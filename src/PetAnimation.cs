@@ -67,7 +67,7 @@ internal static class PetAnimation
         PetPose.Bounce => new(Air, 0, 0, 8, 9.3, Play.Loop),
         PetPose.Fall => new(Air, 1, 0, 8, 10, Play.Loop),
         PetPose.Land or PetPose.EmergeSettle => new(Air, 2, 0, 8, 20, Play.Once),
-        PetPose.Held or PetPose.Lift => new(Air, 3, 0, 8, 4, Play.Loop),
+        PetPose.Held => new(Air, 3, 0, 8, 4, Play.Loop),
         PetPose.Eat => new(BackEat, 0, 0, 8, 6, Play.Loop),
         PetPose.FeederEat => new(BackEat, 1, 0, 8, 6, Play.Loop),
         PetPose.FountainDrink => new(BackEat, 2, 0, 8, 6, Play.Loop),
@@ -85,8 +85,8 @@ internal static class PetAnimation
         PetPose.PlushPlay => new(Items, 7, 0, 12, 5, Play.Loop),
         PetPose.CushionSit => new(Items, 8, 0, 12, 4, Play.Loop),
         PetPose.BellPlay => new(Items, 9, 0, 12, 3, Play.Once),
-        PetPose.SpinDash or PetPose.Spin => new(Spin, 0, 0, 16, 24, Play.Loop),
-        // Sniff, peer, the outfit poses and the inert league pose share the idle loop.
+        PetPose.SpinDash => new(Spin, 0, 0, 16, 24, Play.Loop),
+        // Sniff, peer and the outfit poses share the idle loop.
         _ => new(Idle, 0, 0, 8, 6, Play.Loop)
     };
 

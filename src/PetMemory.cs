@@ -71,7 +71,7 @@ public sealed class PetMemory
     [JsonIgnore] public bool Sleepy => Energy < 35;
     [JsonIgnore] public string NeedMood => Hunger < 30 ? "a little hungry" : Thirst < 30 ? "a little thirsty" : Joy < 30 ? "hoping to play" : "content";
     /// <summary>A mood word for the mascot; null lets it show its default.</summary>
-    public string? Mood(Game g) => g.Pet.Asleep ? "sleeping" : Sleepy ? "tired" : Hunger < 30 ? "hungry" : Thirst < 30 ? "thirsty"
+    public string? Mood(Game g) => g.Pet.Asleep ? "sleeping" : Sleepy ? "sleepy" : Hunger < 30 ? "hungry" : Thirst < 30 ? "thirsty"
         : Joy < 30 ? "lonely" : Joy >= 80 ? "happy" : null;
     /// <summary>
     /// The player's care may fill a meter to 100; the pet's own care stops at 70 and never lowers a

@@ -1348,7 +1348,7 @@ public sealed class PetRoom
                 ? $"Meet {g.Pet.Profile.Name}, your new {g.Pet.Profile.Animal.ToLowerInvariant()} friend!"
                 : last==null?g.Pet.Profile.Name+" missed you. Welcome back!":
                     g.Pet.Profile.Name+" missed you. Last time: "+last.Text
-            : Dialogue.Pick(voice,Diary.LastVisit==null?Dialogue.Greeting:Dialogue.WelcomeBack),7,false);
+            : Dialogue.Pick(voice,Diary.LastVisit==null?Dialogue.Greeting:Dialogue.WelcomeBack),7,true);
         Diary.LastVisit=CareDiary.Today;
         Changed?.Invoke();
     }

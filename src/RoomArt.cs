@@ -52,7 +52,8 @@ internal static class RoomArt
     /// </summary>
     public static void Draw(DrawingContext d, PetItem item, double ground, double time = 0)
     {
-        if (HidesWhileInUse(item)) return;
+        // A worn dress or crown is drawn on Hazel, not on the floor.
+        if (HidesWhileInUse(item) || RoyalWear.Worn(item)) return;
         if (NewToyArt.DrawItem(d, item, ground) || RoyalWearArt.DrawItem(d, item, ground)
             || PixelV2Assets.DrawItem(d, item, ground, time) || SpriteAssets.TryDrawItem(d, item, ground, time)) return;
         var r = Box(item, ground, 1); var fill = Tint(item.Kind);
