@@ -86,8 +86,8 @@ public sealed partial class HedgehogBrain
  public bool SleepingInHouse=>Asleep&&restingBed?.Kind==ItemKind.House;
  public bool SleepingOnCushion=>Asleep&&restingBed?.Kind==ItemKind.Cushion;
  /// <summary>
- /// Yawn counts as resting here but not in Asleep, so the bed stays drawn through the yawn before
- /// sleep and the yawn after it.
+ /// Yawn and Wake count as resting here but not in Asleep, so the bed stays drawn through the yawn
+ /// before sleep and the wake after it, until she starts to leave the house.
  /// </summary>
  internal PetItem RestingBedForRender=>!HouseExiting&&Pose is PetPose.Sleep or PetPose.Curl or PetPose.Yawn or PetPose.Wake?restingBed:null;
  public bool ActiveExercise=>Pose is PetPose.Follow or PetPose.Play or PetPose.BallPlay or PetPose.BellPlay or PetPose.Jump or PetPose.Hunt or PetPose.Swat or PetPose.Chew or PetPose.PlushPlay or PetPose.PlushCarry or PetPose.SpinDash||ChasingBall||Running;

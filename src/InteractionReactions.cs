@@ -38,8 +38,8 @@ internal static class InteractionDialogueTests
             Check(remaining.SequenceEqual(memory.InteractionLineBags[nameof(ItemKind.Plush)].Select(i => InteractionDialogue.Banks[ItemKind.Plush][i])) &&
                   loaded.LastInteractionLines[nameof(ItemKind.Plush)] == memory.LastInteractionLines[nameof(ItemKind.Plush)] &&
                   InteractionDialogue.Next(loaded, ItemKind.Plush, random) == remaining[0], "The bag and last line survive a save and continue in order", checks);
-            Check(InteractionReactions.Line(ItemKind.House, 7) == InteractionReactions.Line(ItemKind.House, 7) && InteractionDialogue.Banks[ItemKind.House].Contains(InteractionReactions.Line(ItemKind.House, -7)),
-                "A fixed reaction line depends only on its variant", checks);
+            Check(InteractionReactions.Line(ItemKind.House, -7) == InteractionReactions.Line(ItemKind.House, 7) && InteractionReactions.Line(ItemKind.House, 0) != InteractionReactions.Line(ItemKind.House, 1),
+                "A fixed reaction line is picked by its variant, and a negative variant reads as its positive", checks);
             File.WriteAllLines(Path.Combine(directory, "checks.txt"), checks);
             return 0;
         }

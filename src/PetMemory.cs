@@ -29,7 +29,7 @@ public sealed class PetMemory
         Keepsakes ??= new(); InteractionLineBags ??= new(); LastInteractionLines ??= new();
     }
 
-    // ── Bond ──
+    // Bond.
     public int BondPoints { get; set; }
     /// <summary>Care XP below one whole point, carried to the next gain.</summary>
     public double BondRemainder { get; set; }
@@ -62,7 +62,7 @@ public sealed class PetMemory
         BondPoints += whole; BondRemainder = Math.Max(0, BondRemainder - whole);
     }
 
-    // ── Needs (0–100, higher is better). Hygiene is the stored Cozy multiplier. ──
+    // Needs run from 0 to 100, higher is better. Hygiene is the stored Cozy multiplier.
     public double Hunger { get; set; }
     public double Thirst { get; set; }
     public double Energy { get; set; }
@@ -109,7 +109,7 @@ public sealed class PetMemory
     /// <summary>A cleaned mess freshens her corner at once.</summary>
     public void CleanUp() => Hygiene = Math.Min(100, Hygiene + 10);
 
-    // ── Active-time clocks ──
+    // Active-time clocks.
     public double ActiveSeconds { get; set; }
     public double PassiveBondSeconds { get; set; }
     public double NextKeepsakeAt { get; set; }
@@ -117,14 +117,14 @@ public sealed class PetMemory
     public double NextManualTogetherAt { get; set; }
     public double QuietCompanionUntil { get; set; }
 
-    // ── Grace: "Off", "OneDay" (a rolling day) or "UntilOff" ──
+    // Grace: "Off", "OneDay" (a rolling day) or "UntilOff".
     public string GraceMode { get; set; } = "Off";
     public DateTime? GraceEndsAtUtc { get; set; }
     [JsonIgnore] public bool GraceActive => GraceMode == "UntilOff" || GraceMode == "OneDay" && DateTime.UtcNow < GraceEndsAtUtc;
     [JsonIgnore] public string GraceLabel => GraceMode == "OneDay" ? "for one day" : "until you turn it off";
     public void SetGrace(string mode) { GraceMode = mode; GraceEndsAtUtc = mode == "OneDay" ? DateTime.UtcNow.AddDays(1) : null; }
 
-    // ── The player and gentle questions ──
+    // The player and gentle questions.
     public string HumanName { get; set; } = "";
     public bool NamePrivate { get; set; }
     [JsonIgnore] public string SpokenName => NamePrivate || string.IsNullOrWhiteSpace(HumanName) ? "friend" : HumanName;
@@ -153,7 +153,7 @@ public sealed class PetMemory
         Moments.RemoveAll(m => m.Personal || m.Title == "Hazel learned your name");
     }
 
-    // ── Support and comfort ──
+    // Support and comfort.
     public HashSet<string> DisabledSupportTopics { get; set; } = new();
     public List<string> RecentSupportLines { get; set; } = new();
     public double NextSupportAt { get; set; }
@@ -173,7 +173,7 @@ public sealed class PetMemory
         else if (rating == "not-today") ComfortSnoozedUntil[activity] = DateTime.Today.AddDays(1).ToUniversalTime();
     }
 
-    // ── Take Care Together ──
+    // Take Care Together.
     public int TogetherCount { get; set; }
     /// <summary>One spark for the first shared activity of each day.</summary>
     public int CozySparks { get; set; }
@@ -197,7 +197,7 @@ public sealed class PetMemory
     }
     bool SharedOn(DateOnly day) => Moments.Any(m => m.Kind == "Together" && m.Date == day);
 
-    // ── Scrapbook ──
+    // Scrapbook.
     public List<PetMoment> Moments { get; set; } = new();
     public string LastRevisitedMomentId { get; set; } = "";
     public int RevisitMomentSequence { get; set; }
@@ -233,7 +233,6 @@ public sealed class PetMemory
         else moment.Text = text;
     }
 
-    // ── The rest ──
     /// <summary>ItemKind names whose tutorial was shown.</summary>
     public HashSet<string> ItemTutorials { get; set; } = new();
     public List<string> Keepsakes { get; set; } = new();

@@ -9,7 +9,7 @@ namespace JaldeVik;
 /// </summary>
 internal abstract class PopOutWindow : Window
 {
-    protected readonly SaveData data; protected readonly Action save; readonly Action closed; readonly ResizeMode unlockedResize;
+    protected readonly SaveData data; protected readonly Action save; readonly ResizeMode unlockedResize;
     readonly Slider transparency = new() { Minimum = 0, Maximum = PopupTransparency.Maximum, SmallChange = .01, LargeChange = .1, Margin = new Thickness(0, 3, 0, 8) };
     readonly TextBlock transparencyLabel = Label("", 12, Art.Muted);
     readonly CheckBox pin = Check("Always on top"), lockBox = Check("Lock position");
@@ -32,7 +32,7 @@ internal abstract class PopOutWindow : Window
 
     protected PopOutWindow(SaveData data, Action save, Action closed, ResizeMode unlockedResize)
     {
-        this.data = data; this.save = save; this.closed = closed; this.unlockedResize = unlockedResize;
+        this.data = data; this.save = save; this.unlockedResize = unlockedResize;
         // AllowsTransparency is what makes Opacity show the desktop through the card.
         WindowStyle = WindowStyle.None; AllowsTransparency = true; Background = Brushes.Transparent;
         ShowInTaskbar = false; FontFamily = UiTheme.Body; Foreground = Art.Brush(Art.Paper);

@@ -14,7 +14,7 @@ internal sealed class ReminderManagerWindow : Window
     readonly List<HazelReminder> reminders;
     readonly Action save;
     readonly StackPanel list = new() { Margin = new(0, 14, 0, 0) };
-    readonly TextBox text = Field(120), time = Field(12);
+    readonly TextBox text = Field(), time = Field();
     readonly TextBlock message = TogetherWindow.Text("", 12, Art.Coral, top: 8);
     // Repeat values paired with their labels; the first is checked by default.
     readonly (string Value, RadioButton Choice)[] repeats =
@@ -101,9 +101,9 @@ internal sealed class ReminderManagerWindow : Window
         }
     }
 
-    static TextBox Field(int maxLength) => new()
+    static TextBox Field() => new()
     {
-        MaxLength = maxLength, Padding = new(8, 6, 8, 6), Margin = new(0, 4, 0, 0), FontSize = 14,
+        Padding = new(8, 6, 8, 6), Margin = new(0, 4, 0, 0), FontSize = 14,
         Background = Art.Brush(Color.FromRgb(41, 55, 64)), Foreground = Art.Brush(Art.Paper), BorderBrush = Art.Brush(Art.Cyan)
     };
 

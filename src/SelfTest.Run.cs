@@ -7,7 +7,7 @@ namespace JaldeVik;
 internal static partial class SelfTest
 {
     /// <summary>
-    /// The --self-test run: the check suites that have no switch of their own, Hazel's pose blends,
+    /// The --self-test run: the check suites that have no switch of their own, Hazel's turn blend,
     /// and the sprite and identity hooks nothing else reads. Writes {pass, checks[, error]} to the
     /// report and returns 0, or 1 at the first failed check.
     /// </summary>
@@ -18,18 +18,14 @@ internal static partial class SelfTest
         try
         {
             _ = new Application();
-            AutoCareTests.Run(Check);
             FriendshipTests.Run(Check);
             TeddyPlayTests.Run(Check);
             ProgressReset.Test(Check);
-            // Halfway through a blend Hazel covers about as much as either end pose: she neither
-            // fades out nor shows both poses at once.
-            foreach (var (from, to) in new[] { (PetPose.Sniff, PetPose.Walk), (PetPose.Walk, PetPose.Sleep), (PetPose.ProfileBig, PetPose.Front) })
-            {
-                var start = HazelAlphaSample(from, from, 1); var end = HazelAlphaSample(to, to, 1); var middle = HazelAlphaSample(to, from, .5);
-                Check(middle.Opaque >= Math.Min(start.Opaque, end.Opaque) * .6 && middle.Opaque <= Math.Max(start.Opaque, end.Opaque) * 1.4 && middle.Edge <= middle.Opaque,
-                    $"The {from} to {to} blend keeps one solid Hazel halfway through");
-            }
+            // Halfway through the paper turn, the one pose change that blends, Hazel covers about as
+            // much as either end pose: she neither fades out nor shows both poses at once.
+            var start = HazelAlphaSample(PetPose.ProfileBig, PetPose.ProfileBig, 1); var end = HazelAlphaSample(PetPose.Front, PetPose.Front, 1); var middle = HazelAlphaSample(PetPose.Front, PetPose.ProfileBig, .5);
+            Check(middle.Opaque >= Math.Min(start.Opaque, end.Opaque) * .6 && middle.Opaque <= Math.Max(start.Opaque, end.Opaque) * 1.4 && middle.Edge <= middle.Opaque,
+                "The ProfileBig to Front turn keeps one solid Hazel halfway through");
             Check(SpriteAssets.MotionAtlasesReady && SpriteAssets.ModernFallbackReady && SpriteAssets.RigPartsReady, "The crawl, run, idle, dig, cuddle and backpack atlases and all eight rig parts load");
             Check(SpriteAssets.MascotPortraitReady && SpriteAssets.ExpressionAtlasReady && SpriteAssets.Playtest3ActionAtlasesReady, "The portrait turn frame, the face sheet and the six action atlases load");
             Check(SpriteAssets.DreamSceneImagesReady && GameView.DreamFallbackReadyForTest, "Every dream has its scene image, and every dream item has an item to draw");
@@ -50,8 +46,11 @@ internal static partial class SelfTest
                 "The ball squashes on impact and eases back, stretches when falling fast and is round at rest");
             Check(GameView.CompanionBubblesUseSingleDrawBranchForTest, "Speech, thought, dream and emote bubbles share one draw branch, so only one shows");
             Check(AppIdentity.PawIconLoaded, "The paw icon loads from the app.ico resource at 16 px or larger");
-            // Last, because these checks read the pixels of the drawn cup, bell and puddle.
+            // After the other checks, because these read the pixels of the drawn cup, bell and puddle.
             Patch14Tests.Run(Check);
+            // Last: its drink-first check disagrees with the 0.32 s landing (README), so every other
+            // suite reports before it stops the run.
+            AutoCareTests.Run(Check);
             File.WriteAllText(reportPath, JsonSerializer.Serialize(new { pass = true, checks }, new JsonSerializerOptions { WriteIndented = true }));
             return 0;
         }
