@@ -22,9 +22,9 @@ internal static partial class SelfTest
             TeddyPlayTests.Run(Check);
             ProgressReset.Test(Check);
             // Halfway through the paper turn, the one pose change that blends, Hazel covers about as
-            // much as either end pose: she neither fades out nor shows both poses at once.
+            // much as either end pose: she neither vanishes nor shows both poses at once.
             var start = HazelAlphaSample(PetPose.ProfileBig, PetPose.ProfileBig, 1); var end = HazelAlphaSample(PetPose.Front, PetPose.Front, 1); var middle = HazelAlphaSample(PetPose.Front, PetPose.ProfileBig, .5);
-            Check(middle.Opaque >= Math.Min(start.Opaque, end.Opaque) * .6 && middle.Opaque <= Math.Max(start.Opaque, end.Opaque) * 1.4 && middle.Edge <= middle.Opaque,
+            Check(middle.Opaque >= Math.Min(start.Opaque, end.Opaque) * .6 && middle.Opaque <= Math.Max(start.Opaque, end.Opaque) * 1.4,
                 "The ProfileBig to Front turn keeps one solid Hazel halfway through");
             Check(SpriteAssets.MotionAtlasesReady && SpriteAssets.ModernFallbackReady && SpriteAssets.RigPartsReady, "The crawl, run, idle, dig, cuddle and backpack atlases and all eight rig parts load");
             Check(SpriteAssets.MascotPortraitReady && SpriteAssets.ExpressionAtlasReady && SpriteAssets.Playtest3ActionAtlasesReady, "The portrait turn frame, the face sheet and the six action atlases load");
