@@ -196,7 +196,7 @@ public sealed partial class HedgehogBrain
             // A missing ledge comes back as a default struct with Id 0, so the pet is then placed
             // on the floor.
             if(ledge.Id!=0){
-                g.Boss=new(Math.Clamp(bell.X-facing*29,ledge.Bounds.Left+46,ledge.Bounds.Right-46),ledge.Bounds.Top-32);
+                g.Boss=new(Math.Clamp(bell.X-facing*29,Math.Min(ledge.Bounds.Right-46,ledge.Bounds.Left+46),Math.Max(ledge.Bounds.Left+46,ledge.Bounds.Right-46)),ledge.Bounds.Top-32);
             }else g.Boss=new(g.ClampPetX(bell.X-facing*29,g.Boss.Y,45),bell.Floor(g.Ground)-32);
         }else g.Boss=new(g.ClampPetX(bell.X-facing*29,g.Boss.Y,45),bell.Floor(g.Ground)-32);
         if(PoseTime>bellMotionDuration){
@@ -220,7 +220,7 @@ public sealed partial class HedgehogBrain
         // ground under its centre.
         platform=ledge.Bounds;supportId=ledge.Id;platformTouchesGround=ledge.Bounds.Bottom>=g.PetGroundAt(new(ledge.Bounds.Left+ledge.Bounds.Width/2,ledge.Bounds.Bottom))-14;stage=3;
         explorePasses=0;edgePauseUntil=0;exploreUntil=Math.Max(exploreUntil,g.Time+8);
-        exploreTargetX=Math.Clamp(g.Boss.X,ledge.Bounds.Left+46,ledge.Bounds.Right-46);
+        exploreTargetX=Math.Clamp(g.Boss.X,Math.Min(ledge.Bounds.Right-46,ledge.Bounds.Left+46),Math.Max(ledge.Bounds.Left+46,ledge.Bounds.Right-46));
         g.Boss=new(exploreTargetX,ledge.Bounds.Top-32);fallVelocity=tossVelocityX=0;
     }
     private bool BallPlayStep(Game g,double dt,PetItem item){

@@ -56,6 +56,18 @@ internal static class LedgeRoomTests
             for(var frames=0;frames<600&&roomy.Pet.Burrowing;frames++)roomy.Update(.05,new System.Windows.Point());
             Assert(roomy.Pet.SupportId==0&&roomy.Boss.Y>600,
                 "Moving the destination near the ceiling during travel returns Hazel to the floor",checks);
+            // A window narrower than 92 px has overlapping 46 px margins; bell play there must
+            // still keep Hazel on it.
+            var narrow=HedgeScene();
+            var slim=new WindowPlatform(4,new System.Windows.Rect(500,500,60,300),"","");
+            narrow.Room.Platforms.Add(slim);
+            narrow.Boss=new System.Windows.Point(530,300);narrow.Pet.Fall(narrow);
+            for(var i=0;i<60&&narrow.Pet.SupportId!=4;i++)narrow.Update(.05,new());
+            var bell=new PetItem{Kind=ItemKind.Jingle,X=535,Y=500,SupportId=4,LastSupport=slim.Bounds};
+            narrow.Room.Items.Add(bell);narrow.Room.Use(bell,narrow);
+            var rang=false;
+            for(var i=0;i<200;i++){narrow.Update(.05,new());rang|=narrow.Pet.Pose==PetPose.BellPlay;}
+            Assert(rang&&narrow.Pet.SupportId==4,"Hazel plays with a bell on a window narrower than her ledge margins",checks);
             File.WriteAllLines(Path.Combine(directory,"checks.txt"),checks);
             return 0;
         }
