@@ -306,8 +306,10 @@ namespace JaldeVik
                 goal = targetX;
             }
             var wander = g.PetAreaAt(g.Boss);
-            // The goal stays 55 px inside the area, so the pet never walks into a wall edge.
-            goal = Math.Clamp(goal, wander.Left + 55, wander.Right - 55);
+            // The goal stays 55 px inside the area, so the pet never walks into a wall edge. An
+            // area narrower than 110 px holds the goal at its middle.
+            double wanderMid = (wander.Left + wander.Right) / 2;
+            goal = Math.Clamp(goal, Math.Min(wander.Left + 55, wanderMid), Math.Max(wander.Right - 55, wanderMid));
             double baseSpeed = Kind switch { CompanionKind.Otter => 64.0, CompanionKind.Treefrog => 76.0, CompanionKind.Dinosaur => 55.0, _ => 42.0 };
             double speed = baseSpeed * (g.Time < runUntil ? RunSpeedMultiplier : 1);
             // The step is limited by speed times dt. For example, at 42 px/s and dt 0.016 the pet
