@@ -126,7 +126,7 @@ public sealed partial class HedgehogBrain
     {
         stage = 5; jumpStart = g.Boss;
         var side = climbRightSide ? r.Right - 62 : r.Left + 62;
-        actionTarget = new Point(Math.Clamp(side, r.Left + 46, r.Right - 46), top);
+        actionTarget = new Point(Math.Clamp(side, Math.Min(r.Right - 46, r.Left + 46), Math.Max(r.Left + 46, r.Right - 46)), top);
         Set(PetPose.Land);
     }
     void CommentOnPlatform(Game g)
