@@ -563,10 +563,11 @@ public sealed class PetRoom
                         var platform=PlatformForMess(target);
                         // A window is climbed only if its bottom edge is within 12 px of the
                         // ground beneath its middle, the retry time has passed, and a 50% roll
-                        // succeeds. Otherwise a retry time 35 to 90 active seconds ahead is set
-                        // and the cleaner keeps its current mode.
+                        // succeeds. Otherwise, unless an earlier retry time is still pending, a
+                        // retry time 35 to 90 active seconds ahead is set; the cleaner keeps its
+                        // current mode.
                         if(platform!=null && (platform.Value.Bounds.Bottom<g.GroundAt(new Point(platform.Value.Bounds.Left+platform.Value.Bounds.Width/2,platform.Value.Bounds.Bottom))-12 || g.Pet.Memory.ActiveSeconds<cleaner.CleanerRetryAt || !CleanerWillClimb(voice.NextDouble())))
-                        {cleaner.CleanerRetryAt=g.Pet.Memory.ActiveSeconds+35+voice.NextDouble()*55;target=null;}
+                        {if(g.Pet.Memory.ActiveSeconds>=cleaner.CleanerRetryAt)cleaner.CleanerRetryAt=g.Pet.Memory.ActiveSeconds+35+voice.NextDouble()*55;target=null;}
                         else if(platform!=null)
                         {
                             cleaner.CleanerClimbPlatformId=platform.Value.Id;

@@ -37,6 +37,14 @@ internal static class VacuumRoamTests
                 var sides=new HashSet<int>();for(var i=0;i<2500&&robot.CleanerMode==CleanerMode.Patrolling;i++){g.Room.Update(.05,g);sides.Add((int)Math.Round(robot.Rotation));}
                 R(sides.Contains(0) && sides.Contains(180) && sides.Contains(90) && sides.Contains(-90), "One enabled monitor completes all four perimeter surfaces");
             }
+            // A mess on a window top that reaches the floor, while an earlier refused climb's retry
+            // time is still pending: the cleaner waits it out and rolls again instead of putting
+            // the retry off for ever.
+            var retry=new Game(12);retry.Resize(1600,900,860);retry.Companion();retry.SetWorkAreas(new[]{new Rect(0,0,1600,860)});retry.Room.Items.Clear();
+            var cleaner=retry.Room.Spawn(ItemKind.Roomba,retry);retry.Room.Use(cleaner,retry);cleaner.CleanerRetryAt=retry.Pet.Memory.ActiveSeconds+40;
+            retry.Room.Platforms.Add(new(9,new(600,600,400,260),"",""));var windowMess=new PetItem{Kind=ItemKind.Poop,X=800,Y=600,SupportId=9};retry.Room.Items.Add(windowMess);
+            for(var i=0;i<36000&&retry.Room.Items.Contains(windowMess);i++){retry.Time+=.05;retry.Room.Update(.05,retry);}
+            R(!retry.Room.Items.Contains(windowMess),"A refused climb is retried once its wait is over, so a mess on a floor-standing window gets cleaned");
             // Shares R, so its results land in the same checks.txt or failure.txt.
             MonitorTravelTests.Run(R);
             File.WriteAllLines(Path.Combine(directory,"checks.txt"),checks);return 0;
