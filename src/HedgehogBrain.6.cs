@@ -251,7 +251,7 @@ public sealed partial class HedgehogBrain
                 g.Say(Dialogue.Pick(voice, Dialogue.LiftRequest), 7);
                 return;
             }
-            BeginBurrow(g, new Point(Math.Clamp(g.Boss.X, area.Left + 55, area.Right - 55), floor - 32));
+            BeginBurrow(g, new Point(Math.Clamp(g.Boss.X, Math.Min(area.Left + 55, area.Right - 55), Math.Max(area.Left + 55, area.Right - 55)), floor - 32));
             g.Say(Dialogue.Pick(voice, Dialogue.TunnelHome), 3.5);
             return;
         }
