@@ -1,804 +1,285 @@
-using System;
-using System.Linq;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Controls.Primitives;
 using System.Windows.Media;
-using System.Windows.Media.Effects;
-using System.Windows.Media.Animation;
+using System.Windows.Media.Imaging;
+using System.Windows.Resources;
 using System.Windows.Threading;
+using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
+using System.Security.Cryptography;
+using System.Text.Json;
+using System.Text.Json.Serialization;
+using System.IO;
 
 namespace JaldeVik;
 
-public sealed partial class HedgehogBrain
+internal static class PrivateUiTests
 {
-    public bool BeginTogether(string activity, Game g)
+    /// <summary>
+    /// Returns 0 and writes checks.txt when every check passes. The first failed assertion throws,
+    /// and the exception text goes to failure.txt with a return of 1.
+    /// </summary>
+    internal static int Run(string directory)
     {
-        // A manual activity may only start when the pet is free and the 60 s cooldown since the
-        // last manual start has passed. An unknown activity name is rejected here, before any
-        // state is changed.
-        if (!TogetherWindow.HasActivityForTest(activity) || Held || Falling || Burrowing ||
-            SpinDashActive || TogetherActive || Memory.ActiveSeconds < Memory.NextManualTogetherAt)
-            return false;
-
-        // The cooldown is set before the switch. Even so, the default branch can still return
-        // false and is not reached by names that pass the earlier check.
-        Memory.NextManualTogetherAt = Memory.ActiveSeconds + 60;
-        if (BackpackLocked(g))
+        var checks = new List<string>();
+        void Assert(bool pass, string text)
         {
-            PauseBackpackForUserAction(g);
-            // During a water break the paused plush is marked in use again, so the backpack stays
-            // with the pet while it drinks.
-            if (activity == "Water break" && pausedBackpack is not null)
+            if (!pass) throw new Exception(text);
+            checks.Add(text);
+        }
+        Directory.CreateDirectory(directory);
+        try
+        {
+            UiTheme.Install(new Application());
+            MonitorTravelTests.Run(Assert);
+            Approved304Tests.Run(Assert, directory);
+            // The nap test runs once without a bed and once with a house placed under the pet.
+            foreach (bool hasBed in new[] { false, true })
             {
-                backpackDuringCare = true;
-                pausedBackpack.InUse = true;
+                var napGame = new Game(9371);
+                napGame.Resize(1440, 900, 860);
+                napGame.Companion();
+                napGame.Room.Items.Clear();
+                if (hasBed) napGame.Room.Spawn(ItemKind.House, napGame).X = napGame.Boss.X;
+                napGame.Pet.Memory.Energy = 99;
+                napGame.Pet.Nap(napGame);
+                // Up to 100 ticks of 0.05 s, which gives the pet five seconds to reach sleep.
+                for (int i = 0; i < 100 && !napGame.Pet.Asleep; i++) napGame.Update(.05);
+                Assert(napGame.Pet.Asleep,
+                    $"Requested nap starts ({hasBed})");
+                // 11900 ticks of 0.05 s is 595 s of game time, just under ten minutes. The nap
+                // must still be running even though energy started near full.
+                for (int i = 0; i < 11900; i++) napGame.Update(.05);
+                Assert(napGame.Pet.Asleep && napGame.Pet.RequestedNapRemainingForTest > 0,
+                    $"Nap remains asleep near ten minutes despite restored energy ({hasBed})");
+                // 105 more ticks add 5.25 s, which carries the run past the ten-minute mark where
+                // the requested nap must end.
+                for (int i = 0; i < 105; i++) napGame.Update(.05);
+                Assert(napGame.Pet.Pose == PetPose.Wake,
+                    $"Requested nap wakes at ten minutes ({hasBed})");
+            }
+
+            var clickGame = new Game(9372);
+            clickGame.Resize(1440, 900, 860); clickGame.Companion();
+            clickGame.Room.Items.Clear();
+            var bed = clickGame.Room.Spawn(ItemKind.House, clickGame);
+            bed.X = clickGame.Boss.X;
+            clickGame.Pet.Nap(clickGame);
+            for (int i = 0; i < 100 && !clickGame.Pet.Asleep; i++) clickGame.Update(.05);
+            Assert(clickGame.Pet.Asleep && ReferenceEquals(clickGame.Pet.RestingBedForRender, bed),
+                "Click test starts with Hazel in her house");
+            clickGame.Pet.Pet(clickGame);
+            Assert(clickGame.Pet.Pose == PetPose.Wake &&
+                   clickGame.Pet.RequestedNapRemainingForTest < 0 &&
+                   ReferenceEquals(clickGame.Pet.RestingBedForRender, bed),
+                "One click wakes Hazel in her house and cancels the requested nap");
+
+            var ordinaryGame = new Game(9373);
+            ordinaryGame.Resize(1440, 900, 860); ordinaryGame.Companion();
+            ordinaryGame.Room.Items.Clear();
+            // A non-open-ended nap with full energy should wake within 25 ticks, or 1.25 s.
+            ordinaryGame.Pet.Nap(ordinaryGame, openEnded: false);
+            ordinaryGame.Pet.Memory.Energy = 100;
+            for (int i = 0; i < 25; i++) ordinaryGame.Update(.05);
+            Assert(ordinaryGame.Pet.Pose == PetPose.Wake,
+                "Ordinary naps still use the existing energy-based wake behavior");
+
+            new ControlPanel().VerifyPrivateUi(directory);
+            checks.Add("Current moment is inside Care Check; friendship has four summary rows; private UI previews rendered");
+            File.WriteAllLines(Path.Combine(directory, "checks.txt"), checks);
+            return 0;
+        }
+        catch (Exception ex)
+        {
+            File.WriteAllText(Path.Combine(directory, "failure.txt"), ex.ToString());
+            return 1;
+        }
+    }
+}
+internal static class AppIdentity
+{
+    /// <summary>
+    /// Version.ToString(3) keeps major.minor.build. "unknown" is used when the assembly carries no
+    /// version.
+    /// </summary>
+    internal static string InstalledVersion =>
+        "Pixel Paws Pre-Alpha v" +
+        (typeof(AppIdentity).Assembly.GetName().Version?.ToString(3) ?? "unknown");
+
+    static ImageSource? LoadIcon()
+    {
+        try
+        {
+            StreamResourceInfo? stream = Application.GetResourceStream(new
+                Uri("pack://application:,,,/app.ico", UriKind.Absolute));
+            if (stream == null) return null;
+            using (stream.Stream)
+            {
+                // OnLoad decodes the whole image before the stream is disposed. Freeze makes the
+                // frame usable from any thread.
+                BitmapFrame frame = BitmapFrame.Create(stream.Stream,
+                    BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.OnLoad);
+                frame.Freeze(); return frame;
             }
         }
-        if (Asleep) WakeEarly(g);
-        if (TargetItem is not null)
-        {
-            TargetItem.InUse = false;
-            TargetItem.BeingDraggedByPet = false;
-        }
-        TargetItem = null;
-        restingBed = null;
-        Typing = false;
-        g.FacingRight = true;
-        Emote = PetEmote.None;
-        emoteUntil = 0;
-        ThoughtItem = null;
-        thoughtUntil = 0;
-        togetherActivity = activity;
-        togetherStartedAt = g.Time;
-        togetherBreaths = 0;
-        togetherResetItems.Clear();
-        togetherResetTarget = null;
-
-        switch (activity)
-        {
-            case "Water break":
-                togetherUntil = g.Time + 4.4;
-                Set(PetPose.Drink);
-                g.Say("I brought my own water. Let’s sip together.", 5, false);
-                break;
-            case "Slow breathing":
-                togetherBreaths = 3 + random.Next(3);
-                // Three to five breaths of four seconds each, so the activity lasts 12 to 20
-                // seconds.
-                togetherUntil = g.Time + togetherBreaths * 4;
-                Set(PetPose.Sniff);
-                break;
-            case "Gentle stretch":
-                togetherUntil = g.Time + 4.8;
-                Set(PetPose.Stretch);
-                break;
-            case "Quiet minute":
-                togetherUntil = g.Time + 60;
-                Set(PetPose.Emote);
-                g.BeginQuietMinute();
-                break;
-            case "Notice something good":
-                togetherUntil = g.Time + 6;
-                Set(PetPose.Cuddle);
-                g.Say(Dialogue.Pick(voice, Dialogue.NoticeGood), 7, false);
-                break;
-            case "Tidy together":
-            case "Tiny desk reset":
-                // Tidying has no time limit. It ends only from TogetherStep, once every queued
-                // item has been put away or has gone from the room.
-                togetherUntil = double.MaxValue;
-                // Only items that can be put away, are not being worn, and have a matching cabinet
-                // kind are queued. They are ordered by distance so the nearest one is tidied
-                // first.
-                togetherResetItems.AddRange(g.Room.Items.Where(i =>
-                        PetRoom.CanPutAway(i) && !RoyalWear.Worn(i) &&
-                        CabinetCatalog.Items.Any(c => c.Kind == i.Kind))
-                    .OrderBy(i => Math.Abs(i.X - g.Boss.X)));
-                Set(PetPose.Sniff);
-                break;
-            case "Kind sentence":
-                togetherUntil = g.Time + 7;
-                Set(PetPose.Cuddle);
-                g.Say(Dialogue.Pick(voice, Dialogue.KindFriend), 8, false);
-                break;
-            default:
-                togetherActivity = "";
-                return false;
-        }
-        return true;
-    }
-    public void PerformIdle(Game g)
-    {
-        if (Held || Falling || Burrowing || Asleep || Exploring ||
-            TargetItem != null || Typing)
-            return;
-        Memory.EnsureNeeds();
-        if (activeToy != null && !ToyActive) ClearToy();
-        int pick = random.Next(100);
-        Emote = PetEmote.None;
-        emoteUntil = 0;
-        // A short awake rest happens on 28% of rolls, but only when the pet is not sleepy and
-        // every need is at least 35.
-        if (!Memory.Sleepy && Memory.Hunger >= 35 && Memory.Thirst >= 35 &&
-            Memory.Joy >= 35 && pick < 28)
-        {
-            BeginAwakeRest(4 + random.NextDouble() * 5);
-            nextIdlePerformance = g.Time + 30 + random.Next(32);
-            return;
-        }
-        // The pet yawns when sleepy, at night from 21:00 to 06:00, or when the next nap is close.
-        if (Memory.Sleepy || DateTime.Now.Hour >= 21 || DateTime.Now.Hour < 6 || nextNap - g.Time < HideLogInteriorStartOffset)
-            Set(PetPose.Yawn);
-        else if (Memory.Hunger < 28 || Memory.Thirst < 28)
-            Set(PetPose.Sniff);
-        else if (Memory.Joy < 28)
-            Set(PetPose.Stretch);
-        else
-            Set(pick < 42 ? PetPose.Sniff : pick < 78 ? PetPose.Groom : PetPose.Stretch);
-        nextIdlePerformance = g.Time + 26 + random.Next(36);
+        catch { return null; }
     }
 
-    internal ItemKind StrongestNeedItem(Game g)
-    {
-        // Filled bowls and feeders count as food, and plants count only when their variant is
-        // below 11.
-        var food = g.Room.Items.FirstOrDefault(i => PetItem.IsSolidSnack(i.Kind) &&
-            (i.Kind is not (ItemKind.FoodBowl or ItemKind.AutoFeeder) || i.Filled) &&
-            (i.Kind != ItemKind.Plant || i.Variant < 11));
-        var drink = g.Room.Items.FirstOrDefault(i => PetItem.IsDrink(i.Kind) && i.Filled);
-        var bed = g.Room.Items.FirstOrDefault(i =>
-            i.Kind is ItemKind.Bed or ItemKind.Cushion or ItemKind.House);
-        var energy = g.Room.Items.FirstOrDefault(i =>
-            i.Kind is ItemKind.Ball or ItemKind.Jingle or ItemKind.Plush);
-        // Each need scores 100 minus its level, so the lowest need wins. On a tie, the first entry
-        // in the list wins. If no matching item is in the room, a default kind is shown instead.
-        return new[]
-        {
-            (100 - Memory.Hunger, food?.Kind ?? ItemKind.FoodBowl),
-            (100 - Memory.Thirst, drink?.Kind ?? ItemKind.Water),
-            (100 - Memory.Energy, bed?.Kind ?? ItemKind.House),
-            (100 - Memory.Joy, energy?.Kind ?? ItemKind.Ball)
-        }.OrderByDescending(choice => choice.Item1).First().Item2;
-    }
-    private static string NeedDreamKey(ItemKind item) => item switch
-    {
-        ItemKind.Strawberry => "strawberry",
-        ItemKind.Apple => "apple",
-        ItemKind.Plant => "fern",
-        ItemKind.FoodBowl or ItemKind.AutoFeeder => "kibble",
-        ItemKind.Coffee => "coffee",
-        ItemKind.Water or ItemKind.Fountain => "water",
-        ItemKind.House => "house",
-        ItemKind.Cushion => "cushion",
-        ItemKind.Bed => "bed",
-        ItemKind.Jingle => "jingle",
-        ItemKind.Plush => "plush",
-        _ => "ball"
-    };
-    private void ShowStrongestNeedThought(Game g)
-    {
-        ThoughtItem = StrongestNeedItem(g);
-        thoughtUntil = g.Time + 6;
-        Emote = PetEmote.None;
-        emoteUntil = 0;
-        Set(PetPose.Sniff);
-        nextNeedThoughtAt = g.Time + 180 + random.NextDouble() * 60;
-    }
-    internal void ShowStrongestNeedThoughtForTest(Game g) => ShowStrongestNeedThought(g);
-
-    private void BeginAwakeRest(double seconds)
-    {
-        // Rest length is kept between 3 and 12 seconds.
-        restDuration = Math.Clamp(seconds, 3, 12);
-        Emote = PetEmote.None;
-        emoteUntil = 0;
-        Set(PetPose.Rest);
-    }
-    internal void BeginAwakeRestForTest(double seconds = 6) =>
-        BeginAwakeRest(seconds);
-    internal double RestDurationForTest => restDuration;
+    internal static ImageSource? Icon => icon;
+    /// <summary>
+    /// Counts the icon as loaded only if it decoded at 16x16 or larger.
+    /// </summary>
+    internal static bool PawIconLoaded => icon is not null
+        && icon.Width >= 16 && icon.Height >= 16;
+    /// <summary>
+    /// Loaded once when the type initialises. Any load failure leaves this null rather than
+    /// throwing.
+    /// </summary>
+    static readonly ImageSource? icon = LoadIcon();
+}
+public sealed class SaveData
+{
+    public string Companion { get; set; } = "hedgehog"; public bool FollowMouse { get; set; } = true;
+    public bool RecognizeActivity { get; set; } = true; public bool Sound { get; set; } = true; public bool GentleQuestions { get; set; } = true; public double SpeechBubbleSeconds { get; set; } = 12;
+    public int SoundVolume { get; set; } = 100; public double CabinetWindowWidth { get; set; } = 570; public double CabinetWindowHeight { get; set; } = 720;
+    public string BubbleFrequency { get; set; } = CompanionBubbleFrequency.Balanced.ToString(); public List<string> AllowedMonitorIds { get; set; } = new();
+    public bool CareWindowTopmost { get; set; } = true;
+    public double CareWindowOpacity { get; set; } = .92;
+    public bool CareWindowShowCurrentMoment { get; set; } = true;
+    public bool CabinetWindowTopmost { get; set; } = true;
+    public double CabinetWindowOpacity { get; set; } = .94;
+    public string? ResetUndoJson { get; set; }
+    public double DesktopScale { get; set; } = 1.0;
+    public List<HazelReminder> Reminders { get; set; } = new();
+    public int CareModelVersion { get; set; }
+    public CareDiary Care { get; set; } = new();
+    public int Wins { get; set; } public List<PetItem> Items { get; set; } = new(); public int Skin { get; set; } public Dictionary<string, PetMemory> Memories { get; set; } = new();
+    public int Gold { get; set; } public bool HideBehindMaximizedWindows { get; set; } public int InteractionLayerVersion { get; set; }
+    public bool CloseToTaskbar { get; set; } public bool LimitCompanionMonitors { get; set; }
+    public bool CareWindowOpen { get; set; } public bool CareWindowLocked { get; set; } public double? CareWindowLeft { get; set; }
+    public double? CareWindowTop { get; set; } public bool CareWindowCompact { get; set; } public bool CabinetWindowOpen { get; set; }
+    public bool CabinetWindowLocked { get; set; } public double? CabinetWindowLeft { get; set; } public double? CabinetWindowTop { get; set; }
+    public bool CabinetWindowCompact { get; set; } public bool GoalsCollapsed { get; set; } public bool JournalCollapsed { get; set; }
 
     /// <summary>
-    /// The backpack is locked only while the pet carries an in-use plush before plushCarryUntil,
-    /// and while the pet is in a carry, move, fall or sleep state with it.
+    /// Care, Items and the current pet's Memory are stored by reference, not copied. Memories keeps
+    /// one entry per pet kind, keyed by the kind's name, so switching companions keeps the others'
+    /// progress.
     /// </summary>
-    internal bool BackpackLocked(Game g) =>
-        TargetItem?.Kind == ItemKind.Plush && TargetItem.InUse &&
-        g.Time < plushCarryUntil &&
-        (Pose == PetPose.PlushCarry || movingWithBackpack || backpackFalling ||
-         sleepingWithBackpack);
-
-    internal void WearPlushForUiTest(Game g, PetItem plush)
+    public void Capture(Game game)
     {
-        if (TargetItem is not null && !ReferenceEquals(TargetItem, plush))
-        {
-            TargetItem.InUse = false;
-            TargetItem.BeingDraggedByPet = false;
-        }
-        pausedBackpack = null;
-        backpackDuringCare = resumingBackpack = movingWithBackpack =
-            backpackFalling = sleepingWithBackpack = false;
-        TargetItem = plush;
-        plush.InUse = true;
-        plush.Falling = false;
-        plushCarryUntil = g.Time + 600;
-        Set(PetPose.PlushCarry);
-        PoseTime = BackpackPutOnSeconds;
+        Care = game.Room.Diary; Items = game.Room.Items;
+        Memories ??= new(); Memories[game.Pet.Kind.ToString()] = game.Pet.Memory; Companion = game.Pet.Kind.ToString();
+        FollowMouse = game.Pet.FollowMouse; RecognizeActivity = game.Pet.RecognizeActivity; Wins = game.Wins; Skin = game.Skin;
     }
-    internal double PlushCarryUntilForTest => plushCarryUntil;
-
-    public void PickUp(Game g)
+}
+public static class Program
+{
+    [STAThread]
+    public static int Main(string[] args)
     {
-        if (SpinDashActive || TogetherActive) return;
-        // A backpack that was paused and is still valid is put back on before the pick-up, so
-        // lifting the pet carries the plush along with it.
-        if (!BackpackLocked(g) && pausedBackpack is { } paused && g.Room.Items.Contains(paused) &&
-            g.Time < pausedBackpackUntil)
+        // Test switches are checked in this order, and the first match wins. Each test takes its
+        // output path from the last argument, so that path must come after the switch.
+        if (args.Contains("--front-wear-test"))
+            return FrontWearTests.Run(args.Last());
+        if (args.Contains("--leaf-sounds-test"))
+            return LeafSoundTests.Run(args.Last());
+        if (args.Contains("--eating-sounds-test"))
+            return EatingSoundTests.Run(args.Last());
+        if (args.Contains("--sound-settings-test"))
+            return SoundSettingsTests.Run(args.Last());
+        if (args.Contains("--sleep-sprite-test"))
+            return SleepSpriteTests.Run(args.Last());
+        if (args.Contains("--royal-wear-test"))
+            return RoyalWearTests.Run(args.Last());
+        if (args.Contains("--two-sided-toys-test"))
+            return TwoSidedToyTests.Run(args.Last());
+        if (args.Contains("--interaction-dialogue-test")) return InteractionDialogueTests.Run(args.Last());
+        if (args.Contains("--interaction-reactions-test")) return InteractionReactionTests.Run(args.Last());
+        if (args.Contains("--developer-controls-test")) return DeveloperControlsTests.Run(args.Last());
+        if (args.Contains("--ball-boundary-test")) return BallBoundaryTests.Run(args.Last());
+        if (args.Contains("--new-toys-test")) return NewToyTests.Run(args.Last());
+        if (args.Contains("--ball-monitor-test")) return BallMonitorTests.Run(args.Last());
+        if (args.Contains("--vacuum-roam-test")) return VacuumRoamTests.Run(args.Last());
+        if (args.Contains("--personal-support-test")) return PersonalSupportTests.Run(args.Last());
+        if (args.Contains("--ledge-room-test")) return LedgeRoomTests.Run(args.Last());
+        if (args.Contains("--teddy-cup-test")) return TeddyCupTests.Run(args.Last());
+        if (args.Contains("--private-ui-test")) return PrivateUiTests.Run(args.Last());
+        if (args.Contains("--locked-cabinet-test")) return LockedCabinetTests.Run(args.Last());
+        if (args.Contains("--render-memory-test")) return RenderMemoryTest.Run(args.Last());
+        int restartIndex = Array.IndexOf(args, "--restart-after");
+        // A restarted copy waits up to 15 seconds for the old process to exit before it takes the
+        // single-instance mutex. If the old process is still alive after that, this copy gives up
+        // with exit code 1.
+        if (restartIndex >= 0 && restartIndex + 1 < args.Length && int.TryParse(args[restartIndex + 1], out var oldProcessId))
         {
-            if (TargetItem is not null)
+            try
+            { using var old = System.Diagnostics.Process.GetProcessById(oldProcessId); if (!old.WaitForExit(15000)) return 1; }
+            catch (ArgumentException) { }
+        }
+        // These switches are checked after the restart wait, so they also honour --restart-after.
+        // The test switches above return before it is ever read.
+        if (args.Contains("--patch14-preview")) { Patch14Tests.Preview(args.Last()); return 0; }
+        if (args.Contains("--self-test")) return SelfTest.Run(args.Last());
+        if (args.Contains("--pixel-v3-test")) return PixelV3SelfTest.Run(args.Last());
+        if (args.Contains("--preview")) { SelfTest.Preview(args.Last()); return 0; }
+        if (args.Contains("--blocked-stop-test") || args.Contains("--blocked-escape-test"))
+        {
+            // The result file is written only when a path could follow the switch. The switch
+            // itself still returns success.
+            if (args.Length>1)
+                File.WriteAllText(args.Last(), "Obsolete: Pixel Paws no longer registers global exit or emergency-deactivation hotkeys.");
+            return 0;
+        }
+        bool automated = args.Contains("--smoke") || args.Contains("--interaction-test");
+        // The mutex name is per-user (Local\). Automated runs append a fresh GUID so a smoke or
+        // interaction test never collides with a running copy or with another test.
+        using var mutex = new Mutex(true, @"Local\PixelPaws.DesktopPet.v3" + (automated ? ".Test." + Guid.NewGuid() : ""), out bool first);
+        try
+        {
+            if (!first) { MessageBox.Show("Pixel Paws Pre-Alpha v3 is already running. Use its taskbar icon to open the controls.", "Hazel v3 is already here"); return 0; }
+            var app = new Application { ShutdownMode = ShutdownMode.OnMainWindowClose };
+            UiTheme.Install(app);
+            // emergencyPanel stays null until the panel is built. A failure during ControlPanel
+            // construction is therefore logged without an attempt to save.
+            ControlPanel? emergencyPanel = null;
+            AppDomain.CurrentDomain.UnhandledException += (_, e) => { if (e.ExceptionObject is Exception ex) LogCrash(ex); };
+            app.Exit += (_, _) => Audio.Dispose();
+            // UI-thread exceptions are logged and the game is saved before the message box
+            // appears. Marking the exception handled and shutting down with code 1 gives a
+            // controlled exit instead of a crash. Exceptions on other threads only reach the
+            // AppDomain handler above, which logs them and nothing more.
+            app.DispatcherUnhandledException += (_, e) =>
             {
-                TargetItem.InUse = false;
-                TargetItem.BeingDraggedByPet = false;
-            }
-            pausedBackpack = null;
-            backpackDuringCare = resumingBackpack = false;
-            TargetItem = paused;
-            paused.InUse = true;
-            paused.Falling = false;
-            plushCarryUntil = pausedBackpackUntil;
-            Set(PetPose.PlushCarry);
-        }
-        // While the backpack is locked, picking up only moves the pet with it. The normal reset
-        // below is skipped.
-        if (BackpackLocked(g))
-        {
-            movingWithBackpack = true;
-            g.MessageUntil = 0;
-            return;
-        }
-        bool wasAsleep = Asleep;
-        if (!wasAsleep) WakeEarly(g);
-        pendingWakeBlanket = null;
-        pendingWakeBlanketDuration = 0;
-        longBlanketCarry = false;
-        // Blankets the pet is holding (variant 1) are released so they do not stay attached to a
-        // pet that is being held.
-        foreach (var blanket in g.Room.Items.Where(i =>
-                     i.Kind == ItemKind.Blanket && i.Variant == 1).ToArray())
-        {
-            blanket.Variant = 0;
-            g.Room.ReleasePetBlanket(blanket, default);
-        }
-        if (TargetItem != null)
+                LogCrash(e.Exception); emergencyPanel?.SaveBeforeExit();
+                MessageBox.Show("Pixel Paws stopped safely.\n\n" + e.Exception.Message, "Pixel Paws"); e.Handled = true; app.Shutdown(1);
+            };
+            var panel = new ControlPanel(); emergencyPanel = panel; app.MainWindow = panel;
+            // The interaction test is queued after Loaded so it runs against a fully laid-out
+            // window. Any failure writes ok=false to the output path and exits with code 1.
+            if (args.Contains("--interaction-test")) panel.Loaded += (_, _) => panel.Dispatcher.BeginInvoke(new Action(() =>
             {
-                TargetItem.InUse = false;
-                TargetItem.BeingDraggedByPet = false;
-            }
-        platform = null;
-        supportId = 0;
-        TargetItem = null;
-        fallVelocity = 0;
-        tossVelocityX = 0;
-        g.Climbing = false;
-        Set(PetPose.Held);
-        g.MessageUntil = 0;
-        if (liftRequestedItem is not null && g.Room.Items.Contains(liftRequestedItem))
-        {
-            ThoughtItem = liftRequestedItem.Kind;
-            // The requested item stays as a thought bubble until it is cleared somewhere else.
-            thoughtUntil = double.MaxValue;
-        }
-        restingBed = burrowItem = null;
-        carriedAsleep = wasAsleep;
-        sleepCarryTooFast = false;
-        sleepCarryLastPoint = g.Boss;
-        sleepCarryLastTime = g.Time;
-        ScheduleNap(g);
-        nextDig = g.Time + 120 + random.Next(61);
-        nextFollowAt = g.Time + 30;
-        followUntil = 0;
-        idle = 0;
-        if (!wasAsleep) g.Say(CompanionVoice.Pick(Kind, "pickup", voice), 3);
-        if (!wasAsleep) g.Sound("pickup");
-    }
-
-    public void DragTo(Game g, Point position)
-    {
-        if (!Held) return;
-        Point target = g.ClampPetPoint(position, 45, 40, 32);
-
-        if (movingWithBackpack)
-        {
-            g.Boss = target;
-            g.Ground = g.PetGroundAt(target);
-            if (TargetItem is not null)
+                try { File.WriteAllText(args.Last(), JsonSerializer.Serialize(new { ok = true, observations = panel.TestInteractions() }, new JsonSerializerOptions { WriteIndented = true })); panel.Quit(); }
+                catch (Exception ex) { File.WriteAllText(args.Last(), JsonSerializer.Serialize(new { ok = false, error = ex.ToString() })); app.Shutdown(1); }
+            }));
+            if (args.Contains("--smoke"))
             {
-                TargetItem.X = g.Boss.X - (g.FacingRight ? 18 : -18);
-                TargetItem.Y = g.Boss.Y + 32;
-                TargetItem.Falling = false;
+                int step = 0; var checks = new List<string>();
+                var timer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(400) };
+                // Six smoke steps run 400 ms apart, so a full smoke run takes about 2.4 seconds.
+                // The first exception stops the timer and records the checks gathered so far.
+                // Results are written only when a path could follow the switch.
+                timer.Tick += (_, _) => { try { checks.Add(panel.SmokeStep(step++)); if (step >= 6) { timer.Stop(); if (args.Length > 1) File.WriteAllText(args.Last(), JsonSerializer.Serialize(new { ok = true, checks }, new JsonSerializerOptions { WriteIndented = true })); panel.Quit(); } } catch (Exception ex) { timer.Stop(); if (args.Length > 1) File.WriteAllText(args.Last(), JsonSerializer.Serialize(new { ok = false, checks, error = ex.ToString() })); app.Shutdown(1); } };
+                timer.Start();
             }
-            return;
+            return app.Run(panel);
         }
-
-        if (carriedAsleep)
-        {
-            // dt has a floor of one 60 Hz frame so the speed check never divides by a zero
-            // interval. Dragging faster than 420 px/s wakes a pet that is being carried asleep.
-            double dt = Math.Max(.016, g.Time - sleepCarryLastTime);
-            if ((target - sleepCarryLastPoint).Length / dt > 420)
-            {
-                sleepCarryTooFast = true;
-                WakeEarly(g);
-                carriedAsleep = false;
-            }
-            sleepCarryLastPoint = target;
-            sleepCarryLastTime = g.Time;
-        }
-        g.Boss = target;
-        g.Ground = g.PetGroundAt(target);
+        finally { mutex.Dispose(); }
     }
 
-    public void Drop(Game g) => Drop(g, default);
-    public void Drop(Game g, Vector velocity)
+    internal static void LogCrash(Exception ex)
     {
-        if (!Held) return;
-        if (movingWithBackpack)
-        {
-            movingWithBackpack = false;
-            backpackFalling = true;
-            backpackFallLag = 0;
-            fallStartY = g.Boss.Y;
-            LastFallDistance = 0;
-            platform = null;
-            supportId = 0;
-            stage = 0;
-            restingBed = pendingWakeBlanket = null;
-            pendingWakeBlanketDuration = 0;
-            g.Climbing = false;
-            Set(PetPose.Fall);
-            TransitionTime = TransitionLength;
-            tossVelocityX = Math.Clamp(velocity.X, -520, 520);
-            fallVelocity = Math.Clamp(velocity.Y, -650, 650);
-            if (TargetItem is not null)
-            {
-                TargetItem.X = g.Boss.X - (g.FacingRight ? 18 : -18);
-                TargetItem.Y = g.Boss.Y + 32;
-                TargetItem.Falling = false;
-                TargetItem.InUse = true;
-            }
-            if (Math.Abs(tossVelocityX) > 100 || fallVelocity < -100)
-                g.Sound("play");
-            return;
-        }
-        // A gentle drop, at up to 250 px/s, of a pet still asleep puts it straight into a bed
-        // within 45 px (54 px for a house) and within 95 px vertically.
-        bool sleeping = carriedAsleep && !sleepCarryTooFast && velocity.Length <= 250;
-        var bed = sleeping
-            ? g.Room.Items.Where(i => i.Kind is ItemKind.Bed or ItemKind.Cushion or ItemKind.House)
-                .Where(i => !i.Falling && !i.Dragging &&
-                            Math.Abs(i.X - g.Boss.X) < (i.Kind == ItemKind.House ? 54 : 45) &&
-                            Math.Abs(i.Floor(g.Ground) - (g.Boss.Y + 32)) < 95)
-                .OrderBy(i => Math.Abs(i.X - g.Boss.X)).FirstOrDefault()
-            : null;
-        carriedAsleep = false;
-        if (bed is not null) { SettleInBed(g, bed, true); return; }
-        sleepAfterLanding = sleeping;
-        exhaustedAfterLanding = false;
-        Fall(g);
-        // Fall resets the velocities to zero, so the toss values must be set after Fall is called.
-        tossVelocityX = Math.Clamp(velocity.X, -520, 520);
-        fallVelocity = Math.Clamp(velocity.Y, -650, 650);
-        if (Math.Abs(tossVelocityX) > 100 || fallVelocity < -100)
-            g.Sound("play");
-    }
-
-    public void Fall(Game g)
-    {
-        if (Pose != PetPose.Fall)
-        {
-            fallStartY = g.Boss.Y;
-            LastFallDistance = 0;
-            if ((platform is not null || supportId != 0) && voice.NextDouble() < .5)
-                g.SayReaction("weeee");
-        }
-        // A blanket the pet is dragging is released with the current toss velocity. These values
-        // are read before they are cleared below.
-        if (TargetItem is { BeingDraggedByPet:true } blanket)
-        {
-            g.Room.ReleasePetBlanket(blanket, new Vector(tossVelocityX, fallVelocity));
-            TargetItem = null;
-        }
-        platform = null;
-        supportId = 0;
-        stage = 0;
-        fallVelocity = tossVelocityX = 0;
-        restingBed = pendingWakeBlanket = null;
-        pendingWakeBlanketDuration = 0;
-        longBlanketCarry = false;
-        g.Climbing = false;
-        Set(PetPose.Fall);
-    }
-
-    public void Pet(Game g)
-    {
-        if (Held || Falling || g.Climbing || Burrowing || SpinDashActive || TogetherActive) return;
-        if (TargetItem != null && RequestToyStop(TargetItem)) return;
-
-        if (Asleep)
-        {
-            // Petting a pet asleep in a house wakes it and starts a blanket carry. In any other
-            // bed, petting goes on while the pet stays asleep.
-            if (restingBed?.Kind == ItemKind.House)
-            {
-                WakeEarly(g);
-                PrepareWakeBlanketCarry(g);
-                Set(PetPose.Wake);
-                return;
-            }
-        }
-        if (BackpackLocked(g))
-        {
-            PauseBackpackForUserAction(g);
-            if (pausedBackpack is not null)
-            {
-                backpackDuringCare = true;
-                pausedBackpack.InUse = true;
-            }
-        }
-        bool spin = RegisterRapidPet(g);
-        if (!Asleep)
-        {
-            TargetItem = null;
-            Set(PetPose.Cuddle);
-        }
-        if (!Asleep) g.Sound("purr");
-        g.Room.Complete(CareAction.Petted, g);
-        if (spin) BeginSpinDash(g);
-    }
-
-    /// <summary>
-    /// Only clicks from the last 20 seconds are kept. Only Hazel can trigger the dash, and she
-    /// needs 100 pats inside that window, which averages 5 pats per second.
-    /// </summary>
-    private bool RegisterRapidPet(Game g)
-    {
-        while (petClickTimes.Count > 0 &&
-               g.Time - petClickTimes.Peek() > 20)
-            petClickTimes.Dequeue();
-        petClickTimes.Enqueue(g.Time);
-        return Kind == CompanionKind.Hedgehog &&
-            petClickTimes.Count >= 100;
-    }
-
-    private void BeginSpinDash(Game g)
-    {
-        // The click history is cleared so the next dash needs another full 100 pats and is not
-        // triggered again by the very next pat.
-        petClickTimes.Clear();
-        if (!BackpackLocked(g) && TargetItem is not null)
-        {
-            TargetItem.InUse = false;
-            TargetItem.BeingDraggedByPet = false;
-            TargetItem = null;
-        }
-        restingBed = pendingWakeBlanket = wakeTargetItem = null;
-        pendingWakeBlanketDuration = 0;
-        carriedAsleep = sleepCarryTooFast = sleepAfterLanding = exhaustedAfterLanding = false;
-        platform = null;
-        supportId = 0;
-        stage = 0;
-        g.Climbing = false;
-        Typing = false;
-        followUntil = runUntil = ballChaseUntil = hyperUntil = 0;
-        coffeeCrashPending = false;
-        DreamText = ""; DreamNeedsCare = false; dreamUntil = 0;
-        ThoughtItem = null; thoughtUntil = 0;
-        Emote = PetEmote.None; emoteUntil = 0;
-        spinDashStage = 1;
-        spinDashStageStartedAt = g.Time;
-        spinDashEndsAt = 0;
-        spinDashVelocity = default;
-        spinDashHadHorizontalBounce = spinDashHadWindowBounce = false;
-        lastSpinDashBounceAt = lastSpinDashBallHitAt = 0;
-        lastSpinDashBallId = "";
-        // The achievement moment is recorded only the first time the dash is unlocked. The flag is
-        // read before SpinDashUnlocked is set to true.
-        spinDashShowAchievement = !Memory.SpinDashUnlocked;
-        Memory.SpinDashUnlocked = true;
-        if (spinDashShowAchievement)
-            Memory.AddMoment("Discovery", "Spin Dash",
-                "You found Hazel's hidden hundred-pat burst and watched her ricochet across the desktop.",
-                "⚡");
-        Set(PetPose.SpinDash);
-        TransitionTime = TransitionLength;
-        g.SaySpinDash();
-        g.Sound("chirp");
-    }
-
-    /// <summary>
-    /// Spin dash runs in three stages: 1 is a 1.15 s wind-up with no movement, 2 is 4.2 s of
-    /// bouncing flight, and 3 is a 1.35 s landing hold before the pet collapses asleep. Stage 0
-    /// means no dash.
-    /// </summary>
-    private void SpinDashStep(Game g, double dt)
-    {
-        if (spinDashStage == 1)
-        {
-            if (g.Time - spinDashStageStartedAt < 1.15) return;
-            spinDashStage = 2;
-            spinDashStageStartedAt = g.Time;
-            spinDashEndsAt = g.Time + 4.2;
-            spinDashVelocity = new(g.FacingRight ? 900 : -900, -165);
-            g.Sound("play");
-        }
-        if (spinDashStage == 2)
-        {
-            // Each frame is split into four substeps so a fast dash (900 px/s starting speed)
-            // cannot skip past a thin window edge in one step. At 60 fps a substep moves about
-            // 3.75 px horizontally.
-            int steps = 4;
-            double subDt = dt / steps;
-            for (int part = 0; part < steps; part++)
-            {
-                // The collision point sits 11 px below Boss, and the hit radius is 21 px. The same
-                // offset is removed again when Boss is written back, so Boss and the collision
-                // centre must stay in step.
-                var old = new Point(g.Boss.X, g.Boss.Y + 11);
-                var target = old + spinDashVelocity * subDt;
-                // Gravity adds 620 px/s² and falling speed is capped at 780 px/s, so long drops do
-                // not speed up without limit.
-                spinDashVelocity.Y = Math.Min(780, spinDashVelocity.Y + 620 * subDt);
-                // Horizontal drag is scaled to the substep length, so the loss per second stays
-                // the same at any frame rate. About 0.996^60, or roughly 21%, is lost each second.
-                spinDashVelocity.X *= Math.Pow(.996, subDt * 60);
-                var area = g.PetAreaAt(old);
-                bool bouncedHorizontally = false;
-                bool bouncedAgainstWindow = false;
-                bool bounced = false;
-                if (target.X - 21 < area.Left)
-                {
-                    target.X = area.Left + 21;
-                    spinDashVelocity.X = Math.Abs(spinDashVelocity.X) * .9;
-                    bounced = bouncedHorizontally = true;
-                }
-                else if (target.X + 21 > area.Right)
-                {
-                    target.X = area.Right - 21;
-                    spinDashVelocity.X = -Math.Abs(spinDashVelocity.X) * .9;
-                    bounced = bouncedHorizontally = true;
-                }
-                if (target.Y - 21 < area.Top)
-                {
-                    target.Y = area.Top + 21;
-                    spinDashVelocity.Y = Math.Abs(spinDashVelocity.Y) * .84;
-                    bounced = true;
-                }
-                else if (target.Y + 21 > area.Bottom)
-                {
-                    target.Y = area.Bottom - 21;
-                    spinDashVelocity.Y = -Math.Abs(spinDashVelocity.Y) * .74;
-                    bounced = true;
-                }
-                // Window surfaces are continuous bounce planes, not only the visible
-                // rounded ends of a window edge.
-                foreach (var surface in g.Room.Platforms)
-                {
-                    var bounds = surface.Bounds;
-                    // Window edges only count as walls while the pet's vertical span overlaps the
-                    // window. The old/new position test fires only when the pet actually crosses
-                    // the edge during this substep, so a pet already inside or beyond the edge is
-                    // not pushed.
-                    bool vertical = target.Y + 21 > bounds.Top &&
-                                    target.Y - 21 < bounds.Bottom;
-                    if (vertical && spinDashVelocity.X > 0 &&
-                        old.X + 21 <= bounds.Left &&
-                        target.X + 21 >= bounds.Left)
-                    {
-                        target.X = bounds.Left - 21;
-                        spinDashVelocity.X = -Math.Abs(spinDashVelocity.X) * .88;
-                        bounced = bouncedHorizontally = bouncedAgainstWindow = true;
-                    }
-                    else if (vertical && spinDashVelocity.X < 0 &&
-                        old.X - 21 >= bounds.Right &&
-                        target.X - 21 <= bounds.Right)
-                    {
-                        target.X = bounds.Right + 21;
-                        spinDashVelocity.X = Math.Abs(spinDashVelocity.X) * .88;
-                        bounced = bouncedHorizontally = bouncedAgainstWindow = true;
-                    }
-                    // The horizontal overlap is taken from the already corrected target.X, so a
-                    // side bounce earlier in this same pass can stop a top or bottom bounce
-                    // against the same window.
-                    bool horizontal = target.X + 21 > bounds.Left &&
-                                      target.X - 21 < bounds.Right;
-                    if (horizontal && spinDashVelocity.Y > 0 &&
-                        old.Y + 21 <= bounds.Top &&
-                        target.Y + 21 >= bounds.Top)
-                    {
-                        target.Y = bounds.Top - 21;
-                        spinDashVelocity.Y = -Math.Abs(spinDashVelocity.Y) * .76;
-                        bounced = bouncedAgainstWindow = true;
-                    }
-                    else if (horizontal && spinDashVelocity.Y < 0 &&
-                             old.Y - 21 >= bounds.Bottom &&
-                             target.Y - 21 <= bounds.Bottom)
-                    {
-                        target.Y = bounds.Bottom + 21;
-                        spinDashVelocity.Y = Math.Abs(spinDashVelocity.Y) * .82;
-                        bounced = bouncedAgainstWindow = true;
-                    }
-                }
-                foreach (var ball in g.Room.Items.Where(i => i.Kind == ItemKind.Ball &&
-                             !i.Dragging && !i.InUse))
-                {
-                    double floor = ball.Floor(g.Ground);
-                    var ballCenter = new Point(ball.X, floor - 20);
-                    // The same ball cannot be hit again within 0.28 s. Without this, the ball sits
-                    // inside the 43 px radius for several substeps and would be relaunched over
-                    // and over.
-                    if ((target - ballCenter).Length <= 43 &&
-                        (ball.Id != lastSpinDashBallId ||
-                         g.Time - lastSpinDashBallHitAt >= .28))
-                    {
-                        // When horizontal speed is almost zero there is no sign to read, so the
-                        // facing direction picks which way the ball is knocked.
-                        double direction = Math.Abs(spinDashVelocity.X) < 1
-                            ? (g.FacingRight ? 1 : -1)
-                            : Math.Sign(spinDashVelocity.X);
-                        var launch = SpinDashBallLaunchVelocity(direction);
-                        ball.X = target.X + direction * 43;
-                        ball.Y = target.Y + 20;
-                        ball.SupportId = 0;
-                        ball.Falling = true;
-                        ball.Dragging = false;
-                        ball.VelocityX = launch.X;
-                        ball.FallVelocity = launch.Y;
-                        ball.BallDropHeight = Math.Max(ball.BallDropHeight, 650);
-                        ball.BallImpactSpeed = 1450;
-                        ball.BallImpactAngle = 55;
-                        ball.LastBounceAt = g.Time;
-                        lastSpinDashBallId = ball.Id;
-                        lastSpinDashBallHitAt = g.Time;
-                        spinDashVelocity.X *= .72;
-                        g.Burst(new(target.X + direction * 21, target.Y), 12, 1);
-                        g.Sound("bounce");
-                    }
-                }
-                if (bounced)
-                {
-                    spinDashHadHorizontalBounce |= bouncedHorizontally;
-                    spinDashHadWindowBounce |= bouncedAgainstWindow;
-                    // Bounce sounds are limited to one every 0.12 s. Several substeps or surfaces
-                    // can bounce within one frame, and each would otherwise play its own sound.
-                    if (g.Time - lastSpinDashBounceAt > .12)
-                    {
-                        g.Sound("bounce");
-                        lastSpinDashBounceAt = g.Time;
-                    }
-                }
-                g.Boss = new(target.X, target.Y - 11);
-                g.Ground = g.PetGroundAt(target);
-                g.FacingRight = spinDashVelocity.X >= 0;
-                StepDistance += Math.Abs(spinDashVelocity.X * subDt);
-            }
-            // Once the 4.2 s dash ends, the pet is snapped to the nearest window top below it, or
-            // else to the bottom of the area. This gives stage 3 a resting spot.
-            if (g.Time < spinDashEndsAt) return;
-            var final = g.PetAreaAt(g.Boss);
-            double floorY = final.Bottom;
-            var platform = g.Room.Platforms
-                .Where(p => g.Boss.X >= p.Bounds.Left - 21 &&
-                            g.Boss.X <= p.Bounds.Right + 21 &&
-                            p.Bounds.Top >= g.Boss.Y + 11)
-                .OrderBy(p => p.Bounds.Top).FirstOrDefault();
-            // An Id of 0 means FirstOrDefault found no matching platform, so the default struct
-            // value is being used as "none".
-            if (platform.Id != 0) floorY = platform.Bounds.Top;
-            g.Boss = new(Math.Clamp(g.Boss.X, final.Left + 21, final.Right - 21),
-                floorY - 32);
-            g.Ground = final.Bottom;
-            spinDashVelocity = default;
-            spinDashStage = 3;
-            spinDashStageStartedAt = g.Time;
-            if (spinDashShowAchievement) spinDashAchievementUntil = g.Time + 6;
-            g.Sound("land");
-            return;
-        }
-        if (spinDashStage == 3 && g.Time - spinDashStageStartedAt >= 1.35)
-        {
-            spinDashStage = 0;
-            spinDashVelocity = default;
-            // Energy is set to zero so the collapse into sleep that follows matches a drained pet.
-            // A backpack that is still locked gets its own collapse path so the carried plush
-            // stays attached.
-            Memory.Energy = 0;
-            if (BackpackLocked(g)) CollapseAsleepWithBackpack(g);
-            else CollapseAsleep(g, true);
-            PreviousPose = Pose;
-            TransitionTime = TransitionLength;
-        }
-    }
-
-    private void TogetherStep(Game g, double dt)
-    {
-        if (togetherActivity is "Tiny desk reset" or "Tidy together")
-        {
-            // Items the user removed or that can no longer be put away are dropped from the queue
-            // each step. The target is chosen again whenever the current one has been removed from
-            // the list.
-            togetherResetItems.RemoveAll(i =>
-                !g.Room.Items.Contains(i) || !PetRoom.CanPutAway(i));
-            if (togetherResetTarget is null || !togetherResetItems.Contains(togetherResetTarget))
-                togetherResetTarget = togetherResetItems
-                    .OrderBy(i => Math.Abs(i.X - g.Boss.X)).FirstOrDefault();
-            var target = togetherResetTarget;
-            if (target == null)
-            {
-                FinishTogether(g);
-                g.Say("All tucked back into the cabinet for you.", 5);
-                return;
-            }
-            // An item that is being dragged or is falling is waited on, not skipped, so the pet
-            // does not chase a moving target.
-            if (target.Dragging || target.Falling)
-            {
-                return;
-            }
-            double distance = target.X - g.Boss.X;
-            if (Math.Abs(distance) > 15)
-            {
-                // Walking speed is 150 px/s. The clamp stops the pet from overshooting the item in
-                // a single frame, and within 15 px counts as having arrived.
-                double step = Math.Clamp(distance, -150 * dt, 150 * dt);
-                g.FacingRight = step >= 0;
-                Set(PetPose.Walk);
-                g.Boss += new Vector(step, 0);
-                StepDistance += Math.Abs(step);
-            }
-            else
-            {
-                TargetItem = null;
-                togetherResetItems.Remove(target);
-                togetherResetTarget = null;
-                // An empty trash bin is marked filled before it is put away.
-                if (target.Kind == ItemKind.TrashBin && !target.Filled) target.Filled = true;
-                if (g.Room.TryPutAway(target, g)) g.Sound("land");
-            }
-            return;
-        }
-        // Timed activities end only here, once togetherUntil has passed. FinishTogether is what
-        // records them in the diary.
-        if (g.Time >= togetherUntil) FinishTogether(g);
-    }
-
-    /// <summary>Stops a manual activity without recording it.</summary>
-    internal void StopTogether(Game g)
-    {
-        if (!TogetherActive) return;
-        // This ends the activity without a diary entry. FinishTogether is the path that records
-        // one.
-        if (togetherResetTarget is not null) togetherResetTarget.InUse = false;
-        togetherActivity = "";
-        togetherStartedAt = togetherUntil = 0;
-        togetherBreaths = 0;
-        togetherResetItems.Clear();
-        togetherResetTarget = null;
-        TargetItem = null;
-        Set(PetPose.Sniff);
-        g.BeginQuietMinute();
-    }
-
-    private void FinishTogether(Game g)
-    {
-        Memory.RecordTogether(CareDiary.Today, togetherActivity);
-        g.Room.LayoutChanged();
-        togetherActivity = "";
-        togetherStartedAt = togetherUntil = 0;
-        togetherBreaths = 0;
-        togetherResetItems.Clear();
-        togetherResetTarget = null;
-        TargetItem = null;
-        Set(PetPose.Sniff);
+        // Failures while writing the crash log are swallowed so that logging can never raise a
+        // second exception from inside a crash handler.
+        try { File.AppendAllText(Path.Combine(AppContext.BaseDirectory, "crash.log"), $"[{DateTimeOffset.Now:O}] Pixel Paws Main Patch 01\r\n{ex}\r\n\r\n"); } catch { }
     }
 }
