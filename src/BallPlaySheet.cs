@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Media;
 namespace JaldeVik;
-/// <summary>Renders the approved Hazel ball-play state progression.</summary>
+/// <summary>Renders the Hazel ball-play state progression.</summary>
 internal sealed class BallPlaySheet:FrameworkElement
 {
    protected override void OnRender(DrawingContext d)

@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Media;
 namespace JaldeVik;
-/// <summary>Static contact sheet for the approved burrow, emergence, under-room rest, and exit shapes.</summary>
+/// <summary>Static contact sheet for the burrow, emergence, under-room rest, and exit shapes.</summary>
 internal sealed class BurrowSheet:FrameworkElement
 {
    protected override void OnRender(DrawingContext d)

@@ -361,7 +361,7 @@ internal static class PixelV2Assets
 
     public static bool TogetherQuietAssetReady => Fits(PetPose.Emote);
     public static bool SpinDashAssetReady => Fits(PetPose.SpinDash);
-    public static bool EveryPoseUsesApprovedHazelSheets => Strips.All(s => s.File.StartsWith("hazel-b-") || s.File is "hazel-rest-v4.png" or "hazel-item-interactions-v4.png");
+    public static bool EveryPoseUsesHazelBSheets => Strips.All(s => s.File.StartsWith("hazel-b-") || s.File is "hazel-rest-v4.png" or "hazel-item-interactions-v4.png");
     public static bool EveryPoseAssetLoads => Strips.All(Fits);
 
     public static bool EveryNonDigHazelSheetStaysAboveGround => Strips
@@ -419,7 +419,7 @@ internal static class PixelV2Assets
         }
     }
 
-    public static bool DigUsesProgressDrivenV8 => PetAnimation.Strip(PetPose.Dig) is var dig && Fits(dig) && dig.Frames == 24
+    public static bool DigFramesFollowProgress => PetAnimation.Strip(PetPose.Dig) is var dig && Fits(dig) && dig.Frames == 24
         && PetAnimation.Frame(dig, 0, .5) == PetAnimation.Frame(dig, 9, .5);
 
     public static bool EmergenceCannotUseInteractionAtlas => Enum.GetValues<ItemKind>().All(k => new[] { PetPose.BreakingOut, PetPose.Emerging, PetPose.EmergeSettle }

@@ -31,7 +31,7 @@ internal static class PrivateUiTests
         {
             UiTheme.Install(new Application());
             MonitorTravelTests.Run(Assert);
-            Approved304Tests.Run(Assert, directory);
+            TypingAndItemTests.Run(Assert, directory);
             // The nap test runs once without a bed and once with a house placed under the pet.
             foreach (bool hasBed in new[] { false, true })
             {
@@ -218,7 +218,7 @@ public static class Program
         }
         // These switches are checked after the restart wait, so they also honour --restart-after.
         // The test switches above return before it is ever read.
-        if (args.Contains("--patch14-preview")) { Patch14Tests.Preview(args.Last()); return 0; }
+        if (args.Contains("--patch14-preview")) { ItemRenderTests.Preview(args.Last()); return 0; }
         if (args.Contains("--self-test")) return SelfTest.Run(args.Last());
         if (args.Contains("--pixel-v3-test")) return PixelV3SelfTest.Run(args.Last());
         if (args.Contains("--preview")) { SelfTest.Preview(args.Last()); return 0; }

@@ -27,7 +27,7 @@ internal static partial class SelfTest
             Check(middle.Opaque >= Math.Min(start.Opaque, end.Opaque) * .6 && middle.Opaque <= Math.Max(start.Opaque, end.Opaque) * 1.4,
                 "The ProfileBig to Front turn keeps one solid Hazel halfway through");
             Check(SpriteAssets.MotionAtlasesReady && SpriteAssets.ModernFallbackReady && SpriteAssets.RigPartsReady, "The crawl, run, idle, dig, cuddle and backpack atlases and all eight rig parts load");
-            Check(SpriteAssets.MascotPortraitReady && SpriteAssets.ExpressionAtlasReady && SpriteAssets.Playtest3ActionAtlasesReady, "The portrait turn frame, the face sheet and the six action atlases load");
+            Check(SpriteAssets.MascotPortraitReady && SpriteAssets.ExpressionAtlasReady && SpriteAssets.GeneratedActionAtlasesReady, "The portrait turn frame, the face sheet and the six action atlases load");
             Check(SpriteAssets.DreamSceneImagesReady && GameView.DreamFallbackReadyForTest, "Every dream has its scene image, and every dream item has an item to draw");
             Check(SpriteAssets.CleanerRasterAnimationReady, "All eight cleaner motion frames and four dock frames load");
             Check(SpriteAssets.RoundedDirectionalTurnsReady && SpriteAssets.RunQuillCapsReady, "Turns are rounded and no run frame's top row of quills is wider than 35 px");
@@ -47,7 +47,7 @@ internal static partial class SelfTest
             Check(GameView.CompanionBubblesUseSingleDrawBranchForTest, "Speech, thought, dream and emote bubbles share one draw branch, so only one shows");
             Check(AppIdentity.PawIconLoaded, "The paw icon loads from the app.ico resource at 16 px or larger");
             // After the other checks, because these read the pixels of the drawn cup, bell and puddle.
-            Patch14Tests.Run(Check);
+            ItemRenderTests.Run(Check);
             // Last: its drink-first check disagrees with the 0.32 s landing (README), so every other
             // suite reports before it stops the run.
             AutoCareTests.Run(Check);

@@ -1124,7 +1124,7 @@ internal static class SpriteAssets
     internal static double HazelFootOffsetForTest=>HazelFootOffset;
     internal static int RestFrameCount=>64;
     internal static int GeneratedInteractionFrameCount=>64;
-    internal static bool Playtest3ActionAtlasesReady=>new[]{"hazel-strawberry-eat-v4.png","hazel-apple-eat-v4.png","hazel-bell-carry-v4.png","hazel-feeder-eat-v2.png","hazel-ball-play-v5.png","hazel-hole-wave-v1.png"}.All(file=>Load(new(file,0,0,4,4,PreserveCanvas:true))!=null);
+    internal static bool GeneratedActionAtlasesReady=>new[]{"hazel-strawberry-eat-v4.png","hazel-apple-eat-v4.png","hazel-bell-carry-v4.png","hazel-feeder-eat-v2.png","hazel-ball-play-v5.png","hazel-hole-wave-v1.png"}.All(file=>Load(new(file,0,0,4,4,PreserveCanvas:true))!=null);
     internal static bool RestUsesFixedFurnitureLayer=>true;
     internal static int InteractionPoseCount=>interactionPoses.Length;
     internal static bool HouseGroundContactReady=>Load(items[ItemKind.House]) is {} house && (double)house.PixelWidth/house.PixelHeight>.94;

@@ -4,7 +4,7 @@ namespace JaldeVik;
 /// Self-checks for typing detection, saved-answer length, sponge reactions, the version stamp and
 /// the trash-lid hitbox; also writes two PNG snapshots into the given directory.
 /// </summary>
-internal static class Approved304Tests
+internal static class TypingAndItemTests
 {
     internal static void Run(Action<bool,string> check, string directory)
     {

@@ -11,7 +11,7 @@ namespace JaldeVik;
 /// Render self-checks for the shared Water Break scene, the bell and puddle items and the cabinet
 /// order. Each check passes a bool and a label to the callback.
 /// </summary>
-internal static class Patch14Tests
+internal static class ItemRenderTests
 {
     private static string? preview;
     /// <summary>
