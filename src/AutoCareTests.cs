@@ -9,7 +9,7 @@ internal static class AutoCareTests
     internal static void Run(Action<bool,string> check)
     {
         // The teddy remains on Hazel's back while she investigates a pat.
-        Game game=ms();PetItem plush=game.Room.Spawn(ItemKind.Plush,game);plush.X=game.Boss.X;game.Room.Use(plush,game);
+        Game game=ms();PetItem plush=game.Room.Spawn(ItemKind.Plush,game);plush.X=game.PetPosition.X;game.Room.Use(plush,game);
         // Ninety 0.05 s ticks give 4.5 simulated seconds for the teddy to become worn before each
         // scenario starts.
         for(int i=0;i<90;i++)game.Update(.05,new Point());
@@ -19,7 +19,7 @@ internal static class AutoCareTests
 
         // Picking her up carries the worn teddy along; removing it afterwards
         // detaches only the bear.
-        game.Pet.PickUp(game);game.Pet.DragTo(game,new Point(game.Boss.X+60,game.Boss.Y-40));
+        game.Pet.PickUp(game);game.Pet.DragTo(game,new Point(game.PetPosition.X+60,game.PetPosition.Y-40));
         check(game.Pet.Held&&plush.InUse&&game.Pet.WornTeddy==plush,"Dragging Hazel after a pat carries her and the attached teddy together");
         game.Pet.Drop(game);game.Pet.Memory.Energy=90;
         // Capped at 100 ticks so a pet that never lands cannot hang the run; energy is raised
@@ -28,21 +28,21 @@ internal static class AutoCareTests
         check(game.Pet.RemoveBackpack(game)&&!plush.InUse&&game.Pet.WornTeddy==null,"Removing the teddy detaches the bear without removing Hazel");
 
         // Falling asleep while wearing the teddy keeps it attached.
-        game=ms();plush=game.Room.Spawn(ItemKind.Plush,game);plush.X=game.Boss.X;game.Room.Use(plush,game);
+        game=ms();plush=game.Room.Spawn(ItemKind.Plush,game);plush.X=game.PetPosition.X;game.Room.Use(plush,game);
         for(int i=0;i<90;i++)game.Update(.05,new Point());
         // Zero energy with one tick forces sleep while the teddy is still worn.
         game.Pet.Memory.Energy=0;game.Update(.05,new Point());
         check(game.Pet.SleepingWithBackpackForRender,"Sleeping teddy reproduction begins with one separate attached teddy");
 
         // Dropping while asleep uses the temporary falling-teddy layer, then resumes.
-        game.Pet.PickUp(game);game.Pet.DragTo(game,new Point(game.Boss.X,game.Ground-110));game.Pet.Drop(game);
+        game.Pet.PickUp(game);game.Pet.DragTo(game,new Point(game.PetPosition.X,game.Ground-110));game.Pet.Drop(game);
         check(game.Pet.BackpackFallingForRender&&!game.Pet.SleepingWithBackpackForRender,"Dropping sleeping Hazel selects only the falling teddy layer");
         game.Pet.Memory.Energy=80;for(int i=0;i<160&&game.Pet.Pose!=PetPose.PlushCarry;i++)game.Update(.05,new Point());
         check(game.Pet.Pose==PetPose.PlushCarry&&!game.Pet.SleepingWithBackpackForRender&&!game.Pet.BackpackFallingForRender,
             "Landing returns to the one baked-in walking teddy without a duplicate sleeping overlay");
 
         // Digging a tunnel keeps the teddy attached and resumes the outing afterwards.
-        game=ms();plush=game.Room.Spawn(ItemKind.Plush,game);plush.X=game.Boss.X;game.Room.Use(plush,game);
+        game=ms();plush=game.Room.Spawn(ItemKind.Plush,game);plush.X=game.PetPosition.X;game.Room.Use(plush,game);
         for(int i=0;i<90;i++)game.Update(.05,new Point());
         // The timer is captured before digging so the check can prove tunnelling neither restarts
         // nor extends the outing.
@@ -59,13 +59,13 @@ internal static class AutoCareTests
         // and finish remains the corresponding underlying action.
         foreach(bool clicked in new[]{false,true}) foreach(ItemKind kind in new[]{ItemKind.Water,ItemKind.Coffee,ItemKind.Fountain,ItemKind.FoodBowl,ItemKind.AutoFeeder,ItemKind.Strawberry,ItemKind.Apple,ItemKind.Plant})
         {
-            game=ms();plush=game.Room.Spawn(ItemKind.Plush,game);plush.X=game.Boss.X;game.Room.Use(plush,game);
+            game=ms();plush=game.Room.Spawn(ItemKind.Plush,game);plush.X=game.PetPosition.X;game.Room.Use(plush,game);
             for(int i=0;i<90;i++)game.Update(.05,new Point());
             double plushTimer=game.Pet.PlushCarryUntilForTest;
             // Only the meter matching the item is lowered to 22; the other stays at 90, so only
             // one need drives the pet.
             bool drink=PetItem.IsDrink(kind);if(drink)game.Pet.Memory.Thirst=22;else game.Pet.Memory.Hunger=22;
-            PetItem target=game.Room.Spawn(kind,game);target.X=game.Boss.X+100;target.Y=game.Ground;target.Filled=true;target.Falling=false;
+            PetItem target=game.Room.Spawn(kind,game);target.X=game.PetPosition.X+100;target.Y=game.Ground;target.Filled=true;target.Falling=false;
             if(clicked)game.Room.Use(target,game);
             bool removed=false,overlay=false;
             for(int i=0;i<600;i++){game.Update(.05,new Point());removed|=!plush.InUse;overlay|=game.Pet.CareBackpackForRender==plush;
@@ -77,10 +77,10 @@ internal static class AutoCareTests
         }
 
         // A tired pet carrying the teddy puts it down before sleeping in the house.
-        game=ms();plush=game.Room.Spawn(ItemKind.Plush,game);plush.X=game.Boss.X;game.Room.Use(plush,game);
+        game=ms();plush=game.Room.Spawn(ItemKind.Plush,game);plush.X=game.PetPosition.X;game.Room.Use(plush,game);
         for(int i=0;i<90;i++)game.Update(.05,new Point());
         // The house sits 70 to the right, within reach during the 300-tick cap.
-        PetItem house=game.Room.Spawn(ItemKind.House,game);house.X=game.Boss.X+70;house.Y=game.Ground;
+        PetItem house=game.Room.Spawn(ItemKind.House,game);house.X=game.PetPosition.X+70;house.Y=game.Ground;
         game.Pet.Memory.Energy=20;
         for(int i=0;i<300&&!game.Pet.Asleep;i++)game.Update(.05,new Point());
         check(game.Pet.Asleep&&!plush.InUse&&game.Pet.CareBackpackForRender==null&&!game.Pet.SleepingWithBackpackForRender,
@@ -91,7 +91,7 @@ internal static class AutoCareTests
         foreach(ItemKind kind in new[]{ItemKind.Water,ItemKind.Coffee,ItemKind.Fountain,ItemKind.FoodBowl,ItemKind.AutoFeeder,ItemKind.Strawberry,ItemKind.Apple,ItemKind.Plant})
         {
             game=ms();bool drink=PetItem.IsDrink(kind);if(drink)game.Pet.Memory.Thirst=22;else game.Pet.Memory.Hunger=22;
-            PetItem target=game.Room.Spawn(kind,game);target.Filled=true;target.X=game.Boss.X+180;target.Y=game.Ground;target.Falling=false;
+            PetItem target=game.Room.Spawn(kind,game);target.Filled=true;target.X=game.PetPosition.X+180;target.Y=game.Ground;target.Falling=false;
             // 600 ticks is 30 simulated seconds for her to walk 180 to the item and consume it
             // unprompted.
             int frames=0;while(frames<600&&(drink?game.Pet.Memory.Thirst:game.Pet.Memory.Hunger)<24){game.Update(.05,new Point());frames++;}

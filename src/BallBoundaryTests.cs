@@ -24,7 +24,7 @@ internal static class BallBoundaryTests
                 game.SetPetWorkAreas([new Rect(0,0,800,760)]);
                 // Pet and ball start near either edge of the allowed monitor; 777 sits 23 from the
                 // seam at x=800.
-                game.Boss=new Point(left?45:755,728);PetItem ball=new PetItem{Kind=ItemKind.Ball,X=left?23:777,Y=760};game.Room.Items.Add(ball);
+                game.PetPosition=new Point(left?45:755,728);PetItem ball=new PetItem{Kind=ItemKind.Ball,X=left?23:777,Y=760};game.Room.Items.Add(ball);
                 // BallPlayStep is non-public and is invoked through reflection; renaming it breaks
                 // this lookup at run time.
                 game.Pet.GoTo(game,ball);typeof(HedgehogBrain).GetMethod("BallPlayStep",System.Reflection.BindingFlags.Instance|System.Reflection.BindingFlags.NonPublic)!.Invoke(game.Pet,[game,.05,ball]);

@@ -18,7 +18,7 @@ internal sealed class BurrowSheet:FrameworkElement
          double x=10+i*108;Art.Box(d,new Rect(x,100,100,180),Color.FromRgb(31,44,47),1,8,null);
          // The first six cells show the entry hole and the last four the exit hole, selected by
          // which life is set to 3.
-         var game=new Game(1){ Width=100,Height=180,Ground=152,Boss=new(50,120),MessageUntil=-1,Pet={Pose=states[i],PoseTime=times[i],Hole=new(50,152),ExitHole=new(50,152),HoleLife=i<6?3:0,ExitHoleLife=i>=6?3:0}};
+         var game=new Game(1){ Width=100,Height=180,Ground=152,PetPosition=new(50,120),MessageUntil=-1,Pet={Pose=states[i],PoseTime=times[i],Hole=new(50,152),ExitHole=new(50,152),HoleLife=i<6?3:0,ExitHoleLife=i>=6?3:0}};
          var view=new GameView(game){Width=100,Height=180,PreviewBackground=true};
          // The view is never placed in a visual tree, so it is laid out by hand before being
          // painted through a VisualBrush.

@@ -199,7 +199,7 @@ public sealed partial class ControlPanel : Window
                 throw new Exception("Monitor roaming settings did not list every connected display");
             tested.Add("Monitor roaming settings list every connected Windows display with an individual selector");
 
-            var deployed = new PetItem { Kind = ItemKind.Jingle, X = game.Boss.X, Y = game.Ground };
+            var deployed = new PetItem { Kind = ItemKind.Jingle, X = game.PetPosition.X, Y = game.Ground };
             game.Room.Items.Add(deployed);
             // The drop point is the wardrobe's centre in screen coordinates. TryStoreInCabinet
             // takes overlay-local points, so it is converted through the overlay.
@@ -253,7 +253,7 @@ public sealed partial class ControlPanel : Window
             cabinet.IsExpanded = false;
             cabinet.BringIntoView();
             UpdateLayout();
-            var returned = new PetItem { Kind = ItemKind.Ball, X = game.Boss.X, Y = game.Ground };
+            var returned = new PetItem { Kind = ItemKind.Ball, X = game.PetPosition.X, Y = game.Ground };
             game.Room.Items.Add(returned);
             var mainPoint = cabinet.PointToScreen(new Point(cabinet.ActualWidth / 2,
                 cabinet.ActualHeight / 2));

@@ -167,7 +167,7 @@ public sealed partial class ControlPanel : Window
     /// </summary>
     private Rect HazelScreenWorkArea()
     {
-        var petArea = game.PetAreaAt(game.Boss);
+        var petArea = game.PetAreaAt(game.PetPosition);
         return new Rect(overlay.Left + petArea.Left, overlay.Top + petArea.Top, petArea.Width, petArea.Height);
     }
 

@@ -28,7 +28,7 @@ internal sealed class CozyObjectStudySheet : FrameworkElement
         double by = kind == ItemKind.Cushion ? ground - 38 : kind == ItemKind.House ? ground - 31 : ground - 32;
         // A fixed time of 1.35 and a seed taken from the column's left edge keep each preview the
         // same from one render to the next.
-        var g = new Game((int) left) { Width = width, Height = height, Ground = ground, Boss = new Point(bx, by), FacingRight = true, Time = 1.35 };
+        var g = new Game((int) left) { Width = width, Height = height, Ground = ground, PetPosition = new Point(bx, by), FacingRight = true, Time = 1.35 };
         g.Pet.Pose = pose; g.Pet.PoseTime = 1.35;
         g.Room.Items.Add(new PetItem { Kind = kind, X = cx, Y = ground, InUse = kind == ItemKind.Plush });
         var view = new GameView(g) { Width = width, Height = height, PreviewBackground = true };

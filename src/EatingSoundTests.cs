@@ -95,7 +95,7 @@ internal static class EatingSoundTests
     {
         // Fixed seed, size and companion, with the room emptied and all needs at 100, so each
         // check starts from the same state and only the items it adds affect it.
-        var game=new Game(3111);game.Resize(1200,800,760);game.Companion();game.Room.Items.Clear();game.Boss=new(600,728);game.Pet.Memory.BondPoints=PetMemory.Threshold(50);game.Pet.Memory.FriendshipVersion=1;
+        var game=new Game(3111);game.Resize(1200,800,760);game.Companion();game.Room.Items.Clear();game.PetPosition=new(600,728);game.Pet.Memory.BondPoints=PetMemory.Threshold(50);game.Pet.Memory.FriendshipVersion=1;
         game.Pet.Memory.Energy=game.Pet.Memory.Joy=game.Pet.Memory.Thirst=game.Pet.Memory.Hunger=100;return game;
     }
     internal static void Tick(Game g,int frames)

@@ -23,7 +23,7 @@ public sealed class Game
     public readonly List<Rect> PetWorkAreas = [];
     public double SpeechBubbleSeconds { get; set; } = 12;
     public CompanionBubbleFrequency BubbleFrequency { get; set; } = CompanionBubbleFrequency.Balanced;
-    public Point Boss = new(700, 780), Player = new(700, 660);
+    public Point PetPosition = new(700, 780), Player = new(700, 660);
     public double BattleTime;
     public const double MaxHp = 1800;
     public double BossHp = MaxHp;
@@ -71,7 +71,7 @@ public sealed class Game
         // Pet areas follow the work areas until SetPetWorkAreas has been called once. After that
         // they are kept separately.
         if (!petAreasConfigured) { PetWorkAreas.Clear(); PetWorkAreas.AddRange(WorkAreas); }
-        Ground = GroundAt(Boss);
+        Ground = GroundAt(PetPosition);
     }
     public void SetPetWorkAreas(IEnumerable<Rect> areas)
     {
@@ -81,14 +81,14 @@ public sealed class Game
         if (PetWorkAreas.Count == 0) PetWorkAreas.Add(WorkAreas.FirstOrDefault(new Rect(0, 0, Width, Ground)));
         // If the pet now stands outside every pet area, it is moved inside the nearest area with
         // its feet on the bottom edge and reset.
-        if (!IsPetPointAllowed(Boss))
+        if (!IsPetPointAllowed(PetPosition))
         {
-            Rect area = PetAreaAt(Boss);
-            Boss = new(Math.Clamp(Boss.X, area.Left + 45, area.Right - 45), area.Bottom - 32);
+            Rect area = PetAreaAt(PetPosition);
+            PetPosition = new(Math.Clamp(PetPosition.X, area.Left + 45, area.Right - 45), area.Bottom - 32);
             Ground = area.Bottom;
             Pet.Reset(this);
         }
-        else Ground = PetGroundAt(Boss);
+        else Ground = PetGroundAt(PetPosition);
     }
     public Rect WorkAreaAt(Point point) => NearestArea(WorkAreas, point, new Rect(0, 0, Width, Ground));
     public Rect PetAreaAt(Point point) => NearestArea(PetWorkAreas.Count > 0 ? PetWorkAreas : WorkAreas, point, new Rect(0, 0, Width, Ground));
@@ -128,7 +128,7 @@ public sealed class Game
         if (IsPetPointAllowed(desired)) return x;
         // A disallowed X is clamped within the pet's current area, not the area nearest the
         // requested point.
-        Rect area = PetAreaAt(Boss);
+        Rect area = PetAreaAt(PetPosition);
         return Math.Clamp(x, area.Left + margin, area.Right - margin);
     }
     public double GroundAt(Point point) => WorkAreaAt(point).Bottom;
@@ -138,7 +138,7 @@ public sealed class Game
     {
         Width = Math.Max(640, width); Height = Math.Max(480, height); Ground = ground;
         // Only the idle pet is clamped on resize. Battle positions are recomputed every frame.
-        if (Mode == Mode.Companion) Boss = new(Math.Clamp(Boss.X, 44, Width - 44), Math.Clamp(Boss.Y, 40, Ground - 32));
+        if (Mode == Mode.Companion) PetPosition = new(Math.Clamp(PetPosition.X, 44, Width - 44), Math.Clamp(PetPosition.Y, 40, Ground - 32));
     }
     public void Say(string message, double seconds = 4, bool bypassCooldown = false)
     {
@@ -231,7 +231,7 @@ public sealed class Game
         Mode = Mode.Countdown; StateTime = 0; BattleTime = 0; BossHp = MaxHp;
         Hearts = 5; Phase = 1; Invulnerable = 0; ShieldCooldown = 0; Shielding = false; Firing = false;
         Shots.Clear(); Sparks.Clear(); enemyTimer = 1; fireTimer = 0; volley = 0; messageTimer = 4;
-        Boss = new(Width / 2, 250);
+        PetPosition = new(Width / 2, 250);
         Say("You have challenged the taskbar.", 3);
         Cue?.Invoke("start");
     }
@@ -239,9 +239,9 @@ public sealed class Game
     public void Companion()
     {
         Mode = Mode.Companion; StateTime = 0; Firing = false; Shielding = false; Shots.Clear();
-        Point point = ClampPetPoint(new Point(Boss.X, PetGroundAt(Boss) - 32), 44);
-        Boss = point; Ground = PetGroundAt(Boss);
-        platform = null; walkStage = 0; wanderTarget = Math.Clamp(Boss.X + 160, 60, Width - 60);
+        Point point = ClampPetPoint(new Point(PetPosition.X, PetGroundAt(PetPosition) - 32), 44);
+        PetPosition = point; Ground = PetGroundAt(PetPosition);
+        platform = null; walkStage = 0; wanderTarget = Math.Clamp(PetPosition.X + 160, 60, Width - 60);
         NextWindowVisit = Time + 10; Pet.Reset(this);
         Say($"Hi, I'm {Pet.Profile.Name}. Your little desktop {Pet.Profile.Animal.ToLowerInvariant()}.", 4);
     }
@@ -298,7 +298,7 @@ public sealed class Game
         {
             // In hedgehog mode the pet brain, room and conversation drive movement; Walk is used
             // only otherwise.
-            if (Hedgehog) { Ground = PetGroundAt(Boss); UpdateFlies(dt); Pet.Update(this, dt, cursor); Room.Update(dt, this); Conversation.Update(this); return; }
+            if (Hedgehog) { Ground = PetGroundAt(PetPosition); UpdateFlies(dt); Pet.Update(this, dt, cursor); Room.Update(dt, this); Conversation.Update(this); return; }
             Walk(dt);
             return;
         }
@@ -313,7 +313,7 @@ public sealed class Game
         }
         if (Mode is Mode.Victory or Mode.Defeat) return;
         BattleTime += dt;
-        Boss = new Point(Width / 2 + Math.Sin(BattleTime * .65) * Math.Min(Width * .26, 340), 240 + Math.Sin(BattleTime * 1.1) * 34);
+        PetPosition = new Point(Width / 2 + Math.Sin(BattleTime * .65) * Math.Min(Width * .26, 340), 240 + Math.Sin(BattleTime * 1.1) * 34);
         FacingRight = Math.Cos(BattleTime * .65) > 0;
         // Phase 1 covers HP above 66% (1188), phase 2 above 33% (594), and phase 3 the rest.
         int nextPhase = BossHp > MaxHp * .66 ? 1 : BossHp > MaxHp * .33 ? 2 : 3;
@@ -321,7 +321,7 @@ public sealed class Game
         {
             // On a phase change the enemy bullets are cleared, which gives the player a brief gap
             // before the next attack in 0.8 s.
-            Phase = nextPhase; enemyTimer = .8; Shots.RemoveAll(s => !s.Friendly); Burst(Boss, 50, nextPhase == 2 ? 1 : 3);
+            Phase = nextPhase; enemyTimer = .8; Shots.RemoveAll(s => !s.Friendly); Burst(PetPosition, 50, nextPhase == 2 ? 1 : 3);
             Say(nextPhase == 2 ? "PHASE 02 / Unscheduled update" : "PHASE 03 / Administrator of chaos", 3);
             Cue?.Invoke("phase");
         }
@@ -330,7 +330,7 @@ public sealed class Game
         {
             // A zero-length vector cannot be normalised, so the shot fires straight up when the
             // cursor sits on the boss.
-            Vector direction = Boss - Player; if (direction.Length < 1) direction = new(0, -1); direction.Normalize();
+            Vector direction = PetPosition - Player; if (direction.Length < 1) direction = new(0, -1); direction.Normalize();
             Shots.Add(new Shot { P = Player, V = direction * 850, Friendly = true, Radius = 4, Life = 2 }); fireTimer = .11;
         }
         enemyTimer -= dt;
@@ -348,14 +348,14 @@ public sealed class Game
             Shot shot = Shots[i];
             if (shot.Friendly)
             {
-                Vector towardBoss = Boss - shot.P;
+                Vector towardBoss = PetPosition - shot.P;
                 // Friendly shots home in on the boss every frame at a constant speed of 850.
                 if (towardBoss.Length > 1) { towardBoss.Normalize(); shot.V = towardBoss * 850; }
             }
             shot.P += shot.V * dt; shot.Life -= dt;
             // Shots are also removed above Y 130, the top of the play area.
             bool remove = shot.Life <= 0 || shot.P.X < -50 || shot.P.X > Width + 50 || shot.P.Y < 130 || shot.P.Y > Height + 50;
-            if (shot.Friendly && (shot.P - Boss).Length < 51)
+            if (shot.Friendly && (shot.P - PetPosition).Length < 51)
             {
                 // Each hit deals 8 damage, so 1800 HP takes 225 hits. At one shot every 0.11 s
                 // that is about 25 seconds of steady hits.
@@ -371,7 +371,7 @@ public sealed class Game
             if (remove) Shots.RemoveAt(i);
         }
         // Contact with the boss within 58 px also costs a heart.
-        if ((Player - Boss).Length < 58 && Invulnerable <= 0) Hurt();
+        if ((Player - PetPosition).Length < 58 && Invulnerable <= 0) Hurt();
         // Losing is checked before winning, so if both happen in the same frame the player loses.
         if (Hearts <= 0) Finish(false);
         else if (BossHp <= 0) Finish(true);
@@ -383,7 +383,7 @@ public sealed class Game
         if (Pet.Kind != CompanionKind.Treefrog) { Flies.Clear(); nextFly = Time + 8; return; }
         if (Flies.Count == 0 && Time >= nextFly)
         {
-            Rect area = PetAreaAt(Boss);
+            Rect area = PetAreaAt(PetPosition);
             // Spawn X and Y use Math.Max so that small areas still give a positive range.
             Flies.Add(new Fly { P = new Point(area.Left + 90 + random.NextDouble() * Math.Max(1, area.Width - 180), area.Top + 110 + random.NextDouble() * Math.Max(80, area.Height * .55)), V = new Vector(65, -20) });
             // The next fly comes 18 to 42 seconds later.
@@ -405,8 +405,8 @@ public sealed class Game
     public void SpawnFly()
     {
         if (Pet.Kind != CompanionKind.Treefrog || Flies.Count > 0) return;
-        Rect area = PetAreaAt(Boss);
-        Flies.Add(new Fly { P = new Point(Math.Clamp(Boss.X + 240, area.Left + 30, area.Right - 30), Math.Max(area.Top + 80, Boss.Y - 180)), V = new Vector(45, -20) });
+        Rect area = PetAreaAt(PetPosition);
+        Flies.Add(new Fly { P = new Point(Math.Clamp(PetPosition.X + 240, area.Left + 30, area.Right - 30), Math.Max(area.Top + 80, PetPosition.Y - 180)), V = new Vector(45, -20) });
     }
     private void Hurt()
     {
@@ -416,7 +416,7 @@ public sealed class Game
     {
         Mode = victory ? Mode.Victory : Mode.Defeat; StateTime = 0; Shots.Clear(); Firing = false;
         Say(victory ? "Fine. You may keep the desktop." : "The taskbar sends its regards.", 60);
-        if (victory) { Wins++; Burst(Boss, 100, 3); Won?.Invoke(); }
+        if (victory) { Wins++; Burst(PetPosition, 100, 3); Won?.Invoke(); }
         Cue?.Invoke(victory ? "win" : "lose");
     }
     private void Attack()
@@ -430,15 +430,15 @@ public sealed class Game
         {
             // The count bullets are spaced evenly around a full circle.
             double angle = Math.PI * 2 * i / count + offset;
-            Shots.Add(new Shot { P = Boss, V = new Vector(Math.Cos(angle), Math.Sin(angle)) * speed, Radius = Phase == 3 ? 6 : 7 });
+            Shots.Add(new Shot { P = PetPosition, V = new Vector(Math.Cos(angle), Math.Sin(angle)) * speed, Radius = Phase == 3 ? 6 : 7 });
         }
         if (Phase >= 2)
         {
-            Vector toward = Player - Boss;
+            Vector toward = Player - PetPosition;
             double angle = Math.Atan2(toward.Y, toward.X);
             // From phase 2 on, a fan of three bullets is also aimed at the player, spread by ±0.15
             // rad.
-            for (int j = -1; j <= 1; j++) Shots.Add(new Shot { P = Boss, V = new Vector(Math.Cos(angle + j * .15), Math.Sin(angle + j * .15)) * 270, Radius = 5 });
+            for (int j = -1; j <= 1; j++) Shots.Add(new Shot { P = PetPosition, V = new Vector(Math.Cos(angle + j * .15), Math.Sin(angle + j * .15)) * 270, Radius = 5 });
         }
     }
 
@@ -451,24 +451,24 @@ public sealed class Game
         if (platform is Rect area)
         {
             double topX = Math.Clamp(area.Left - 25, 34, Width - 34), topY = Math.Max(54, area.Top - 30);
-            if (walkStage == 1) { target = topX; if (Math.Abs(Boss.X - topX) < 3) walkStage = 2; }
-            if (walkStage == 2) { target = topX; targetGround = topY; Climbing = true; if (Math.Abs(Boss.Y - topY) < 3) { walkStage = 3; walkTime = 0; } }
+            if (walkStage == 1) { target = topX; if (Math.Abs(PetPosition.X - topX) < 3) walkStage = 2; }
+            if (walkStage == 2) { target = topX; targetGround = topY; Climbing = true; if (Math.Abs(PetPosition.Y - topY) < 3) { walkStage = 3; walkTime = 0; } }
             if (walkStage == 3)
             {
                 targetGround = topY;
                 target = Math.Clamp(area.Left + 50 + (Math.Sin(walkTime * .35) + 1) * Math.Max(0, area.Width - 110) / 2, 40, Width - 40);
                 if (walkTime > 7) { walkStage = 4; Say("Gravity is a suggestion.", 4); }
             }
-            if (walkStage == 4) { target = topX; targetGround = topY; if (Math.Abs(Boss.X - topX) < 3) walkStage = 5; }
+            if (walkStage == 4) { target = topX; targetGround = topY; if (Math.Abs(PetPosition.X - topX) < 3) walkStage = 5; }
             if (walkStage == 5)
             {
                 target = topX; Climbing = true;
                 // Stage 5 ends once the pet reaches ground level, because targetGround is still
                 // Ground - 32 here.
-                if (Math.Abs(Boss.Y - targetGround) < 3) { platform = null; walkStage = 0; }
+                if (Math.Abs(PetPosition.Y - targetGround) < 3) { platform = null; walkStage = 0; }
             }
         }
-        else if (Math.Abs(Boss.X - target) < 4)
+        else if (Math.Abs(PetPosition.X - target) < 4)
         {
             wanderTarget = 50 + random.NextDouble() * (Width - 100);
             // Most patrols are silent. Saying "my turn" after every arrival is accurate, but it turns
@@ -478,8 +478,8 @@ public sealed class Game
 
         // Horizontal speed is 76 px/s. Vertical speed is up to 90 px/s rising and 160 px/s
         // falling, so climbing down is faster than climbing up.
-        double dx = Math.Clamp(target - Boss.X, -dt * 76, dt * 76), dy = Math.Clamp(targetGround - Boss.Y, -dt * 90, dt * 160);
+        double dx = Math.Clamp(target - PetPosition.X, -dt * 76, dt * 76), dy = Math.Clamp(targetGround - PetPosition.Y, -dt * 90, dt * 160);
         if (Math.Abs(dx) > .01) FacingRight = dx > 0;
-        Boss += new Vector(dx, dy);
+        PetPosition += new Vector(dx, dy);
     }
 }

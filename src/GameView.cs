@@ -26,7 +26,7 @@ internal const double HazelRenderScale=.7, HazelGroundAnchorOffset=32d;
     bool tuckActive=tuckBlanket!=null; double tuckAge=tuckBlanket?.TuckStartedAt is double tucked && tucked>=0 ? Game.Time-tucked : -1;
     // Items are drawn before flies, holes and the pet so the pet always appears in front of room
     // items.
-    foreach(var it in Game.Room.Items) if(ShouldDrawCompanionItem(it,Game.Pet,pokeBed,Game.Room.Items)){ var itemAnchor=Game.Boss+new Vector(0,HazelGroundAnchorOffset);
+    foreach(var it in Game.Room.Items) if(ShouldDrawCompanionItem(it,Game.Pet,pokeBed,Game.Room.Items)){ var itemAnchor=Game.PetPosition+new Vector(0,HazelGroundAnchorOffset);
       var hedgehogItemScale=PixelV2Assets.UserScale;
       // Items are scaled around their own floor point so a user scale other than 1 keeps them
       // standing on the ground; the 0.001 tolerance skips the transform for a scale of effectively
@@ -51,17 +51,17 @@ internal const double HazelRenderScale=.7, HazelGroundAnchorOffset=32d;
       // When a rest scene is drawn for the bed, it replaces the ordinary body drawing below.
       bool drewRestScene=pokeBed!=null&&PixelV2Assets.DrawRestScene(dc,pokeBed,Game.Ground,Game.Pet.Pose,Game.Pet.PoseTime,Game.FacingRight);
       if(scaleRestScene)dc.Pop();
-      // The clip cuts the hedgehog off at the ground line (Boss.Y plus the 32 pixel anchor offset)
+      // The clip cuts the hedgehog off at the ground line (PetPosition.Y plus the 32 pixel anchor offset)
       // so it appears to sink into the hole; the height is kept at least 1 so the clip rectangle
       // is never empty. This clip is popped by the kind check after the body is drawn.
-      if(!drewRestScene){ if(hedgehog)dc.PushClip(new RectangleGeometry(new Rect(0,0,w,Math.Max(1,Game.Boss.Y+HazelGroundAnchorOffset))));
+      if(!drewRestScene){ if(hedgehog)dc.PushClip(new RectangleGeometry(new Rect(0,0,w,Math.Max(1,Game.PetPosition.Y+HazelGroundAnchorOffset))));
       // The layer is the dig or emerge progress from 0 to 1, 1 while settling, and -1 for any pose
       // that is not underground.
       double layer=Game.Pet.Pose==PetPose.Dig?v:Game.Pet.Pose==PetPose.Emerging?emergeT:Game.Pet.Pose==PetPose.EmergeSettle?1:-1;
       // Leaving the house reuses the emerge pose, and sleeping while held overrides the current
       // pose with sleep.
       var drawPose=Game.Pet.HouseExiting?PetPose.Emerging:Game.Pet.SleepingWhileHeld?PetPose.Sleep:Game.Pet.Pose;
-      var bodyPivot=Game.Boss+new Vector(0,pivotX);
+      var bodyPivot=Game.PetPosition+new Vector(0,pivotX);
       // A backpack marked as behind is drawn before the body so the body covers it; otherwise it
       // is drawn after the body further down.
       if(Game.Pet.CareBackpackBehindForRender){ if(Game.Pet.CareBackpackForRender is {} backpack)PixelV2Assets.DrawHeldItemForeground(dc,backpack,Game.Ground,Game.Pet,bodyPivot,false); }
@@ -72,22 +72,22 @@ internal const double HazelRenderScale=.7, HazelGroundAnchorOffset=32d;
       else{var scale=Game.Pet.TogetherScaleForRender;bool scaleBody=Math.Abs(scale.X-1)>.001||Math.Abs(scale.Y-1)>.001;if(scaleBody)dc.PushTransform(new ScaleTransform(scale.X,scale.Y,bodyPivot.X,bodyPivot.Y));CompanionArt.Draw(dc,Game.Pet.Kind,bodyPivot,renderScale,drawPose,Game.Time,Game.Pet.PoseTime,Game.FacingRight,Game.Pet.StepDistance,Game.Pet.Emote,Game.Pet.CareBackpackForRender!=null||Game.Pet.SleepingWithBackpackForRender||Game.Pet.BackpackFallingForRender?drawPose:Game.Pet.PreviousPose,Game.Pet.TransitionProgress,layer,Game.Pet.Running||Game.Pet.TogetherDeskResetActive,Game.Pet.TargetItem?.Kind??Game.Pet.TogetherRenderItemForRender);if(scaleBody)dc.Pop();}
       if(Game.Pet.Kind==CompanionKind.Hedgehog)dc.Pop(); }
       if(drewRestScene&&pokeBed!=null)PixelV2Assets.DrawRestForeground(dc,pokeBed,Game.Ground);
-      if(!Game.Pet.CareBackpackBehindForRender){var backpack=Game.Pet.CareBackpackForRender;if(backpack!=null)PixelV2Assets.DrawHeldItemForeground(dc,backpack,Game.Ground,Game.Pet,Game.Boss+new Vector(0,HazelGroundAnchorOffset),false);}
-      if(!Game.Pet.SpinDashActive){var heldItem=Game.Pet.TargetItem;if(heldItem!=null)PixelV2Assets.DrawHeldItemForeground(dc,heldItem,Game.Ground,Game.Pet,Game.Boss+new Vector(0,HazelGroundAnchorOffset),false);}
-      if(Game.Pet.TogetherRenderItemForRender==ItemKind.Water){var water=new PetItem{Kind=ItemKind.Water,InUse=true,Filled=true,X=Game.Boss.X,Y=Game.Boss.Y+HazelGroundAnchorOffset};PixelV2Assets.DrawHeldItemForeground(dc,water,Game.Ground,Game.Pet,Game.Boss+new Vector(0,HazelGroundAnchorOffset),true);}      if(PixelV2Assets.ShouldDrawSnoozeBubbles(Game.Pet.Pose))PixelV2Assets.DrawSnoozeBubbles(dc,Game.Boss+new Vector(0,HazelGroundAnchorOffset),renderScale,Game.Time,Game.FacingRight); }
-    if(tuckActive)RoomArt.DrawTuckedBlanket(dc,Game.Boss,tuckAge,Game.FacingRight);
+      if(!Game.Pet.CareBackpackBehindForRender){var backpack=Game.Pet.CareBackpackForRender;if(backpack!=null)PixelV2Assets.DrawHeldItemForeground(dc,backpack,Game.Ground,Game.Pet,Game.PetPosition+new Vector(0,HazelGroundAnchorOffset),false);}
+      if(!Game.Pet.SpinDashActive){var heldItem=Game.Pet.TargetItem;if(heldItem!=null)PixelV2Assets.DrawHeldItemForeground(dc,heldItem,Game.Ground,Game.Pet,Game.PetPosition+new Vector(0,HazelGroundAnchorOffset),false);}
+      if(Game.Pet.TogetherRenderItemForRender==ItemKind.Water){var water=new PetItem{Kind=ItemKind.Water,InUse=true,Filled=true,X=Game.PetPosition.X,Y=Game.PetPosition.Y+HazelGroundAnchorOffset};PixelV2Assets.DrawHeldItemForeground(dc,water,Game.Ground,Game.Pet,Game.PetPosition+new Vector(0,HazelGroundAnchorOffset),true);}      if(PixelV2Assets.ShouldDrawSnoozeBubbles(Game.Pet.Pose))PixelV2Assets.DrawSnoozeBubbles(dc,Game.PetPosition+new Vector(0,HazelGroundAnchorOffset),renderScale,Game.Time,Game.FacingRight); }
+    if(tuckActive)RoomArt.DrawTuckedBlanket(dc,Game.PetPosition,tuckAge,Game.FacingRight);
     // Only one bubble shows at a time, in priority order speech, thought, dream, emote; each key
     // holds the content and its end time, so a new message or a new end time counts as a different
     // bubble.
     bool speech=!Game.Pet.Asleep && Game.ShouldShowCompanionBubble($"text:{Game.MessageUntil:R}",Game.MessageUntil), thought=!speech && !Game.Pet.Asleep && Game.Pet.ThoughtItem!=null &&
       Game.ShouldShowCompanionBubble($"thought:{Game.Pet.ThoughtItem}:{Game.Pet.ThoughtUntilForRender:R}",Game.Pet.ThoughtUntilForRender), dream=!speech && !thought && ShouldRenderDreamBubble(Game.Pet.Asleep,Game.Pet.DreamText) &&
       Game.ShouldShowCompanionBubble($"dream:{Game.Pet.DreamText}:{Game.Pet.DreamUntilForRender:R}",Game.Pet.DreamUntilForRender), emote=!speech && !thought && !dream && Game.Pet.Emote!=PetEmote.None && !Game.Pet.Burrowing && Game.ShouldShowCompanionBubble($"emote:{Game.Pet.Emote}:{Game.Pet.EmoteUntilForRender:R}",Game.Pet.EmoteUntilForRender);
-      if(speech)Bubble(dc,Game.VisibleCompanionBubbleMessage,CompanionFaceAnchor(),280);else if(thought)WantedItemBubble(dc,Game.Pet.ThoughtItem!.Value,Game.Boss);else if(dream)DreamBubble(dc,Game.Pet.DreamText,Game.Pet.DreamNeedsCare,Game.Boss);else if(emote)HedgehogArt.DrawEmote(dc,Game.Boss,Game.Pet.Emote,Game.Time,new Size(w,h));
+      if(speech)Bubble(dc,Game.VisibleCompanionBubbleMessage,CompanionFaceAnchor(),280);else if(thought)WantedItemBubble(dc,Game.Pet.ThoughtItem!.Value,Game.PetPosition);else if(dream)DreamBubble(dc,Game.Pet.DreamText,Game.Pet.DreamNeedsCare,Game.PetPosition);else if(emote)HedgehogArt.DrawEmote(dc,Game.PetPosition,Game.Pet.Emote,Game.Time,new Size(w,h));
       if(Game.Time<Game.Pet.SpinDashAchievementUntilForRender)SpinDashAchievement(dc,w,h);
-      }else Art.Goblin(dc,Game.Boss,4,Art.Skins[Game.Skin],Game.Time,Game.FacingRight,climb:Game.Climbing); if(Game.Mode==Mode.Paused)Bubble(dc,"Paused · Ctrl + Shift + P to resume",CompanionFaceAnchor(),290); }
+      }else Art.Goblin(dc,Game.PetPosition,4,Art.Skins[Game.Skin],Game.Time,Game.FacingRight,climb:Game.Climbing); if(Game.Mode==Mode.Paused)Bubble(dc,"Paused · Ctrl + Shift + P to resume",CompanionFaceAnchor(),290); }
   else { Art.Box(dc,new Rect(0,0,w,h),Art.Ink,.78); var a=Game.Arena; for(double x=a.Left;x<a.Right;x+=44)for(double y=a.Top;y<a.Bottom;y+=44)Art.Box(dc,new Rect(x,y,2,2),Art.Paper,.09); Art.Box(dc,a,Art.Ink,.05,strokeWidth:8,stroke:Color.FromRgb(65,80,85)); Hud(dc,w);
    // The halo radius pulses between 72 and 84 pixels around the goblin.
-   if(Game.Mode!= Mode.Victory){ var c=Game.Phase==3?Art.Coral:Game.Phase==2?Art.Gold:Art.Skins[Game.Skin]; dc.DrawEllipse(null,new Pen(Art.Brush(c,.15),2),Game.Boss,78+Math.Sin(Game.Time*3)*6,78+Math.Sin(Game.Time*3)*6); Art.Goblin(dc,Game.Boss,7,c,Game.Time,Game.FacingRight,true,Game.HitFlash>0); }
+   if(Game.Mode!= Mode.Victory){ var c=Game.Phase==3?Art.Coral:Game.Phase==2?Art.Gold:Art.Skins[Game.Skin]; dc.DrawEllipse(null,new Pen(Art.Brush(c,.15),2),Game.PetPosition,78+Math.Sin(Game.Time*3)*6,78+Math.Sin(Game.Time*3)*6); Art.Goblin(dc,Game.PetPosition,7,c,Game.Time,Game.FacingRight,true,Game.HitFlash>0); }
    // Friendly shots trail a line back along 0.015 seconds of their velocity.
    foreach(var s in Game.Shots){ var c=s.Friendly?Art.Cyan:Game.Phase==3?Art.Coral:Art.Gold; dc.DrawEllipse(Art.Brush(c,.1),null,s.P,s.Radius+6,s.Radius+6); if(s.Friendly)dc.DrawLine(new Pen(Art.Brush(c,.6),3),s.P-s.V*.015,s.P); Art.Box(dc,new Rect(s.P.X-s.Radius,s.P.Y-s.Radius,s.Radius*2,s.Radius*2),c); if(!s.Friendly)Art.Box(dc,new Rect(s.P.X-2,s.P.Y-2,4,4),Art.Paper); }
    if(Game.Mode is Mode.Battle or Mode.Countdown)DrawPlayer(dc);
@@ -103,8 +103,8 @@ internal const double HazelRenderScale=.7, HazelGroundAnchorOffset=32d;
    const double cardWidth=212,cardHeight=48;
    // The card is centred above the pet and kept 10 pixels inside the screen; the Max keeps the
    // clamp range valid when the screen is narrower than the card.
-   double x=Math.Clamp(Game.Boss.X-cardWidth/2,10,Math.Max(10,width-cardWidth-10));
-   double y=Math.Clamp(Game.Boss.Y-112,10,Math.Max(10,height-cardHeight-10));
+   double x=Math.Clamp(Game.PetPosition.X-cardWidth/2,10,Math.Max(10,width-cardWidth-10));
+   double y=Math.Clamp(Game.PetPosition.Y-112,10,Math.Max(10,height-cardHeight-10));
    Art.Box(dc,new Rect(x,y,cardWidth,cardHeight),Color.FromRgb(8,27,44),.97,10,Color.FromRgb(75,219,247));
    Art.Text(dc,"SECRET ACHIEVEMENT",x+14,y+7,10,Color.FromRgb(111,225,255),true,true,2000);
    Art.Text(dc,"⚡  SPIN DASH",x+14,y+22,17,Color.FromRgb(255,211,83),true,true,2000);
@@ -125,7 +125,7 @@ internal const double HazelRenderScale=.7, HazelGroundAnchorOffset=32d;
  /// is at least 150 pixels wide.
  /// </summary>
  private void Hud(DrawingContext dc,double w){Art.Box(dc,new Rect(30,24,w-60,110),Art.Ink,.97,10,Color.FromRgb(58,76,78));Art.Text(dc,"PIXEL / PAWS",52,39,12,Art.Lime,true,true,2000);Art.Text(dc,Game.Phase switch{1=>"MINOR INCONVENIENCE",2=>"UNSCHEDULED UPDATE",_=>"ADMINISTRATOR OF CHAOS"},52,61,21,Art.Paper,true,false,2000);double bw=Math.Max(150,w-385);Art.Box(dc,new Rect(52,104,bw,8),Color.FromRgb(44,56,59),1,2);Art.Box(dc,new Rect(52,104,bw*Math.Clamp(Game.BossHp/1800,0,1),8),Game.Phase==3?Art.Coral:Art.Lime,1,2);for(int i=0;i<5;i++)Art.Text(dc,"♥",w-270+i*27,38,23,i<Game.Hearts?Art.Coral:Color.FromRgb(56,64,70),false,false,2000);Art.Text(dc,Game.ShieldCooldown<=0?"SHIELD READY / RMB":$"SHIELD  {Game.ShieldCooldown:0.0}s",w-270,77,12,Game.ShieldCooldown<=0?Art.Cyan:Art.Muted,false,true,2000);Art.Text(dc,"PIXEL PAWS COMPANION",w-220,103,11,Art.Coral,false,true,2000);}
- private Point CompanionFaceAnchor(){ if(Game.Pet.Pose is PetPose.Type or PetPose.HoleWave or PetPose.Cleaning or PetPose.CleanRub) return Game.Boss+new Vector(0,Game.Pet.Kind==CompanionKind.Hedgehog?5:-28); if(Game.Pet.Pose==PetPose.Climb)return Game.Boss+new Vector(0,-45); double side=Game.Pet.Kind switch{CompanionKind.Hedgehog=>27,CompanionKind.Dinosaur=>25,CompanionKind.Otter=>22,_=>18}; double y=Game.Pet.Kind==CompanionKind.Hedgehog?3:-34; return Game.Boss+new Vector(Game.FacingRight?side:-side,y); }
+ private Point CompanionFaceAnchor(){ if(Game.Pet.Pose is PetPose.Type or PetPose.HoleWave or PetPose.Cleaning or PetPose.CleanRub) return Game.PetPosition+new Vector(0,Game.Pet.Kind==CompanionKind.Hedgehog?5:-28); if(Game.Pet.Pose==PetPose.Climb)return Game.PetPosition+new Vector(0,-45); double side=Game.Pet.Kind switch{CompanionKind.Hedgehog=>27,CompanionKind.Dinosaur=>25,CompanionKind.Otter=>22,_=>18}; double y=Game.Pet.Kind==CompanionKind.Hedgehog?3:-34; return Game.PetPosition+new Vector(Game.FacingRight?side:-side,y); }
  internal static Size MeasureBubble(string message,double maximumWidth)
  { var formatted=new FormattedText(message,System.Globalization.CultureInfo.InvariantCulture,FlowDirection.LeftToRight,new Typeface(new FontFamily("Segoe UI"),FontStyles.Normal,FontWeights.Normal,FontStretches.Normal),13,Art.Brush(Color.FromRgb(57,43,53)),1); double textWidth=Math.Min(Math.Max(26,maximumWidth-28),Math.Ceiling(formatted.WidthIncludingTrailingWhitespace+1)); formatted.MaxTextWidth=Math.Max(1,textWidth); return new Size(Math.Max(54,textWidth+28),Math.Max(36,Math.Ceiling(formatted.Height)+18)); }
  internal static bool ShouldRenderDreamBubble(bool asleep,string? dream)=>asleep && !string.IsNullOrWhiteSpace(dream);
@@ -133,7 +133,7 @@ internal const double HazelRenderScale=.7, HazelGroundAnchorOffset=32d;
  /// In companion mode the bubble is fitted to the work area under the pet rather than to the
  /// control, and the tail points below the face when there is no room for the bubble above it.
  /// </summary>
- private void Bubble(DrawingContext dc,string message,Point face,double maximumWidth){ var monitor=Game.Mode==Mode.Companion?Game.WorkAreaAt(Game.Boss):new Rect(0,0,ActualWidth,ActualHeight); maximumWidth=Math.Max(54,Math.Min(maximumWidth,monitor.Width-24)); var measured=MeasureBubble(message,maximumWidth); double centerBias=Game.Mode==Mode.Companion?(Game.FacingRight?-34:34):0; Rect rect=BubbleRectForTest(face,measured,monitor,centerBias); double left=rect.X,top=rect.Y,width=rect.Width,height=rect.Height; bool below=face.Y<monitor.Top+height+38; double edge=below?top:top+height; double tailX=Math.Clamp(face.X,left+18,left+width-18); Point target=face+new Vector(0,below?12:-11); var tail=new StreamGeometry(); using(var c=tail.Open()){c.BeginFigure(new Point(tailX-11,edge),true,true);c.LineTo(new Point(tailX+9,edge),true,false);c.LineTo(target,true,false);} tail.Freeze(); Color bg=Color.FromRgb(255,246,226),tc=Color.FromRgb(104,72,91); dc.DrawGeometry(Art.Brush(tc),null,tail); var innerTail=new StreamGeometry(); using(var c=innerTail.Open()){c.BeginFigure(new Point(tailX-7,edge+(below?2:-2)),true,true);c.LineTo(new Point(tailX+6,edge+(below?2:-2)),true,false);c.LineTo(target+new Vector(0,below?3:-3),true,false);} innerTail.Freeze(); dc.DrawGeometry(Art.Brush(bg),null,innerTail); Art.Box(dc,new Rect(left,top,width,height),bg,.99,12,tc); Art.Text(dc,message,left+14,top+8,13,Color.FromRgb(57,43,53),false,false,width-28); }
+ private void Bubble(DrawingContext dc,string message,Point face,double maximumWidth){ var monitor=Game.Mode==Mode.Companion?Game.WorkAreaAt(Game.PetPosition):new Rect(0,0,ActualWidth,ActualHeight); maximumWidth=Math.Max(54,Math.Min(maximumWidth,monitor.Width-24)); var measured=MeasureBubble(message,maximumWidth); double centerBias=Game.Mode==Mode.Companion?(Game.FacingRight?-34:34):0; Rect rect=BubbleRectForTest(face,measured,monitor,centerBias); double left=rect.X,top=rect.Y,width=rect.Width,height=rect.Height; bool below=face.Y<monitor.Top+height+38; double edge=below?top:top+height; double tailX=Math.Clamp(face.X,left+18,left+width-18); Point target=face+new Vector(0,below?12:-11); var tail=new StreamGeometry(); using(var c=tail.Open()){c.BeginFigure(new Point(tailX-11,edge),true,true);c.LineTo(new Point(tailX+9,edge),true,false);c.LineTo(target,true,false);} tail.Freeze(); Color bg=Color.FromRgb(255,246,226),tc=Color.FromRgb(104,72,91); dc.DrawGeometry(Art.Brush(tc),null,tail); var innerTail=new StreamGeometry(); using(var c=innerTail.Open()){c.BeginFigure(new Point(tailX-7,edge+(below?2:-2)),true,true);c.LineTo(new Point(tailX+6,edge+(below?2:-2)),true,false);c.LineTo(target+new Vector(0,below?3:-3),true,false);} innerTail.Freeze(); dc.DrawGeometry(Art.Brush(bg),null,innerTail); Art.Box(dc,new Rect(left,top,width,height),bg,.99,12,tc); Art.Text(dc,message,left+14,top+8,13,Color.FromRgb(57,43,53),false,false,width-28); }
  /// <summary>
  /// The bubble goes below the face when it would not fit above it with a 38 pixel margin, then it
  /// is clamped inside the monitor; the Max terms keep each clamp range valid when the bubble is

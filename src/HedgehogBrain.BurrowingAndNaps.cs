@@ -40,9 +40,9 @@ public sealed partial class HedgehogBrain
         // Every fifth earth burrow (count 5, 10, 15 and so on) waves from the hole first. Water
         // portals never wave and never advance the count.
         waveBeforeBurrow = !WaterPortal && ++earthBurrowCount % 5 == 0;
-        digStartX=g.Boss.X; digTargetX=g.ClampPetX(g.Boss.X+(g.FacingRight?12:-12),g.Boss.Y,35);
+        digStartX=g.PetPosition.X; digTargetX=g.ClampPetX(g.PetPosition.X+(g.FacingRight?12:-12),g.PetPosition.Y,35);
         // The hole has to outlast the dig, so it lives 6 s longer than digDuration.
-        Hole=new Point(digTargetX,g.Boss.Y+32); HoleLife=digDuration+6;
+        Hole=new Point(digTargetX,g.PetPosition.Y+32); HoleLife=digDuration+6;
         Set(PetPose.Dig); nextDig=g.Time+120+random.Next(61); followUntil=0;
         g.Say(item == null && WaterPortal ? CompanionVoice.Pick(Kind, "water", voice) : Dialogue.Pick(voice,item==null?Dialogue.Dig:Dialogue.DigToItem),DressUpSeconds);
         g.Sound(WaterPortal ? "splash" : "dig");
@@ -54,7 +54,7 @@ public sealed partial class HedgehogBrain
             // Smoothstep easing (3u² − 2u³) slides the pet a short way while digging. At u = 0.5
             // the eased value is 0.5, and the speed is zero at both ends.
             double u=Math.Clamp(PoseTime/digDuration,0,1), eased=u*u*(3-2*u);
-            g.Boss=new Point(digStartX+(digTargetX-digStartX)*eased,g.Boss.Y);
+            g.PetPosition=new Point(digStartX+(digTargetX-digStartX)*eased,g.PetPosition.Y);
         }
         if (Pose==PetPose.Dig && PoseTime>=digDuration)
         {
@@ -81,7 +81,7 @@ public sealed partial class HedgehogBrain
                 else
                 {
                     burrowArrivalPlatform=null; burrowArrivalSupportId=0;
-                    burrowDestination=new Point(g.Boss.X,g.PetGroundAt(g.Boss)-32);
+                    burrowDestination=new Point(g.PetPosition.X,g.PetGroundAt(g.PetPosition)-32);
                 }
             }
                 // An item target overrides the window target. If the item is no longer in the
@@ -98,13 +98,13 @@ public sealed partial class HedgehogBrain
                 {
                     if (burrowItem!=null) burrowItem.InUse=false;
                     burrowItem=TargetItem=null; burrowArrivalPlatform=null; burrowArrivalSupportId=0;
-                    Rect area=g.PetAreaAt(g.Boss);
-                    burrowDestination=new Point(Math.Clamp(g.Boss.X,Math.Min(area.Left+80,area.Right-80),Math.Max(area.Left+80,area.Right-80)),area.Bottom-32);
+                    Rect area=g.PetAreaAt(g.PetPosition);
+                    burrowDestination=new Point(Math.Clamp(g.PetPosition.X,Math.Min(area.Left+80,area.Right-80),Math.Max(area.Left+80,area.Right-80)),area.Bottom-32);
                 }
                 // burrowDestination is the body position, 32 px above the floor line. ExitHole is
                 // placed back at floor level.
-                g.Boss=g.ClampPetPoint(burrowDestination,45);
-                ExitHole=new Point(g.Boss.X,g.Boss.Y+32); Set(PetPose.BreakingOut);
+                g.PetPosition=g.ClampPetPoint(burrowDestination,45);
+                ExitHole=new Point(g.PetPosition.X,g.PetPosition.Y+32); Set(PetPose.BreakingOut);
             }
             else if (Pose==PetPose.BreakingOut && PoseTime>=BreakOutDuration) { Set(PetPose.Emerging); ExitHoleLife=EmergeDuration+EmergeSettleDuration+6; }
             else if (Pose==PetPose.Emerging && PoseTime>=EmergeDuration) { Set(PetPose.EmergeSettle); idle=0; nextIdlePerformance=g.Time+12+random.NextDouble()*8; nextFollowAt=g.Time+12; Emote=PetEmote.None; emoteUntil=0;
@@ -142,7 +142,7 @@ public sealed partial class HedgehogBrain
                 postBurrowInteractionAt=g.Time+0.2;
                 // If the pet has nothing to stand on and is more than 6 px off the ground line, it
                 // falls.
-                if (TargetItem==null && platform==null && Math.Abs(g.Boss.Y-(g.Ground-32))>6) Fall(g);
+                if (TargetItem==null && platform==null && Math.Abs(g.PetPosition.Y-(g.Ground-32))>6) Fall(g);
             }
     }
     private bool TravelToOtherMonitorItem(Game g,PetItem item)
@@ -150,7 +150,7 @@ public sealed partial class HedgehogBrain
         // The destination is 1 px above the item's floor, only to test whether that point is
         // allowed. Travel happens only across different work areas.
         Point destination=new Point(item.X,item.Floor(g.Ground)-1);
-        if (!g.IsPetPointAllowed(destination) || g.PetAreaAt(g.Boss)==g.PetAreaAt(destination)) return false;
+        if (!g.IsPetPointAllowed(destination) || g.PetAreaAt(g.PetPosition)==g.PetAreaAt(destination)) return false;
         // The support is matched by id, or by an item whose X lies on a window and whose floor is
         // within 4 px of that window's top.
         WindowPlatform support=g.Room.Platforms.FirstOrDefault(p=>p.Id==item.SupportId || (item.X>=p.Bounds.Left && item.X<=p.Bounds.Right && Math.Abs(item.Floor(g.Ground)-p.Bounds.Top)<4));
@@ -162,7 +162,7 @@ public sealed partial class HedgehogBrain
     {
         if (g.Time<nextMonitorVisit || Kind!=CompanionKind.Hedgehog || TargetItem!=null || WornTeddy!=null || Exploring || Held || Falling || Asleep || Burrowing ||
             SpinDashActive || TogetherActive || Typing || g.Climbing || Memory.Hunger<30 || Memory.Thirst<30 || Memory.Energy<35) return false;
-        Rect current=g.PetAreaAt(g.Boss);
+        Rect current=g.PetAreaAt(g.PetPosition);
         // Only other work areas are candidates. Pet-specific areas take priority when any exist.
         Rect[] areas=(g.PetWorkAreas.Count>0?g.PetWorkAreas:g.WorkAreas).Where(a=>a!=current).Distinct().ToArray();
         if (areas.Length==0) return false;
@@ -181,12 +181,12 @@ public sealed partial class HedgehogBrain
         // The cooldown is set before the search, so a visit with no usable window still waits 2 to
         // 5 minutes.
         nextWindowVisit=g.Time+120+random.NextDouble()*180;
-        Rect area=g.PetAreaAt(g.Boss);
+        Rect area=g.PetAreaAt(g.PetPosition);
         // A window qualifies only if it is at least 200 px wide, has ledge room 72 px in from each
         // end, sits 100 px or more below the area top and 60 px or more above the ground, and lies
         // inside the current area.
         WindowPlatform[] targets=g.Room.Platforms.Where(p=>p.Bounds.Width>=200 && HasLedgeRoom(g,p.Bounds.Left+72,p.Bounds.Top) &&
-            HasLedgeRoom(g,p.Bounds.Right-72,p.Bounds.Top) && p.Bounds.Top>area.Top+100 && p.Bounds.Top<g.PetGroundAt(g.Boss)-60 &&
+            HasLedgeRoom(g,p.Bounds.Right-72,p.Bounds.Top) && p.Bounds.Top>area.Top+100 && p.Bounds.Top<g.PetGroundAt(g.PetPosition)-60 &&
             p.Bounds.Left+72>=area.Left && p.Bounds.Right-72<=area.Right).ToArray();
         if (targets.Length==0) return false;
         WindowPlatform window=targets[random.Next(targets.Length)];
@@ -196,11 +196,11 @@ public sealed partial class HedgehogBrain
     public void Dig(Game g)
     {
         if (Exploring || Held || Falling || Asleep || Burrowing || SpinDashActive || g.Climbing || Pose==PetPose.Climb || stage==2) return;
-        Rect area = g.PetAreaAt(g.Boss);
+        Rect area = g.PetAreaAt(g.PetPosition);
         double x = area.Left+55+random.NextDouble()*Math.Max(1,area.Width-110);
         // A spot closer than 180 px is moved to the far side of the area, so a dig always travels
         // a visible distance.
-        if (Math.Abs(x-g.Boss.X)<180) x=g.Boss.X<area.Left+area.Width/2 ? area.Right-70 : area.Left+70;
+        if (Math.Abs(x-g.PetPosition.X)<180) x=g.PetPosition.X<area.Left+area.Width/2 ? area.Right-70 : area.Left+70;
         BeginBurrow(g,new Point(x,g.Ground-32));
     }
     public void Nap(Game g, bool exhausted=false, bool openEnded=true)
@@ -244,8 +244,8 @@ public sealed partial class HedgehogBrain
             // While asleep the bag stays reserved, pinned beside the pet 18 px behind it at floor
             // level.
             TargetItem.InUse=true; TargetItem.Falling=false;
-            TargetItem.X=g.Boss.X-(g.FacingRight?18:-18);
-            TargetItem.Y=g.Boss.Y+32;
+            TargetItem.X=g.PetPosition.X-(g.FacingRight?18:-18);
+            TargetItem.Y=g.PetPosition.Y+32;
         }
         Set(PetPose.Curl); nextDreamAt=g.Time+5+random.NextDouble()*8;
         g.Say(Dialogue.Pick(voice,Dialogue.ExhaustedNap),4);
@@ -257,7 +257,7 @@ public sealed partial class HedgehogBrain
         if (bag != null)
         {
             bag.InUse=false; bag.BeingDraggedByPet=false;
-            bag.X=g.Boss.X-(g.FacingRight?24:-24); bag.Y=g.Boss.Y+32;
+            bag.X=g.PetPosition.X-(g.FacingRight?24:-24); bag.Y=g.PetPosition.Y+32;
             bag.Falling=false; bag.VelocityX=bag.FallVelocity=0;
         }
         // The dropped bag changes the item layout, so the room is notified.
@@ -283,7 +283,7 @@ public sealed partial class HedgehogBrain
         if (Kind==CompanionKind.Hedgehog) { g.Climbing=false; return; }
         Rect r=rect.Value;
         if (!g.IsPetPointAllowed(new Point(r.Left+r.Width/2,r.Top+1))) return;
-        double dLeft=Math.Abs(g.Boss.X-r.Left), dRight=Math.Abs(g.Boss.X-r.Right);
+        double dLeft=Math.Abs(g.PetPosition.X-r.Left), dRight=Math.Abs(g.PetPosition.X-r.Right);
         climbRightSide=dRight<dLeft;
         if (Kind==CompanionKind.Axolotl)
         {
@@ -298,7 +298,7 @@ public sealed partial class HedgehogBrain
         if (!platformTouchesGround)
         {
             PetItem item=g.Room.Items.Where(i=>!i.Dragging && !i.Falling && !i.InUse && i.Kind!=ItemKind.CatWands && i.Kind!=ItemKind.Laser &&
-                (i.SupportId==windowId || (i.X>=r.Left && i.X<=r.Right && Math.Abs(i.Floor(g.Ground)-r.Top)<4))).OrderBy(i=>Math.Abs(i.X-g.Boss.X)).FirstOrDefault();
+                (i.SupportId==windowId || (i.X>=r.Left && i.X<=r.Right && Math.Abs(i.Floor(g.Ground)-r.Top)<4))).OrderBy(i=>Math.Abs(i.X-g.PetPosition.X)).FirstOrDefault();
             if (item==null) return;
             TargetItem=item; ConsiderUnreachableItem(g,item); return;
         }
@@ -311,11 +311,11 @@ public sealed partial class HedgehogBrain
         if (BackpackLocked(g)) PauseBackpackForUserAction(g);
         if (TargetItem != null) CancelItem();
         Typing=false;
-        Rect area = g.PetAreaAt(g.Boss);
+        Rect area = g.PetAreaAt(g.PetPosition);
         platform = null; supportId = 0; stage = 0; g.Climbing = false;
         // The pet is moved to the floor of its current area, 45 px in from each side, before the
         // potty pose.
-        g.Ground = area.Bottom; g.Boss = new Point(Math.Clamp(g.Boss.X,area.Left+45,area.Right-45),area.Bottom-32);
+        g.Ground = area.Bottom; g.PetPosition = new Point(Math.Clamp(g.PetPosition.X,area.Left+45,area.Right-45),area.Bottom-32);
         wetPotty=wet; Set(PetPose.Potty); g.Say(Dialogue.Pick(voice,wet?Dialogue.WetPottySoon:Dialogue.Potty),2.5);
         return true;
     }

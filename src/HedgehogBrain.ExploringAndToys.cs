@@ -31,17 +31,17 @@ public sealed partial class HedgehogBrain
     bool HuntFly(Game g, double dt)
     {
         if (g.Flies.Count == 0) return false;
-        var fly = g.Flies.OrderBy(f => (f.P - g.Boss).Length).First();
+        var fly = g.Flies.OrderBy(f => (f.P - g.PetPosition).Length).First();
         actionTarget = fly.P;
         Set(PetPose.Hunt);
         // Horizontal chase speed is capped at 135 px/s.
-        var dx = Math.Clamp(fly.P.X - g.Boss.X, -135 * dt, 135 * dt);
+        var dx = Math.Clamp(fly.P.X - g.PetPosition.X, -135 * dt, 135 * dt);
         g.FacingRight = dx > 0;
-        var floor = g.PetGroundAt(new Point(g.Boss.X + dx, g.Boss.Y));
+        var floor = g.PetGroundAt(new Point(g.PetPosition.X + dx, g.PetPosition.Y));
         // The hop height oscillates with |sin|, but the pet stays on or above its floor (floor −
         // 32).
-        g.Boss = new Point(g.Boss.X + dx, Math.Min(floor - 32, fly.P.Y + 25 + Math.Abs(Math.Sin(g.Time * 8)) * HideLogInteriorStartOffset));
-        if ((fly.P - g.Boss).Length < 45)
+        g.PetPosition = new Point(g.PetPosition.X + dx, Math.Min(floor - 32, fly.P.Y + 25 + Math.Abs(Math.Sin(g.Time * 8)) * HideLogInteriorStartOffset));
+        if ((fly.P - g.PetPosition).Length < 45)
         {
             g.Flies.Remove(fly);
             g.Say(CompanionVoice.Pick(Kind, "play", voice), 4);
@@ -56,14 +56,14 @@ public sealed partial class HedgehogBrain
         if (Pose is PetPose.Swat or PetPose.Chew)
         {
             var speed = Kind == CompanionKind.Dinosaur ? 190 : 155;
-            var dx = Math.Clamp(actionTarget.X - g.Boss.X, -speed * dt, speed * dt);
+            var dx = Math.Clamp(actionTarget.X - g.PetPosition.X, -speed * dt, speed * dt);
             g.FacingRight = dx > 0;
-            g.Boss = new Point(g.ClampPetX(g.Boss.X + dx, g.Boss.Y, 35),
-                g.PetGroundAt(g.Boss) - 32 - Math.Sin(Math.Min(1, PoseTime / 1.1) * Math.PI) * (Kind == CompanionKind.Kitty ? 35 : 12));
+            g.PetPosition = new Point(g.ClampPetX(g.PetPosition.X + dx, g.PetPosition.Y, 35),
+                g.PetGroundAt(g.PetPosition) - 32 - Math.Sin(Math.Min(1, PoseTime / 1.1) * Math.PI) * (Kind == CompanionKind.Kitty ? 35 : 12));
             if (PoseTime > 1.15) { Set(PetPose.Sniff); nextSpeciesAction = g.Time + 6 + random.Next(10); }
             return true;
         }
-        var distance = (mouse - g.Boss).Length;
+        var distance = (mouse - g.PetPosition).Length;
         // Only a kitty within 270 px, or another kind within 360 px, reacts. Non-dinosaurs also
         // need the cursor moving faster than 350 px/s.
         if (g.Time < nextSpeciesAction || distance >= (Kind == CompanionKind.Kitty ? 270 : 360) ||
@@ -115,7 +115,7 @@ public sealed partial class HedgehogBrain
         // Keeps a 46 px margin from each window edge; Min/Max avoid an inverted range on narrow
         // windows.
         var left = Math.Min(r.Right - 46, r.Left + 46); var right = Math.Max(r.Left + 46, r.Right - 46);
-        g.Boss = new Point(Math.Clamp(g.Boss.X, left, right), r.Top - 32);
+        g.PetPosition = new Point(Math.Clamp(g.PetPosition.X, left, right), r.Top - 32);
         exploreTargetX = climbRightSide ? left : right;
         exploreUntil = g.Time + 14 + random.NextDouble() * 8; explorePasses = 0; edgePauseUntil = 0;
         Set(PetPose.Land);
@@ -124,7 +124,7 @@ public sealed partial class HedgehogBrain
     }
     void BeginTopPull(Game g, Rect r, double top)
     {
-        stage = 5; jumpStart = g.Boss;
+        stage = 5; jumpStart = g.PetPosition;
         var side = climbRightSide ? r.Right - 62 : r.Left + 62;
         actionTarget = new Point(Math.Clamp(side, Math.Min(r.Right - 46, r.Left + 46), Math.Max(r.Left + 46, r.Right - 46)), top);
         Set(PetPose.Land);
@@ -154,10 +154,10 @@ public sealed partial class HedgehogBrain
         // Axolotls never take the top-platform path.
         if (Kind == CompanionKind.Axolotl)
         {
-            var resting = new Point(g.ClampPetX(r.Left - 12, g.Boss.Y, 45), Math.Clamp(r.Bottom - 32, 50, g.PetGroundAt(g.Boss) - 32));
-            var axolotlDx = Math.Clamp(resting.X - g.Boss.X, -55 * dt, 55 * dt);
-            var axolotlDy = Math.Clamp(resting.Y - g.Boss.Y, -55 * dt, 55 * dt);
-            g.FacingRight = axolotlDx >= 0; g.Boss += new Vector(axolotlDx, axolotlDy); Set(PetPose.Hide);
+            var resting = new Point(g.ClampPetX(r.Left - 12, g.PetPosition.Y, 45), Math.Clamp(r.Bottom - 32, 50, g.PetGroundAt(g.PetPosition) - 32));
+            var axolotlDx = Math.Clamp(resting.X - g.PetPosition.X, -55 * dt, 55 * dt);
+            var axolotlDy = Math.Clamp(resting.Y - g.PetPosition.Y, -55 * dt, 55 * dt);
+            g.FacingRight = axolotlDx >= 0; g.PetPosition += new Vector(axolotlDx, axolotlDy); Set(PetPose.Hide);
             // The axolotl drops off only once it has settled within 1 px on both axes and has
             // hidden for more than 8 s.
             if (Math.Abs(axolotlDx) < 1 && Math.Abs(axolotlDy) < 1 && PoseTime > 8) { platform = null; supportId = 0; Fall(g); }
@@ -169,7 +169,7 @@ public sealed partial class HedgehogBrain
         var top = Math.Max(area.Top + 60, r.Top - 32);
         var floor = g.PetGroundAt(new Point(side, r.Bottom));
         double x = side, deskY = floor - 32;
-        if (stage == 1 && Math.Abs(g.Boss.X - side) < 2) { stage = 2; jumpStart = g.Boss; Set(Kind == CompanionKind.Treefrog ? PetPose.Jump : PetPose.Climb); }
+        if (stage == 1 && Math.Abs(g.PetPosition.X - side) < 2) { stage = 2; jumpStart = g.PetPosition; Set(Kind == CompanionKind.Treefrog ? PetPose.Jump : PetPose.Climb); }
         var rise = jumpStart.Y - top;
         // Only a treefrog with a rise of 5–520 px leaps straight to the top. Other kinds, or rises
         // out of range, climb up to the top and then pull up (stage 5).
@@ -183,18 +183,18 @@ public sealed partial class HedgehogBrain
             // A straight-line interpolation minus a sine arc, giving a 95 px upward bulge halfway
             // through the leap.
             deskY = jumpStart.Y + (top - jumpStart.Y) * t - Math.Sin(t * Math.PI) * 95;
-            g.Boss = new Point(x, deskY); g.FacingRight = topX >= jumpStart.X;
+            g.PetPosition = new Point(x, deskY); g.FacingRight = topX >= jumpStart.X;
             // Without braces, the return always runs: every frame in stage 2 ends here whether or
             // not the leap has finished.
             if (t >= 1) StartTopPatrol(g, r); return;
         }
-        if (stage == 2) { deskY = top; if (Math.Abs(g.Boss.Y - top) < 2) { BeginTopPull(g, r, top); return; } }
+        if (stage == 2) { deskY = top; if (Math.Abs(g.PetPosition.Y - top) < 2) { BeginTopPull(g, r, top); return; } }
         if (stage == 5)
         {
             // Smoothstep easing over .48 s, plus a 5 px lift at the midpoint.
             var t = Math.Clamp(PoseTime / .48, 0, 1); var e = t * t * (3 - 2 * t);
             var lift = Math.Sin(t * Math.PI) * 5;
-            g.Boss = new Point(jumpStart.X + (actionTarget.X - jumpStart.X) * e, jumpStart.Y + (actionTarget.Y - jumpStart.Y) * e - lift);
+            g.PetPosition = new Point(jumpStart.X + (actionTarget.X - jumpStart.X) * e, jumpStart.Y + (actionTarget.Y - jumpStart.Y) * e - lift);
             if (t >= 1) StartTopPatrol(g, r); return;
         }
         if (stage == 3)
@@ -202,14 +202,14 @@ public sealed partial class HedgehogBrain
             deskY = top;
             // Let the arrival landing settle before starting a walk;
             // otherwise the first arrival frame can visibly overlap the idle frame.
-            if (Pose == PetPose.Land && PoseTime < .42) { g.Boss = new Point(g.Boss.X, top); return; }
+            if (Pose == PetPose.Land && PoseTime < .42) { g.PetPosition = new Point(g.PetPosition.X, top); return; }
             // Min/Max keep left ≤ right even when the window is narrower than 92 px.
             var left = Math.Min(r.Right - 46, r.Left + 46); var right = Math.Max(r.Left + 46, r.Right - 46);
             if (edgePauseUntil > 0)
             {
-                var facingRight = Math.Abs(g.Boss.X - left) >= Math.Abs(g.Boss.X - right);
-                x = g.Boss.X; g.FacingRight = facingRight; Set(PetPose.Peer);
-                if (g.Time < edgePauseUntil) { g.Boss = new Point(x, top); return; }
+                var facingRight = Math.Abs(g.PetPosition.X - left) >= Math.Abs(g.PetPosition.X - right);
+                x = g.PetPosition.X; g.FacingRight = facingRight; Set(PetPose.Peer);
+                if (g.Time < edgePauseUntil) { g.PetPosition = new Point(x, top); return; }
                 edgePauseUntil = 0; explorePasses++;
                 exploreTargetX = pendingEdgeTarget;
                 // The pet only heads home after the explore time has elapsed and it has paused at
@@ -217,12 +217,12 @@ public sealed partial class HedgehogBrain
                 if (g.Time >= exploreUntil && explorePasses >= 2) stage = 4;
             }
             x = exploreTargetX;
-            if (stage == 3 && Math.Abs(g.Boss.X - x) < 2)
+            if (stage == 3 && Math.Abs(g.PetPosition.X - x) < 2)
             {
                 var leftEdge = Math.Abs(x - left) < 2;
                 if (ShouldSlipAtEdge())
                 {
-                    g.Boss = new Point(leftEdge ? r.Left - 12 : r.Right + 12, top);
+                    g.PetPosition = new Point(leftEdge ? r.Left - 12 : r.Right + 12, top);
                     platform = null; supportId = 0; stage = 0; g.FacingRight = !leftEdge; Fall(g);
                     g.Say(Dialogue.Pick(voice, Dialogue.EdgeSlip), 3); return;
                 }
@@ -230,7 +230,7 @@ public sealed partial class HedgehogBrain
                 edgePauseUntil = g.Time + 1.15 + random.NextDouble() * .55;
                 g.FacingRight = !leftEdge; Set(PetPose.Peer);
                 g.Say(Dialogue.Pick(voice, Dialogue.EdgeCaution), 3.5);
-                g.Boss = new Point(x, top);
+                g.PetPosition = new Point(x, top);
                 return;
             }
             if (Kind == CompanionKind.Dinosaur) Set(PetPose.Chew);
@@ -244,27 +244,27 @@ public sealed partial class HedgehogBrain
                 var left = Math.Min(r.Right - 46, r.Left + 46);
                 var right = Math.Max(r.Left + 46, r.Right - 46);
                 // Patrolling resumes toward the farther edge.
-                var facingRight = Math.Abs(g.Boss.X - left) < Math.Abs(g.Boss.X - right);
+                var facingRight = Math.Abs(g.PetPosition.X - left) < Math.Abs(g.PetPosition.X - right);
                 stage = 3; explorePasses = 0; exploreUntil = g.Time + 14 + random.NextDouble() * 8;
                 exploreTargetX = facingRight ? right : left; edgePauseUntil = 0;
                 Set(PetPose.Emote); Emote = PetEmote.Curious; emoteUntil = g.Time + 4;
                 g.Say(Dialogue.Pick(voice, Dialogue.LiftRequest), 7);
                 return;
             }
-            BeginBurrow(g, new Point(Math.Clamp(g.Boss.X, Math.Min(area.Left + 55, area.Right - 55), Math.Max(area.Left + 55, area.Right - 55)), floor - 32));
+            BeginBurrow(g, new Point(Math.Clamp(g.PetPosition.X, Math.Min(area.Left + 55, area.Right - 55), Math.Max(area.Left + 55, area.Right - 55)), floor - 32));
             g.Say(Dialogue.Pick(voice, Dialogue.TunnelHome), 3.5);
             return;
         }
         g.Climbing = stage == 2;
         if (g.Climbing) { g.FacingRight = climbRightSide; Set(PetPose.Climb); }
-        else if (Math.Abs(g.Boss.X - x) > 2) Set(PetPose.Walk);
+        else if (Math.Abs(g.PetPosition.X - x) > 2) Set(PetPose.Walk);
         else if (stage == 3 && Kind == CompanionKind.Dinosaur) Set(PetPose.Chew);
         else Set(PetPose.Sniff);
-        var dx = Math.Clamp(x - g.Boss.X, -dt * 52, dt * 52);
-        var dy = Math.Clamp(deskY - g.Boss.Y, -dt * 66, dt * 66);
+        var dx = Math.Clamp(x - g.PetPosition.X, -dt * 52, dt * 52);
+        var dy = Math.Clamp(deskY - g.PetPosition.Y, -dt * 66, dt * 66);
         // Only the first statement is conditional; the movement always applies. Distance is
         // counted only while not climbing.
-        if (!g.Climbing && Math.Abs(dx) > .01) g.FacingRight = dx > 0; g.Boss += new Vector(dx, dy); if (!g.Climbing) StepDistance += Math.Abs(dx);
+        if (!g.Climbing && Math.Abs(dx) > .01) g.FacingRight = dx > 0; g.PetPosition += new Vector(dx, dy); if (!g.Climbing) StepDistance += Math.Abs(dx);
     }
     internal void RequestManualReaction(PetItem item)
     {
@@ -308,10 +308,10 @@ public sealed partial class HedgehogBrain
         // The walk-out lasts 1.6 s with smoothstep easing. It returns false once complete.
         var t = Math.Clamp((PoseTime - 1.6) / 1.6, 0, 1);
         var eased = t * t * (3 - 2 * t);
-        var oldX = g.Boss.X;
+        var oldX = g.PetPosition.X;
         var nextX = house.X + (exitX - house.X) * eased;
         StepDistance += Math.Abs(nextX - oldX);
-        g.Boss = new Point(nextX, bedY - 32);
+        g.PetPosition = new Point(nextX, bedY - 32);
         g.FacingRight = exitX >= house.X;
         return t < 1;
     }
@@ -355,7 +355,7 @@ public sealed partial class HedgehogBrain
         if (platform.HasValue) fits &= item.X - halfWidth >= platform.Value.Left + 12 && item.X + halfWidth <= platform.Value.Right - 12;
         // Returns true even when refusing, so the caller treats the item as handled this frame.
         if (!fits) { CancelItem(); Set(PetPose.Sniff); g.Say("Could we give this a little more room?", 4); return true; }
-        toyDirection = g.Boss.X <= item.X ? 1 : -1; item.ToyDirection = toyDirection;
+        toyDirection = g.PetPosition.X <= item.X ? 1 : -1; item.ToyDirection = toyDirection;
         activeToy = item; item.InUse = true; toyAge = 0; toyStopAt = -1;
         // Only every third leaf-pile visit becomes a nest (sleep) session. The counter advances
         // only for leaf piles.
@@ -372,7 +372,7 @@ public sealed partial class HedgehogBrain
         {
             CancelItem(); if (!Falling) Fall(g); return false;
         }
-        var scale = PixelV2Assets.UserScale; var floor = item.Floor(g.Ground); var oldX = g.Boss.X; var oldPhase = item.ToyPhase;
+        var scale = PixelV2Assets.UserScale; var floor = item.Floor(g.Ground); var oldX = g.PetPosition.X; var oldPhase = item.ToyPhase;
         toyAge += dt; SyncLeafSound(g); var age = toyAge; var x = item.X; var y = floor;
         if (item.Kind == ItemKind.WalkingPad)
         {
@@ -406,7 +406,7 @@ public sealed partial class HedgehogBrain
                 StepDistance += Math.Max(0, item.ToyPhase - oldPhase) * scale; }
             else { x = item.X + Lerp(0, 94, (age - actualStop - 1.5) / 3) * scale; y -= Lerp(HideLogInteriorStartOffset, 0, (x - (item.X + 45 * scale)) / (28 * scale)) * scale; Set(PetPose.Walk); }
             // The exit point mirrors by toyDirection, matching the mirroring of x applied to
-            // g.Boss below.
+            // g.PetPosition below.
             if (age >= actualStop + 4.5) { FinishNewToy(g, item, new Point(item.X + toyDirection * 94 * scale, floor - 32)); return true; }
         }
         else
@@ -433,12 +433,12 @@ public sealed partial class HedgehogBrain
         }
         // x is built as if approaching from the left. Mirroring around item.X by toyDirection lets
         // one timeline serve both sides.
-        g.FacingRight = toyDirection > 0; g.Boss = new Point(item.X + (x - item.X) * toyDirection, y - 32);
-        StepDistance += Math.Abs(g.Boss.X - oldX); return true;
+        g.FacingRight = toyDirection > 0; g.PetPosition = new Point(item.X + (x - item.X) * toyDirection, y - 32);
+        StepDistance += Math.Abs(g.PetPosition.X - oldX); return true;
     }
     void FinishNewToy(Game g, PetItem item, Point exit)
     {
-        ClearToy(); TargetItem = null; g.Boss = exit; Set(PetPose.Sniff);
+        ClearToy(); TargetItem = null; g.PetPosition = exit; Set(PetPose.Sniff);
         nextNewToyVisit = g.Time + 120 + random.Next(121);
         g.Room.Complete(CareAction.Played, g, item.Kind, playerRequested: true); ResumePausedBackpack(g); g.Room.LayoutChanged();
     }
@@ -474,7 +474,7 @@ public sealed partial class HedgehogBrain
             dressingItem = item; dressingStarted = g.Time; item.InUse = true;
             // Resets the pose blend so the sniff starts from the current pose without a transition
             // jump.
-            g.FacingRight = item.X >= g.Boss.X; Set(PetPose.Sniff); PreviousPose = Pose; TransitionTime = TransitionLength;
+            g.FacingRight = item.X >= g.PetPosition.X; Set(PetPose.Sniff); PreviousPose = Pose; TransitionTime = TransitionLength;
         }
         if (g.Time - dressingStarted >= DressUpSeconds)
         {

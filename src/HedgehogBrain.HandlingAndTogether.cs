@@ -94,7 +94,7 @@ public sealed partial class HedgehogBrain
                 togetherResetItems.AddRange(g.Room.Items.Where(i =>
                         PetRoom.CanPutAway(i) && !RoyalWear.Worn(i) &&
                         CabinetCatalog.Items.Any(c => c.Kind == i.Kind))
-                    .OrderBy(i => Math.Abs(i.X - g.Boss.X)));
+                    .OrderBy(i => Math.Abs(i.X - g.PetPosition.X)));
                 Set(PetPose.Sniff);
                 break;
             case "Kind sentence":
@@ -292,7 +292,7 @@ public sealed partial class HedgehogBrain
         restingBed = burrowItem = null;
         carriedAsleep = wasAsleep;
         sleepCarryTooFast = false;
-        sleepCarryLastPoint = g.Boss;
+        sleepCarryLastPoint = g.PetPosition;
         sleepCarryLastTime = g.Time;
         ScheduleNap(g);
         nextDig = g.Time + 120 + random.Next(61);
@@ -310,12 +310,12 @@ public sealed partial class HedgehogBrain
 
         if (movingWithBackpack)
         {
-            g.Boss = target;
+            g.PetPosition = target;
             g.Ground = g.PetGroundAt(target);
             if (TargetItem is not null)
             {
-                TargetItem.X = g.Boss.X - (g.FacingRight ? 18 : -18);
-                TargetItem.Y = g.Boss.Y + 32;
+                TargetItem.X = g.PetPosition.X - (g.FacingRight ? 18 : -18);
+                TargetItem.Y = g.PetPosition.Y + 32;
                 TargetItem.Falling = false;
             }
             return;
@@ -335,7 +335,7 @@ public sealed partial class HedgehogBrain
             sleepCarryLastPoint = target;
             sleepCarryLastTime = g.Time;
         }
-        g.Boss = target;
+        g.PetPosition = target;
         g.Ground = g.PetGroundAt(target);
     }
 
@@ -348,7 +348,7 @@ public sealed partial class HedgehogBrain
             movingWithBackpack = false;
             backpackFalling = true;
             backpackFallLag = 0;
-            fallStartY = g.Boss.Y;
+            fallStartY = g.PetPosition.Y;
             LastFallDistance = 0;
             platform = null;
             supportId = 0;
@@ -362,8 +362,8 @@ public sealed partial class HedgehogBrain
             fallVelocity = Math.Clamp(velocity.Y, -650, 650);
             if (TargetItem is not null)
             {
-                TargetItem.X = g.Boss.X - (g.FacingRight ? 18 : -18);
-                TargetItem.Y = g.Boss.Y + 32;
+                TargetItem.X = g.PetPosition.X - (g.FacingRight ? 18 : -18);
+                TargetItem.Y = g.PetPosition.Y + 32;
                 TargetItem.Falling = false;
                 TargetItem.InUse = true;
             }
@@ -377,9 +377,9 @@ public sealed partial class HedgehogBrain
         var bed = sleeping
             ? g.Room.Items.Where(i => i.Kind is ItemKind.Bed or ItemKind.Cushion or ItemKind.House)
                 .Where(i => !i.Falling && !i.Dragging &&
-                            Math.Abs(i.X - g.Boss.X) < (i.Kind == ItemKind.House ? 54 : 45) &&
-                            Math.Abs(i.Floor(g.Ground) - (g.Boss.Y + 32)) < 95)
-                .OrderBy(i => Math.Abs(i.X - g.Boss.X)).FirstOrDefault()
+                            Math.Abs(i.X - g.PetPosition.X) < (i.Kind == ItemKind.House ? 54 : 45) &&
+                            Math.Abs(i.Floor(g.Ground) - (g.PetPosition.Y + 32)) < 95)
+                .OrderBy(i => Math.Abs(i.X - g.PetPosition.X)).FirstOrDefault()
             : null;
         carriedAsleep = false;
         if (bed is not null) { SettleInBed(g, bed, true); return; }
@@ -397,7 +397,7 @@ public sealed partial class HedgehogBrain
     {
         if (Pose != PetPose.Fall)
         {
-            fallStartY = g.Boss.Y;
+            fallStartY = g.PetPosition.Y;
             LastFallDistance = 0;
             if ((platform is not null || supportId != 0) && voice.NextDouble() < .5)
                 g.SayReaction("weeee");
@@ -541,10 +541,10 @@ public sealed partial class HedgehogBrain
             double subDt = dt / steps;
             for (int part = 0; part < steps; part++)
             {
-                // The collision point sits 11 px below Boss, and the hit radius is 21 px. The same
-                // offset is removed again when Boss is written back, so Boss and the collision
+                // The collision point sits 11 px below PetPosition, and the hit radius is 21 px. The same
+                // offset is removed again when PetPosition is written back, so PetPosition and the collision
                 // centre must stay in step.
-                var old = new Point(g.Boss.X, g.Boss.Y + 11);
+                var old = new Point(g.PetPosition.X, g.PetPosition.Y + 11);
                 var target = old + spinDashVelocity * subDt;
                 // Gravity adds 620 px/s² and falling speed is capped at 780 px/s, so long drops do
                 // not speed up without limit.
@@ -677,7 +677,7 @@ public sealed partial class HedgehogBrain
                         lastSpinDashBounceAt = g.Time;
                     }
                 }
-                g.Boss = new(target.X, target.Y - 11);
+                g.PetPosition = new(target.X, target.Y - 11);
                 g.Ground = g.PetGroundAt(target);
                 g.FacingRight = spinDashVelocity.X >= 0;
                 StepDistance += Math.Abs(spinDashVelocity.X * subDt);
@@ -685,17 +685,17 @@ public sealed partial class HedgehogBrain
             // Once the 4.2 s dash ends, the pet is snapped to the nearest window top below it, or
             // else to the bottom of the area. This gives stage 3 a resting spot.
             if (g.Time < spinDashEndsAt) return;
-            var final = g.PetAreaAt(g.Boss);
+            var final = g.PetAreaAt(g.PetPosition);
             double floorY = final.Bottom;
             var platform = g.Room.Platforms
-                .Where(p => g.Boss.X >= p.Bounds.Left - 21 &&
-                            g.Boss.X <= p.Bounds.Right + 21 &&
-                            p.Bounds.Top >= g.Boss.Y + 11)
+                .Where(p => g.PetPosition.X >= p.Bounds.Left - 21 &&
+                            g.PetPosition.X <= p.Bounds.Right + 21 &&
+                            p.Bounds.Top >= g.PetPosition.Y + 11)
                 .OrderBy(p => p.Bounds.Top).FirstOrDefault();
             // An Id of 0 means FirstOrDefault found no matching platform, so the default struct
             // value is being used as "none".
             if (platform.Id != 0) floorY = platform.Bounds.Top;
-            g.Boss = new(Math.Clamp(g.Boss.X, final.Left + 21, final.Right - 21),
+            g.PetPosition = new(Math.Clamp(g.PetPosition.X, final.Left + 21, final.Right - 21),
                 floorY - 32);
             g.Ground = final.Bottom;
             spinDashVelocity = default;
@@ -731,7 +731,7 @@ public sealed partial class HedgehogBrain
                 !g.Room.Items.Contains(i) || !PetRoom.CanPutAway(i));
             if (togetherResetTarget is null || !togetherResetItems.Contains(togetherResetTarget))
                 togetherResetTarget = togetherResetItems
-                    .OrderBy(i => Math.Abs(i.X - g.Boss.X)).FirstOrDefault();
+                    .OrderBy(i => Math.Abs(i.X - g.PetPosition.X)).FirstOrDefault();
             var target = togetherResetTarget;
             if (target == null)
             {
@@ -745,7 +745,7 @@ public sealed partial class HedgehogBrain
             {
                 return;
             }
-            double distance = target.X - g.Boss.X;
+            double distance = target.X - g.PetPosition.X;
             if (Math.Abs(distance) > 15)
             {
                 // Walking speed is 150 px/s. The clamp stops the pet from overshooting the item in
@@ -753,7 +753,7 @@ public sealed partial class HedgehogBrain
                 double step = Math.Clamp(distance, -150 * dt, 150 * dt);
                 g.FacingRight = step >= 0;
                 Set(PetPose.Walk);
-                g.Boss += new Vector(step, 0);
+                g.PetPosition += new Vector(step, 0);
                 StepDistance += Math.Abs(step);
             }
             else

@@ -12,8 +12,8 @@ public sealed partial class HedgehogBrain
     /// </summary>
     private bool GenericItemInteractionStep(Game g,PetItem item){
         if(Pose!=PetPose.ItemInteract){
-            item.InUse=true;g.FacingRight=item.X>=g.Boss.X;
-            g.Boss=new(item.X+(g.FacingRight?-16:16),item.Floor(g.Ground)-32);
+            item.InUse=true;g.FacingRight=item.X>=g.PetPosition.X;
+            g.PetPosition=new(item.X+(g.FacingRight?-16:16),item.Floor(g.Ground)-32);
             Set(PetPose.ItemInteract);g.Sound("play");return true;
         }
         if(PoseTime>1.6){item.InUse=false;FinishItem(g);g.Room.Complete(CareAction.Played,g,item.Kind,true);}
@@ -21,7 +21,7 @@ public sealed partial class HedgehogBrain
     }
     private bool HideLogStep(Game g,double dt,PetItem log){
         if(!crossingLog){
-            double direction=g.Boss.X<=log.X?1:-1;double s=PixelV2Assets.UserScale;
+            double direction=g.PetPosition.X<=log.X?1:-1;double s=PixelV2Assets.UserScale;
             var area=g.PetAreaAt(new Point(log.X,log.Floor(g.Ground)-1));
             var exit=HideLogExitOffset*s;
             // The log is only crossed if both exit points, one offset on each side, sit at least
@@ -42,48 +42,48 @@ public sealed partial class HedgehogBrain
         }
         // The pending pause (-1) triggers once the pet is within 2 px of the log centre; it
         // becomes a real end time 1.8 s ahead, so this branch runs only once per pass.
-        if(logPauseUntil<0&&Math.Abs(g.Boss.X-log.X)<2){
-            g.Boss=new(log.X,log.Floor(g.Ground)-32-HideLogLiftForTest(log.X,log.X)*PixelV2Assets.UserScale);logPauseUntil=g.Time+1.8;Set(PetPose.Sniff);
+        if(logPauseUntil<0&&Math.Abs(g.PetPosition.X-log.X)<2){
+            g.PetPosition=new(log.X,log.Floor(g.Ground)-32-HideLogLiftForTest(log.X,log.X)*PixelV2Assets.UserScale);logPauseUntil=g.Time+1.8;Set(PetPose.Sniff);
             g.Say(logPassCount%2==0?"It's dark in here.":"Haha, you can't see me!",3.5,false);return true;
         }
         if(g.Time<logPauseUntil){Set(PetPose.Sniff);return true;}
         // Clears a finished pause back to 0 so the pause branch above cannot fire again during
         // this crossing.
         if(logPauseUntil>0)logPauseUntil=0;
-        double dx=Math.Clamp(actionTarget.X-g.Boss.X,-48*dt,48*dt);g.FacingRight=dx>=0;Set(PetPose.Walk);
+        double dx=Math.Clamp(actionTarget.X-g.PetPosition.X,-48*dt,48*dt);g.FacingRight=dx>=0;Set(PetPose.Walk);
         // The lift helper takes an offset in unscaled units, so the distance from the log centre
         // is divided by UserScale and its result multiplied back; at scale 2, 40 px right of
         // centre is looked up as 20.
-        double nextX=g.Boss.X+dx;g.Boss=new(nextX,log.Floor(g.Ground)-32-HideLogLiftForTest(log.X+(nextX-log.X)/PixelV2Assets.UserScale,log.X)*PixelV2Assets.UserScale);StepDistance+=Math.Abs(dx);
+        double nextX=g.PetPosition.X+dx;g.PetPosition=new(nextX,log.Floor(g.Ground)-32-HideLogLiftForTest(log.X+(nextX-log.X)/PixelV2Assets.UserScale,log.X)*PixelV2Assets.UserScale);StepDistance+=Math.Abs(dx);
         hideLogOccluded=true;
         // Arrival within 2 px ends the crossing; both flags must be cleared here, because
         // hideLogOccluded was forced back to true above on every walking frame.
-        if(Math.Abs(actionTarget.X-g.Boss.X)<2){crossingLog=hideLogOccluded=false;CompleteManualReaction(g,ItemKind.HideLog);TargetItem=null;Set(PetPose.Sniff);Memory.Receive(CareAction.Played,ItemKind.HideLog,true);}
+        if(Math.Abs(actionTarget.X-g.PetPosition.X)<2){crossingLog=hideLogOccluded=false;CompleteManualReaction(g,ItemKind.HideLog);TargetItem=null;Set(PetPose.Sniff);Memory.Receive(CareAction.Played,ItemKind.HideLog,true);}
         return true;
     }
     internal static double CoffeeSipSeconds(double roll)=>7+Math.Clamp(roll,0,0.999999)*2;
     private bool BlanketDragStep(Game g,double dt,PetItem blanket){
         if(Pose!=PetPose.BlanketDrag) BeginBlanketDrag(g,blanket,false,5);
-        double dx=Math.Clamp(actionTarget.X-g.Boss.X,-50*dt,50*dt);
+        double dx=Math.Clamp(actionTarget.X-g.PetPosition.X,-50*dt,50*dt);
         if(Math.Abs(dx)>.01) g.FacingRight=dx>0;
-        g.Boss+=new Vector(dx,0);StepDistance+=Math.Abs(dx);
+        g.PetPosition+=new Vector(dx,0);StepDistance+=Math.Abs(dx);
         // Cloth animates faster while dragging: speed in px/s times .045 is added to a base of
         // 5.5, so at 50 px/s the phase advances 7.75 per second. The max guards against a zero dt.
         blanket.ClothPhase+=dt*(5.5+Math.Abs(dx)/Math.Max(dt,.001)*.045);
         blanket.Rotation=g.FacingRight?1:-1;
-        g.Room.MovePetBlanket(blanket,new(g.Boss.X+(g.FacingRight?31:-31),g.Boss.Y+7));
-        bool arrived=Math.Abs(actionTarget.X-g.Boss.X)<2;
+        g.Room.MovePetBlanket(blanket,new(g.PetPosition.X+(g.FacingRight?31:-31),g.PetPosition.Y+7));
+        bool arrived=Math.Abs(actionTarget.X-g.PetPosition.X)<2;
         // A long carry (after waking) keeps picking new walk targets until blanketCarryUntil; the
         // .01 margin stops a new target being chosen on the frame the carry ends.
         if(longBlanketCarry&&arrived&&g.Time<blanketCarryUntil-.01){
-            double left=platform?.Left+62??g.PetAreaAt(g.Boss).Left+62;
-            double right=platform?.Right-62??g.PetAreaAt(g.Boss).Right-62;
+            double left=platform?.Left+62??g.PetAreaAt(g.PetPosition).Left+62;
+            double right=platform?.Right-62??g.PetAreaAt(g.PetPosition).Right-62;
             // The walk is 115 to 220 px but never longer than the usable span; if the chosen
             // target is under 12 px away, the pet walks to the far edge instead.
             double walk=Math.Min(Math.Max(0,right-left),115+random.NextDouble()*105);
-            double target=g.FacingRight?Math.Max(left,g.Boss.X-walk):Math.Min(right,g.Boss.X+walk);
-            if(Math.Abs(target-g.Boss.X)<12)target=g.FacingRight?left:right;
-            actionTarget=new(target,g.Boss.Y);g.FacingRight=target>g.Boss.X;
+            double target=g.FacingRight?Math.Max(left,g.PetPosition.X-walk):Math.Min(right,g.PetPosition.X+walk);
+            if(Math.Abs(target-g.PetPosition.X)<12)target=g.FacingRight?left:right;
+            actionTarget=new(target,g.PetPosition.Y);g.FacingRight=target>g.PetPosition.X;
         }
         if(g.Time>=blanketCarryUntil||(!longBlanketCarry&&arrived)){
             longBlanketCarry=false;
@@ -101,14 +101,14 @@ public sealed partial class HedgehogBrain
         pendingWakeBlanketDuration=0;
         restingBed=null;
         TargetItem=blanket;
-        double left=platform?.Left+62??g.PetAreaAt(g.Boss).Left+62;
-        double right=platform?.Right-62??g.PetAreaAt(g.Boss).Right-62;
-        bool towardLeft=g.Boss.X<(left+right)/2;
+        double left=platform?.Left+62??g.PetAreaAt(g.PetPosition).Left+62;
+        double right=platform?.Right-62??g.PetAreaAt(g.PetPosition).Right-62;
+        bool towardLeft=g.PetPosition.X<(left+right)/2;
         g.FacingRight=towardLeft;
         // A wake-up drag walks 80 to 210 px depending on room width; a normal drag always walks
         // 155 px, clamped inside the 62 px margins.
         double walk=afterWake?Math.Min(210,Math.Max(80,right-left)):155;
-        actionTarget=new(Math.Clamp(g.Boss.X+(towardLeft?walk:-walk),left,right),g.Boss.Y);
+        actionTarget=new(Math.Clamp(g.PetPosition.X+(towardLeft?walk:-walk),left,right),g.PetPosition.Y);
         longBlanketCarry=afterWake;
         // The duration is clamped to 10 to 30 s after waking and to 1 to 5 s otherwise.
         blanketCarryUntil=g.Time+Math.Clamp(duration,afterWake?10:1,afterWake?30:5);
@@ -117,7 +117,7 @@ public sealed partial class HedgehogBrain
         blanket.Rotation=g.FacingRight?1:-1;
         blanket.Falling=false;blanket.VelocityX=blanket.FallVelocity=0;
         blanket.ClothImpact=0;blanket.ClothSettleUntil=0;
-        g.Room.PinBlanketForPet(blanket,g,new(g.Boss.X+(g.FacingRight?31:-31),g.Boss.Y+7));
+        g.Room.PinBlanketForPet(blanket,g,new(g.PetPosition.X+(g.FacingRight?31:-31),g.PetPosition.Y+7));
         Set(PetPose.BlanketDrag);
         Emote=afterWake?PetEmote.Heart:PetEmote.Sparkles;emoteUntil=g.Time+4;
         g.Say(Dialogue.Pick(voice,afterWake?Dialogue.WakeBlanketPlay:Dialogue.BlanketPlay),5,false);
@@ -137,10 +137,10 @@ public sealed partial class HedgehogBrain
             g.Say(Dialogue.Pick(voice,Dialogue.FernBare),5,false);return true;
         }
         if(Pose!=PetPose.FernNibble){
-            fern.InUse=true;g.FacingRight=fern.X>=g.Boss.X;Set(PetPose.FernNibble);g.EatingSound();
+            fern.InUse=true;g.FacingRight=fern.X>=g.PetPosition.X;Set(PetPose.FernNibble);g.EatingSound();
             g.Say(Dialogue.Pick(voice,Dialogue.FernNibble),5,false);
         }
-        g.Boss=new(fern.X,fern.Floor(g.Ground)-32);
+        g.PetPosition=new(fern.X,fern.Floor(g.Ground)-32);
         if(PoseTime>3.6){
             fern.Variant=Math.Min(11,fern.Variant+1);fern.RegrowIn=0;fern.InUse=false;
             g.Room.Complete(CareAction.Fed,g,ItemKind.Plant,fern.PlayerRequestedCare);fern.PlayerRequestedCare=false;
@@ -158,7 +158,7 @@ public sealed partial class HedgehogBrain
     internal static double BellMotionSeconds(double roll)=>3+Math.Clamp(roll,0,0.999999)*4;
     private bool BellPlayStep(Game g,double dt,PetItem bell){
         if(Pose!=PetPose.BellPlay){
-            g.FacingRight=bell.X>=g.Boss.X;bellPlaySupportId=bell.SupportId!=0?bell.SupportId:supportId;
+            g.FacingRight=bell.X>=g.PetPosition.X;bellPlaySupportId=bell.SupportId!=0?bell.SupportId:supportId;
             bellPushes=0;bell.InUse=true;bell.VelocityX=bell.FallVelocity=0;
             bellMotionDuration=4;bellMotionStartX=bell.X;
             bellMotionDistance=38+random.NextDouble()*34;bellPull=random.Next(2)==0;
@@ -196,9 +196,9 @@ public sealed partial class HedgehogBrain
             // A missing ledge comes back as a default struct with Id 0, so the pet is then placed
             // on the floor.
             if(ledge.Id!=0){
-                g.Boss=new(Math.Clamp(bell.X-facing*29,Math.Min(ledge.Bounds.Right-46,ledge.Bounds.Left+46),Math.Max(ledge.Bounds.Left+46,ledge.Bounds.Right-46)),ledge.Bounds.Top-32);
-            }else g.Boss=new(g.ClampPetX(bell.X-facing*29,g.Boss.Y,45),bell.Floor(g.Ground)-32);
-        }else g.Boss=new(g.ClampPetX(bell.X-facing*29,g.Boss.Y,45),bell.Floor(g.Ground)-32);
+                g.PetPosition=new(Math.Clamp(bell.X-facing*29,Math.Min(ledge.Bounds.Right-46,ledge.Bounds.Left+46),Math.Max(ledge.Bounds.Left+46,ledge.Bounds.Right-46)),ledge.Bounds.Top-32);
+            }else g.PetPosition=new(g.ClampPetX(bell.X-facing*29,g.PetPosition.Y,45),bell.Floor(g.Ground)-32);
+        }else g.PetPosition=new(g.ClampPetX(bell.X-facing*29,g.PetPosition.Y,45),bell.Floor(g.Ground)-32);
         if(PoseTime>bellMotionDuration){
             bell.InUse=false;RestoreBellLedgeOrFall(g);TargetItem=null;bellPlaySupportId=0;if(!Falling)Set(PetPose.Sniff);
             g.Room.Complete(CareAction.Played,g,ItemKind.Jingle,true);
@@ -220,19 +220,19 @@ public sealed partial class HedgehogBrain
         // ground under its centre.
         platform=ledge.Bounds;supportId=ledge.Id;platformTouchesGround=ledge.Bounds.Bottom>=g.PetGroundAt(new(ledge.Bounds.Left+ledge.Bounds.Width/2,ledge.Bounds.Bottom))-14;stage=3;
         explorePasses=0;edgePauseUntil=0;exploreUntil=Math.Max(exploreUntil,g.Time+8);
-        exploreTargetX=Math.Clamp(g.Boss.X,Math.Min(ledge.Bounds.Right-46,ledge.Bounds.Left+46),Math.Max(ledge.Bounds.Left+46,ledge.Bounds.Right-46));
-        g.Boss=new(exploreTargetX,ledge.Bounds.Top-32);fallVelocity=tossVelocityX=0;
+        exploreTargetX=Math.Clamp(g.PetPosition.X,Math.Min(ledge.Bounds.Right-46,ledge.Bounds.Left+46),Math.Max(ledge.Bounds.Left+46,ledge.Bounds.Right-46));
+        g.PetPosition=new(exploreTargetX,ledge.Bounds.Top-32);fallVelocity=tossVelocityX=0;
     }
     private bool BallPlayStep(Game g,double dt,PetItem item){
         if(Pose!=PetPose.BallPlay){
-            g.FacingRight=item.X>=g.Boss.X;item.InUse=true;item.Falling=false;item.VelocityX=item.FallVelocity=0;
+            g.FacingRight=item.X>=g.PetPosition.X;item.InUse=true;item.Falling=false;item.VelocityX=item.FallVelocity=0;
             Set(PetPose.BallPlay);g.Sound("play");
         }
         double direction=g.FacingRight?1:-1;double progress=Math.Clamp(PoseTime/4.2,0,1);
         // The ball offset eases in from 58 to 44 px over the first 30% of the kick, bobs up to 8
         // px until 68%, then moves out to 56 px by the end of the 4.2 s.
         double forward=progress<.3?58-(14*(progress/.3)):progress<.68?44+Math.Abs(Math.Sin(PoseTime*8))*8:44+12*((progress-.68)/.32);
-        var position=BallBounds.Clamp(g,new(g.Boss.X+direction*forward,g.Boss.Y+32-Math.Max(0,Math.Sin(PoseTime*8))*12));
+        var position=BallBounds.Clamp(g,new(g.PetPosition.X+direction*forward,g.PetPosition.Y+32-Math.Max(0,Math.Sin(PoseTime*8))*12));
         item.X=position.X;item.Y=position.Y;item.Rotation+=direction*dt*150;
         if(PoseTime>4.2){
             var release=BallRelease(random.NextDouble(),random.NextDouble(),random.NextDouble());
@@ -249,7 +249,7 @@ public sealed partial class HedgehogBrain
     private bool PlushCarryStep(Game g,double dt,PetItem plush){
         if(Pose!=PetPose.PlushCarry){
             movingWithBackpack=backpackFalling=false;backpackFallLag=0;
-            g.FacingRight=plush.X>=g.Boss.X;
+            g.FacingRight=plush.X>=g.PetPosition.X;
             plush.InUse=true;
             // A resumed backpack keeps its paused end time but lasts at least the put-on time; a
             // fresh carry lasts the put-on time plus 300 to 900 s.
@@ -260,21 +260,21 @@ public sealed partial class HedgehogBrain
             g.Say(Dialogue.Pick(voice,Dialogue.PlushVisit),5,false);g.Sound("play");
         }
         if(PoseTime<BackpackPutOnSeconds){
-            plush.X=g.Boss.X-(g.FacingRight?-30:30);plush.Y=g.Boss.Y+32;
+            plush.X=g.PetPosition.X-(g.FacingRight?-30:30);plush.Y=g.PetPosition.Y+32;
             plush.Falling=false;return true;
         }
         // With energy under 25 the pet carries the plush to the nearest reachable house on its own
         // floor level (within 6 px) and goes to sleep there.
         if(Memory.Energy<25){
             var home=g.Room.Items.Where(i=>i.Kind==ItemKind.House&&!i.Falling&&!i.Dragging
-                &&g.IsPetPointAllowed(new(i.X,i.Floor(g.Ground)-1))&&Math.Abs(g.Boss.Y-(i.Floor(g.Ground)-32))<=6)
-                .OrderBy(i=>Math.Abs(i.X-g.Boss.X)).FirstOrDefault();
+                &&g.IsPetPointAllowed(new(i.X,i.Floor(g.Ground)-1))&&Math.Abs(g.PetPosition.Y-(i.Floor(g.Ground)-32))<=6)
+                .OrderBy(i=>Math.Abs(i.X-g.PetPosition.X)).FirstOrDefault();
             if(home!=null){
-                double dx=Math.Clamp(home.X-g.Boss.X,-44*dt,44*dt);
+                double dx=Math.Clamp(home.X-g.PetPosition.X,-44*dt,44*dt);
                 if(Math.Abs(dx)>.01)g.FacingRight=dx>0;
-                g.Boss+=new Vector(dx,0);StepDistance+=Math.Abs(dx);
-                plush.X=g.Boss.X-(g.FacingRight?18:-18);plush.Y=g.Boss.Y+32;plush.Falling=false;
-                if(Math.Abs(home.X-g.Boss.X)<2){
+                g.PetPosition+=new Vector(dx,0);StepDistance+=Math.Abs(dx);
+                plush.X=g.PetPosition.X-(g.FacingRight?18:-18);plush.Y=g.PetPosition.Y+32;plush.Falling=false;
+                if(Math.Abs(home.X-g.PetPosition.X)<2){
                     plush.InUse=false;plush.BeingDraggedByPet=false;
                     plush.X=home.X+(g.FacingRight?-61:61);plush.Y=home.Floor(g.Ground);
                     plush.VelocityX=plush.FallVelocity=0;plush.Falling=false;TargetItem=null;
@@ -285,13 +285,13 @@ public sealed partial class HedgehogBrain
                 return true;
             }
         }
-        double target=Math.Clamp(actionTarget.X-g.Boss.X,-44*dt,44*dt);
+        double target=Math.Clamp(actionTarget.X-g.PetPosition.X,-44*dt,44*dt);
         if(Math.Abs(target)>.01)g.FacingRight=target>0;
-        g.Boss+=new Vector(target,0);StepDistance+=Math.Abs(target);
-        plush.X=g.Boss.X-(g.FacingRight?18:-18);plush.Y=g.Boss.Y+32;plush.Falling=false;
-        if(Math.Abs(actionTarget.X-g.Boss.X)<2&&g.Time<plushCarryUntil)ChoosePlushDestination(g);
+        g.PetPosition+=new Vector(target,0);StepDistance+=Math.Abs(target);
+        plush.X=g.PetPosition.X-(g.FacingRight?18:-18);plush.Y=g.PetPosition.Y+32;plush.Falling=false;
+        if(Math.Abs(actionTarget.X-g.PetPosition.X)<2&&g.Time<plushCarryUntil)ChoosePlushDestination(g);
         if(g.Time>=plushCarryUntil){
-            plush.InUse=false;plush.X=g.Boss.X-(g.FacingRight?22:-22);plush.Y=g.Boss.Y+32;
+            plush.InUse=false;plush.X=g.PetPosition.X-(g.FacingRight?22:-22);plush.Y=g.PetPosition.Y+32;
             plush.VelocityX=plush.FallVelocity=0;TargetItem=null;Set(PetPose.Sniff);
             g.Room.Complete(CareAction.Played,g,ItemKind.Plush,true);
             g.Room.LayoutChanged();
@@ -299,14 +299,14 @@ public sealed partial class HedgehogBrain
         return true;
     }
     private void ChoosePlushDestination(Game g){
-        double left=platform?.Left+55??g.PetAreaAt(g.Boss).Left+55;
-        double right=platform?.Right-55??g.PetAreaAt(g.Boss).Right-55;
+        double left=platform?.Left+55??g.PetAreaAt(g.PetPosition).Left+55;
+        double right=platform?.Right-55??g.PetAreaAt(g.PetPosition).Right-55;
         double width=Math.Max(1,right-left);
         double target=left+random.NextDouble()*width;
         // A target under 80 px away is swapped for the far edge, so each leg of the walk is
         // visibly long.
-        if(Math.Abs(target-g.Boss.X)<80)target=g.Boss.X<(left+right)/2?right:left;
-        actionTarget=new(target,g.Boss.Y);
+        if(Math.Abs(target-g.PetPosition.X)<80)target=g.PetPosition.X<(left+right)/2?right:left;
+        actionTarget=new(target,g.PetPosition.Y);
     }
     internal static double PlushCarrySeconds(double roll)=>300+Math.Clamp(roll,0,1)*600;
     private void FinishItem(Game g){
@@ -314,12 +314,12 @@ public sealed partial class HedgehogBrain
         TargetItem=null;
         // Finishing while more than 6 px off the ground means the pet is up on something, so it
         // falls instead of sniffing.
-        if(Math.Abs(g.Boss.Y-(g.Ground-32))>6){Fall(g);return;}
+        if(Math.Abs(g.PetPosition.Y-(g.Ground-32))>6){Fall(g);return;}
         if(!ResumePausedBackpack(g))Set(PetPose.Sniff);
     }
     private bool ItemIsReachable(Game g,PetItem item){
-        if(g.PetAreaAt(g.Boss)!=g.PetAreaAt(new(item.X,item.Floor(g.Ground)-1)))return false;
-        if(Math.Abs(g.Boss.Y-(item.Floor(g.Ground)-32))>6)return false;
+        if(g.PetAreaAt(g.PetPosition)!=g.PetAreaAt(new(item.X,item.Floor(g.Ground)-1)))return false;
+        if(Math.Abs(g.PetPosition.Y-(item.Floor(g.Ground)-32))>6)return false;
         if(supportId==0)return item.SupportId==0;
         if(platform is not Rect top)return false;
         // On a platform, the item must lie within its horizontal bounds and either share its
@@ -358,7 +358,7 @@ public sealed partial class HedgehogBrain
         backpackDuringCare=false;
         // Settling clears the platform, all carry and landing flags, and snaps the pet 32 px above
         // the bed floor in the Curl pose.
-        bed.InUse=false;pausedBackpack=null;resumingBackpack=false;TargetItem=null;restingBed=bed;houseExitSide=0;platform=null;supportId=0;carriedAsleep=sleepCarryTooFast=sleepAfterLanding=exhaustedAfterLanding=false;floorSleepTarget=75;bedPosition=new(bed.X,bed.Floor(g.Ground));g.Boss=new(bed.X,bedPosition.Y-32);Set(PetPose.Curl);
+        bed.InUse=false;pausedBackpack=null;resumingBackpack=false;TargetItem=null;restingBed=bed;houseExitSide=0;platform=null;supportId=0;carriedAsleep=sleepCarryTooFast=sleepAfterLanding=exhaustedAfterLanding=false;floorSleepTarget=75;bedPosition=new(bed.X,bed.Floor(g.Ground));g.PetPosition=new(bed.X,bedPosition.Y-32);Set(PetPose.Curl);
         nextDreamAt=g.Time+5+random.NextDouble()*8;
         if(!quiet){
             g.Say(Dialogue.Pick(voice,bed.Kind==ItemKind.House?Dialogue.HouseVisit:bed.Kind==ItemKind.Cushion?Dialogue.CushionVisit:Dialogue.Bed),4,false);
@@ -378,10 +378,10 @@ public sealed partial class HedgehogBrain
             // px.
             double safeLeft=Math.Min(ledge.Bounds.Right-46,ledge.Bounds.Left+46);
             double safeRight=Math.Max(ledge.Bounds.Left+46,ledge.Bounds.Right-46);
-            g.Boss=new(Math.Clamp(g.Boss.X,safeLeft,safeRight),ledge.Bounds.Top-32);
+            g.PetPosition=new(Math.Clamp(g.PetPosition.X,safeLeft,safeRight),ledge.Bounds.Top-32);
             
             // The pet heads for the far half of the ledge from where it starts.
-            exploreTargetX=g.Boss.X<ledge.Bounds.Left+ledge.Bounds.Width/2?safeRight:safeLeft;
+            exploreTargetX=g.PetPosition.X<ledge.Bounds.Left+ledge.Bounds.Width/2?safeRight:safeLeft;
             exploreUntil=g.Time+14+random.NextDouble()*8;explorePasses=0;edgePauseUntil=0;
             return true;
         }
@@ -392,7 +392,7 @@ public sealed partial class HedgehogBrain
         // A bed floor more than 4 px above the ground means it rested on something now gone, so
         // the pet drops from there and the caller gets false.
         if(bedFloor<ground-4){
-            g.Boss=new(bed.X,bedFloor-32);
+            g.PetPosition=new(bed.X,bedFloor-32);
             Fall(g);
             return false;
         }
@@ -400,8 +400,8 @@ public sealed partial class HedgehogBrain
         var area=g.PetAreaAt(new(bed.X,ground));
         // Leaving a house keeps the pet's current x; other beds put it back at the bed's x, always
         // inside 45 px margins.
-        double exitX=bed.Kind==ItemKind.House?g.Boss.X:bed.X;
-        g.Boss=new(Math.Clamp(exitX,area.Left+45,area.Right-45),ground-32);
+        double exitX=bed.Kind==ItemKind.House?g.PetPosition.X:bed.X;
+        g.PetPosition=new(Math.Clamp(exitX,area.Left+45,area.Right-45),ground-32);
         return true;
     }
 }

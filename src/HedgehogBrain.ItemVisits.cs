@@ -94,9 +94,9 @@ public sealed partial class HedgehogBrain {
         bag.BeingDraggedByPet = false;
         // The bag is placed 42 px behind the hedgehog's facing and clamped with a 35 px margin so
         // it stays within the pet area.
-        bag.X = g.ClampPetX(g.Boss.X + (g.FacingRight ? -42 : 42), g.Boss.Y, 35);
-        // Boss is the body centre; +32 is the foot line, so the bag rests on the hedgehog's floor.
-        bag.Y = g.Boss.Y + 32;
+        bag.X = g.ClampPetX(g.PetPosition.X + (g.FacingRight ? -42 : 42), g.PetPosition.Y, 35);
+        // PetPosition is the body centre; +32 is the foot line, so the bag rests on the hedgehog's floor.
+        bag.Y = g.PetPosition.Y + 32;
         bag.Falling = false;
         bag.VelocityX = bag.FallVelocity = 0;
         TargetItem = null;
@@ -143,7 +143,7 @@ public sealed partial class HedgehogBrain {
         if (backpackDuringCare && pausedBackpack is { } deferred) {
             backpackDuringCare = false; pausedBackpack = null;
             deferred.InUse = false; deferred.Falling = false;
-            deferred.X = g.Boss.X + (g.FacingRight ? -24 : 24); deferred.Y = g.Boss.Y + 32;
+            deferred.X = g.PetPosition.X + (g.FacingRight ? -24 : 24); deferred.Y = g.PetPosition.Y + 32;
             g.Room.LayoutChanged();
             return true;
         }
@@ -157,8 +157,8 @@ public sealed partial class HedgehogBrain {
         bag.InUse = false;
         bag.BeingDraggedByPet = false;
         // Same 24 px offset behind the facing as the care-path drop above.
-        bag.X = g.Boss.X - (g.FacingRight ? 24 : -24);
-        bag.Y = g.Boss.Y + 32;
+        bag.X = g.PetPosition.X - (g.FacingRight ? 24 : -24);
+        bag.Y = g.PetPosition.Y + 32;
         bag.Falling = false;
         bag.VelocityX = bag.FallVelocity = 0;
         TargetItem = null;
@@ -195,7 +195,7 @@ public sealed partial class HedgehogBrain {
         // Waking completes before the hedgehog actually crosses the screen.
         // Only awake responses switch to a walking pose immediately.
         if (wasAsleep) Set(PetPose.Wake); else if (!Exploring) Set(PetPose.Walk);
-        g.FacingRight = toy.X >= g.Boss.X;
+        g.FacingRight = toy.X >= g.PetPosition.X;
         if (!wasAsleep) {
             Emote = PetEmote.Music;
             emoteUntil = g.Time + 3.5;
@@ -235,7 +235,7 @@ public sealed partial class HedgehogBrain {
         Emote = PetEmote.Sparkles; emoteUntil = g.Time + 4;
         // The hedgehog runs to the far half of its area, 60 px in from that edge; e.g. at X 300 in
         // an area spanning 0–1000 it heads to 940.
-        var area = g.PetAreaAt(g.Boss); targetX = g.Boss.X < area.Left + area.Width / 2 ? area.Right - 60 : area.Left + 60;
+        var area = g.PetAreaAt(g.PetPosition); targetX = g.PetPosition.X < area.Left + area.Width / 2 ? area.Right - 60 : area.Left + 60;
         // A carried backpack keeps its carry pose during the boost.
         if (!Falling && !Exploring && Pose != PetPose.PlushCarry) Set(PetPose.Walk);
         g.Say(Dialogue.Pick(voice, Dialogue.CoffeeBoost), 5); g.Sound("chirp");
@@ -261,7 +261,7 @@ public sealed partial class HedgehogBrain {
         // finishes.
         wakeTargetItem = coffee;
         TargetItem = null;
-        g.FacingRight = coffee.X >= g.Boss.X;
+        g.FacingRight = coffee.X >= g.PetPosition.X;
         Set(PetPose.Wake);
         g.Say("That coffee smells strong enough to wake a tiny hedgehog.", 5);
         g.Sound("snuffle");
@@ -288,7 +288,7 @@ public sealed partial class HedgehogBrain {
         if (platform == null || supportId == 0) return;
         var current = g.Room.Platforms.FirstOrDefault(p => p.Id == supportId);
         // A default struct from FirstOrDefault has Id 0, meaning the platform no longer exists.
-        if (current.Id == 0 || !HasLedgeRoom(g, g.Boss.X, current.Bounds.Top)) Fall(g);
+        if (current.Id == 0 || !HasLedgeRoom(g, g.PetPosition.X, current.Bounds.Top)) Fall(g);
         // Don't compare the platform's top with the hedgehog's foot Y each frame: this
         // slides every frame in lockstep with a window-follow platform (a window under
         // the dragged one) and forces a re-fall from sample jitter. Keep the support
@@ -297,14 +297,14 @@ public sealed partial class HedgehogBrain {
         else {
             platform = current.Bounds;
             // A 12 px margin at each side makes the hedgehog drop once its centre nears the edge.
-            if (g.Boss.X < current.Bounds.Left + 12 || g.Boss.X > current.Bounds.Right - 12) Fall(g);
+            if (g.PetPosition.X < current.Bounds.Left + 12 || g.PetPosition.X > current.Bounds.Right - 12) Fall(g);
             else {
             // A platform whose bottom lies within 14 px of the ground below its middle counts as
             // resting on the ground.
             platformTouchesGround = current.Bounds.Bottom >= g.PetGroundAt(new(current.Bounds.Left + current.Bounds.Width / 2,current.Bounds.Bottom)) - 14;
             // Also falls if the spot leaves the allowed area or comes within 35 px of the area's
             // top.
-            if (!g.IsPetPointAllowed(g.Boss) || g.Boss.Y < g.PetAreaAt(g.Boss).Top + 35) Fall(g);
+            if (!g.IsPetPointAllowed(g.PetPosition) || g.PetPosition.Y < g.PetAreaAt(g.PetPosition).Top + 35) Fall(g);
             }
         }
     }
@@ -313,22 +313,22 @@ public sealed partial class HedgehogBrain {
     // area used to detect the walk off the ledge. That prevents a second ledge
     // or an item on a third displayed screen from being skipped mid-fall.
     private void FallStep(Game g, double dt) {
-        double oldFeet = g.Boss.Y + 32;
+        double oldFeet = g.PetPosition.Y + 32;
         // Gravity is 1000 px/s² with terminal speed 900 px/s.
         fallVelocity = Math.Min(900, fallVelocity + 1000 * dt);
-        double nextX = g.ClampPetX(g.Boss.X + tossVelocityX * dt, g.Boss.Y, 35);
+        double nextX = g.ClampPetX(g.PetPosition.X + tossVelocityX * dt, g.PetPosition.Y, 35);
         // Hitting a clamp reverses horizontal speed at 35%, a small bounce off the edge.
-        if (Math.Abs(nextX - (g.Boss.X + tossVelocityX * dt)) > .01) tossVelocityX *= -.35;
+        if (Math.Abs(nextX - (g.PetPosition.X + tossVelocityX * dt)) > .01) tossVelocityX *= -.35;
         // A flung hedgehog should settle rather than sliding back and forth across
         // its new perch. Each 60 Hz frame scales ordinary screen friction.
         tossVelocityX *= Math.Pow(.985, dt * 60);
         // Recompute after friction. A fling aimed at a display edge otherwise
         // carries the hedgehog past its final clamp and can hide it offscreen
         // until nearby diagnostics force a broader placement reset.
-        nextX = g.ClampPetX(nextX, g.Boss.Y, 35);
-        g.Ground = g.PetGroundAt(new(nextX, g.Boss.Y));
+        nextX = g.ClampPetX(nextX, g.PetPosition.Y, 35);
+        g.Ground = g.PetGroundAt(new(nextX, g.PetPosition.Y));
         // The fall never sinks below the floor line (ground minus 32).
-        double newY = Math.Min(g.Ground - 32, g.Boss.Y + fallVelocity * dt);
+        double newY = Math.Min(g.Ground - 32, g.PetPosition.Y + fallVelocity * dt);
         // Only ledges whose top lies between the old feet (2 px tolerance) and the new feet are
         // landed on; sorting by top picks the first one crossed this frame.
         var ledge = g.Room.Platforms.Where(p =>
@@ -338,14 +338,14 @@ public sealed partial class HedgehogBrain {
         // Beds are not landing spots during a backpack fall; houses accept a wider 48 px
         // horizontal catch than beds and logs (38 px).
         var bed = backpackFalling ? null : g.Room.Items.Where(i => (i.Kind is ItemKind.Bed or ItemKind.HideLog or ItemKind.House) && HasLedgeRoom(g, i.X, i.Floor(g.Ground)) &&
-            !i.Falling && !i.Dragging && Math.Abs(g.Boss.X - i.X) < (i.Kind == ItemKind.House ? 48 : 38) &&
+            !i.Falling && !i.Dragging && Math.Abs(g.PetPosition.X - i.X) < (i.Kind == ItemKind.House ? 48 : 38) &&
             i.Floor(g.Ground) >= oldFeet - 2 && i.Floor(g.Ground) <= newY + 32).OrderBy(i => i.Floor(g.Ground)).FirstOrDefault();
         // A bed at or above the nearest ledge wins, since the fall meets it first.
         if (bed != null && (ledge.Id == 0 || bed.Floor(g.Ground) <= ledge.Bounds.Top)) { SettleInBed(g, bed, sleepAfterLanding); return; }
         if (backpackFalling)
             backpackFallLag += (Math.Clamp(Math.Abs(fallVelocity) / 155, 0, 6) - backpackFallLag) * Math.Min(1, dt * 4);
         if (ledge.Id != 0) {
-            g.Boss = new(nextX, ledge.Bounds.Top - 32); platform = ledge.Bounds; supportId = ledge.Id;
+            g.PetPosition = new(nextX, ledge.Bounds.Top - 32); platform = ledge.Bounds; supportId = ledge.Id;
             platformTouchesGround = ledge.Bounds.Bottom >= g.PetGroundAt(new(ledge.Bounds.Left + ledge.Bounds.Width / 2, ledge.Bounds.Bottom)) - 14; fallVelocity = tossVelocityX = 0;
             if (backpackFalling) { FinishBackpackFall(g); return; }
             if (sleepAfterLanding) { bool exhausted = exhaustedAfterLanding; sleepAfterLanding = exhaustedAfterLanding = false; CollapseAsleep(g, exhausted); return; }
@@ -353,10 +353,10 @@ public sealed partial class HedgehogBrain {
             // ledge top.
             if (!ResumeLiftRequest(g)) StartTopPatrol(g, ledge.Bounds);
         } else {
-            g.Boss = new(nextX, newY);
+            g.PetPosition = new(nextX, newY);
             if (backpackFalling && TargetItem is { } airBag) {
-                airBag.X = g.Boss.X - (g.FacingRight ? 18 : -18);
-                airBag.Y = g.Boss.Y + 32 - backpackFallLag;
+                airBag.X = g.PetPosition.X - (g.FacingRight ? 18 : -18);
+                airBag.Y = g.PetPosition.Y + 32 - backpackFallLag;
                 airBag.InUse = true; airBag.Falling = false;
             }
             if (newY >= g.Ground - 32) {
@@ -374,7 +374,7 @@ public sealed partial class HedgehogBrain {
     }
     private void FinishBackpackFall(Game g) {
         sleepingWithBackpack = false; backpackFalling = false; backpackFallLag = 0; fallVelocity = tossVelocityX = 0;
-        if (TargetItem is { } bag) { bag.InUse = true; bag.Falling = false; bag.X = g.Boss.X - (g.FacingRight ? 18 : -18); bag.Y = g.Boss.Y + 32; }
+        if (TargetItem is { } bag) { bag.InUse = true; bag.Falling = false; bag.X = g.PetPosition.X - (g.FacingRight ? 18 : -18); bag.Y = g.PetPosition.Y + 32; }
         Set(PetPose.PlushCarry); TransitionTime = TransitionLength; ChoosePlushDestination(g);
         idle = 0; nextDig = g.Time + 120 + random.Next(61); g.Sound("land");
     }
@@ -413,7 +413,7 @@ public sealed partial class HedgehogBrain {
             // running window has expired. Treat that overlap as a completed hop,
             // not as a cancel and eternal sniff.
             if (g.Time < ballChaseUntil) {
-                g.FacingRight = item.X >= g.Boss.X;
+                g.FacingRight = item.X >= g.PetPosition.X;
                 Set(PetPose.Sniff);
             } else {
                 ballChaseUntil = 0;
@@ -437,7 +437,7 @@ public sealed partial class HedgehogBrain {
         if (!ItemIsReachable(g, item)) { ConsiderUnreachableItem(g, item); return true; }
         // Negative direction means approach from the left; the hedgehog stops on the side it came
         // from.
-        double entryDirection = g.Boss.X <= item.X ? -1 : 1, targetX = item.Kind switch {
+        double entryDirection = g.PetPosition.X <= item.X ? -1 : 1, targetX = item.Kind switch {
             ItemKind.FoodBowl or ItemKind.AutoFeeder or ItemKind.Fountain => item.X,
             ItemKind.HideLog => item.X + entryDirection * HideLogExitOffset * PixelV2Assets.UserScale,
             ItemKind.LeafPile or ItemKind.WalkingPad => g.ClampPetX(item.X + entryDirection * 64 * PixelV2Assets.UserScale, item.Floor(g.Ground) - 32, 35),
@@ -446,9 +446,9 @@ public sealed partial class HedgehogBrain {
         };
         // Logs and toys need a 2 px exact stop; other items accept 18 px.
         double targetDistance = item.Kind == ItemKind.HideLog || NewToyArt.IsToy(item.Kind) ? 2 : 18;
-        if (Math.Abs(g.Boss.X - targetX) > targetDistance) {
+        if (Math.Abs(g.PetPosition.X - targetX) > targetDistance) {
             double speed = 65 * (g.Time < runUntil ? RunSpeedMultiplier : 1);
-            Set(PetPose.Walk); double step = Math.Clamp(targetX - g.Boss.X, -speed * dt, speed * dt); g.FacingRight = step > 0; g.Boss += new System.Windows.Vector(step, 0); StepDistance += Math.Abs(step);
+            Set(PetPose.Walk); double step = Math.Clamp(targetX - g.PetPosition.X, -speed * dt, speed * dt); g.FacingRight = step > 0; g.PetPosition += new System.Windows.Vector(step, 0); StepDistance += Math.Abs(step);
         } else if (item.Kind == ItemKind.House) {
             // Energy is capped at 94 before settling in the house.
             Memory.Energy = Math.Min(Memory.Energy, 94);
@@ -460,7 +460,7 @@ public sealed partial class HedgehogBrain {
                 item.InUse = true; g.FacingRight = true; Set(PetPose.CushionSit);
                 Emote = PetEmote.Happy; emoteUntil = g.Time + 3; g.Say(Dialogue.Pick(voice, Dialogue.CushionVisit), 5); g.Sound("purr");
             }
-            g.Boss = new(item.X, item.Floor(g.Ground) - 38);
+            g.PetPosition = new(item.X, item.Floor(g.Ground) - 38);
             // After 4 s the cushion visit ends with +5 joy and +8 hygiene, clamped to 0–100.
             if (PoseTime > 4) { item.InUse = false; Memory.Joy = Math.Clamp(Memory.Joy + 5, 0, 100); Memory.Hygiene = Math.Clamp(Memory.Hygiene + 8, 0, 100); TargetItem = null; Set(PetPose.Sniff); }
         } else if (RoyalWear.IsWearable(item.Kind)) return WearStep(g, item);
@@ -484,12 +484,12 @@ public sealed partial class HedgehogBrain {
                     : item.Kind == ItemKind.Fountain ? 4
                     : item.Kind is ItemKind.Apple or ItemKind.Strawberry ? 4.4
                     : item.Kind is ItemKind.FoodBowl or ItemKind.AutoFeeder ? 3.5 : 4;
-                g.FacingRight = item.X >= g.Boss.X;
+                g.FacingRight = item.X >= g.PetPosition.X;
                 // Recomputed after facing the item, since the side offset depends on facing.
                 foodBowlX = item.Kind is ItemKind.FoodBowl or ItemKind.AutoFeeder or ItemKind.Fountain ? item.X : item.X + (g.FacingRight ? -18 : 18);
-                g.Boss = new(foodBowlX, item.Floor(g.Ground) - 32);
+                g.PetPosition = new(foodBowlX, item.Floor(g.Ground) - 32);
                 if (drink) g.Sound("sip"); else g.EatingSound(); Set(eating);
-            } else g.Boss = new(foodBowlX, item.Floor(g.Ground) - 32);
+            } else g.PetPosition = new(foodBowlX, item.Floor(g.Ground) - 32);
             if (PoseTime > foodActionDuration) {
                 ItemKind finishedFood = item.Kind;
                 g.Room.Complete(CareAction.Fed, g, finishedFood, item.PlayerRequestedCare);
@@ -535,7 +535,7 @@ public sealed partial class HedgehogBrain {
     private void BeginFountainExit(Game g, PetItem fountain) {
         fountainExiting = true;
         fountainExitStartedAt = g.Time;
-        fountainExitStartX = g.Boss.X;
+        fountainExitStartX = g.PetPosition.X;
         double outward = g.FacingRight ? -1 : 1;
         // The exit moves 38 px behind the current facing, clamped with a 45 px margin.
         fountainExitTargetX = g.ClampPetX(fountain.X + outward * 38, fountain.Floor(g.Ground) - 32, 45);
@@ -553,9 +553,9 @@ public sealed partial class HedgehogBrain {
         // A 3 px arc peaks halfway through the hop.
         double hop = Math.Sin(Math.PI * t) * 3;
         g.FacingRight = fountainExitTargetX >= fountainExitStartX;
-        g.Boss = new(x, floor - 32 - hop);
+        g.PetPosition = new(x, floor - 32 - hop);
         if (t >= 1) {
-            g.Boss = new(fountainExitTargetX, floor - 32);
+            g.PetPosition = new(fountainExitTargetX, floor - 32);
             fountain.InUse = false; CompleteManualReaction(g, ItemKind.Fountain); TargetItem = null; fountainExiting = false; Set(PetPose.Sniff);
             // A backpack paused for the drink is picked back up once the exit ends.
             ResumePausedBackpack(g);

@@ -18,7 +18,7 @@ namespace JaldeVik
             if (backpackDuringCare && pausedBackpack is { } pausedPack)
             {
                 if (!g.Room.Items.Contains(pausedPack) || pausedPack.Dragging) { backpackDuringCare = false; pausedBackpack = null; }
-                else { pausedPack.X = g.Boss.X + (g.FacingRight ? -18 : 18); pausedPack.Y = g.Boss.Y + 32; pausedPack.InUse = true; pausedPack.Falling = false; }
+                else { pausedPack.X = g.PetPosition.X + (g.FacingRight ? -18 : 18); pausedPack.Y = g.PetPosition.Y + 32; pausedPack.InUse = true; pausedPack.Falling = false; }
             }
             Memory.EnsureNeeds();
             if (activeToy != null && !ToyActive) ClearToy();
@@ -52,7 +52,7 @@ namespace JaldeVik
                     // Moving the bed carries the sleeper by the same offset, so the pet stays on
                     // it when the bed is dragged along a floor.
                     var point = new Point(restingBed.X, restingBed.Floor(g.Ground));
-                    g.Boss += point - bedPosition;
+                    g.PetPosition += point - bedPosition;
                     bedPosition = point;
                 }
             }
@@ -231,13 +231,13 @@ namespace JaldeVik
             {
                 // While scared, the pet edges toward the cursor at 55 px/s until within 75 px. It
                 // then shows a heart and ends the scare early.
-                double delta = mouse.X - g.Boss.X;
+                double delta = mouse.X - g.PetPosition.X;
                 if (Math.Abs(delta) > 75)
                 {
                     double step = Math.Clamp(delta, -55.0 * dt, 55.0 * dt);
                     g.FacingRight = step > 0;
                     Set(PetPose.Follow);
-                    g.Boss += new Vector(step, 0);
+                    g.PetPosition += new Vector(step, 0);
                     StepDistance += Math.Abs(step);
                     return;
                 }
@@ -254,7 +254,7 @@ namespace JaldeVik
             if (g.Time >= nextDig && (Kind == CompanionKind.Hedgehog || Kind == CompanionKind.Owl || Kind == CompanionKind.Otter)) { Dig(g); return; }
             if (g.Time >= nextAmbientSound) { g.Sound("snuffle"); nextAmbientSound = g.Time + 38 + random.Next(55); }
             Compliment(g);
-            if (mouseRecent > 0 && (mouse - g.Boss).Length < 180)
+            if (mouseRecent > 0 && (mouse - g.PetPosition).Length < 180)
             {
                 nearJoyTick += dt;
                 // Staying within 180 px of a recently moved cursor adds 1 joy every HideLogStepUp
@@ -267,9 +267,9 @@ namespace JaldeVik
             if (g.Time >= nextHideLogVisit && TryHideLogInteraction(g)) return;
             if (!Memory.GraceActive && g.Time >= nextComfortVisit && TryComfortInteraction(g)) return;
             if (TryPassingInteraction(g)) return;
-            // Boss.Y sits 32 px above the ground. Off a platform, a gap of more than 6 px means
+            // PetPosition.Y sits 32 px above the ground. Off a platform, a gap of more than 6 px means
             // the pet is no longer standing on anything.
-            if (!platform.HasValue && Math.Abs(g.Boss.Y - (g.PetGroundAt(g.Boss) - 32)) > 6)
+            if (!platform.HasValue && Math.Abs(g.PetPosition.Y - (g.PetGroundAt(g.PetPosition) - 32)) > 6)
             {
                 // Interruptions cannot teleport a pet across a gap. Jump to its nearest supporting level,
                 // then choose the next exact ledge when the fall lands.
@@ -285,14 +285,14 @@ namespace JaldeVik
             double goal;
             if (enseco)
             {
-                var delta = mouse.X - g.Boss.X;
+                var delta = mouse.X - g.PetPosition.X;
                 // The pet stops 135 px short of the cursor. For example, with the cursor at 500
                 // and the pet at 200, the goal is 365. Within 135 px it holds still.
-                goal = Math.Abs(delta) > 135 ? mouse.X - Math.Sign(delta) * 135 : g.Boss.X;
+                goal = Math.Abs(delta) > 135 ? mouse.X - Math.Sign(delta) * 135 : g.PetPosition.X;
             }
             else
             {
-                if (Math.Abs(targetX - g.Boss.X) < 3)
+                if (Math.Abs(targetX - g.PetPosition.X) < 3)
                 {
                     if (Pose != PetPose.Sniff) Set(PetPose.Sniff);
                     // Animation poses are terminal-time scenes, not permanent room states.
@@ -301,11 +301,11 @@ namespace JaldeVik
                     if (PoseTime < 3) return;
                     // A new wander point keeps 60 px from each edge. The Max(1) keeps the range
                     // positive in areas narrower than 120 px.
-                    var bounds = g.PetAreaAt(g.Boss); targetX = bounds.Left + 60 + random.NextDouble() * Math.Max(1, bounds.Width - 120);
+                    var bounds = g.PetAreaAt(g.PetPosition); targetX = bounds.Left + 60 + random.NextDouble() * Math.Max(1, bounds.Width - 120);
                 }
                 goal = targetX;
             }
-            var wander = g.PetAreaAt(g.Boss);
+            var wander = g.PetAreaAt(g.PetPosition);
             // The goal stays 55 px inside the area, so the pet never walks into a wall edge. An
             // area narrower than 110 px holds the goal at its middle.
             double wanderMid = (wander.Left + wander.Right) / 2;
@@ -314,17 +314,17 @@ namespace JaldeVik
             double speed = baseSpeed * (g.Time < runUntil ? RunSpeedMultiplier : 1);
             // The step is limited by speed times dt. For example, at 42 px/s and dt 0.016 the pet
             // moves at most about 0.67 px per frame.
-            double step2 = Math.Clamp(goal - g.Boss.X, -dt * speed, dt * speed);
+            double step2 = Math.Clamp(goal - g.PetPosition.X, -dt * speed, dt * speed);
             if (Math.Abs(step2) > .01) { Set(Kind == CompanionKind.Treefrog ? PetPose.Climb : enseco ? PetPose.Follow : PetPose.Walk); g.FacingRight = step2 > 0; } else Set(PetPose.Sniff);
             if (Math.Abs(step2) > .01 && g.Time >= nextStepSound) { g.Sound("step"); nextStepSound = g.Time + (g.Time < runUntil ? .32 : .42); }
-            double nextX = g.Boss.X + step2;
-            double oldGround = g.Ground; nextX = g.ClampPetX(nextX, g.Boss.Y, 35);
-            g.Ground = g.PetGroundAt(new Point(nextX, g.Boss.Y));
+            double nextX = g.PetPosition.X + step2;
+            double oldGround = g.Ground; nextX = g.ClampPetX(nextX, g.PetPosition.Y, 35);
+            g.Ground = g.PetGroundAt(new Point(nextX, g.PetPosition.Y));
             // If the ground drops by more than 4 px, the pet falls instead of snapping down, so it
             // cannot step across a gap.
-            if (g.Ground > oldGround + 4) { g.Boss = new Point(nextX, g.Boss.Y); Fall(g); return; }
+            if (g.Ground > oldGround + 4) { g.PetPosition = new Point(nextX, g.PetPosition.Y); Fall(g); return; }
             // A moving treefrog hops up to 24 px above the ground line.
-            g.Boss = new Point(nextX, g.Ground - 32 - (Kind == CompanionKind.Treefrog && Math.Abs(step2) > .01 ? Math.Abs(Math.Sin(g.Time * 7)) * 24 : 0));
+            g.PetPosition = new Point(nextX, g.Ground - 32 - (Kind == CompanionKind.Treefrog && Math.Abs(step2) > .01 ? Math.Abs(Math.Sin(g.Time * 7)) * 24 : 0));
             StepDistance += Math.Abs(step2);
         }
         private void UpdateDream(Game g)
@@ -364,13 +364,13 @@ namespace JaldeVik
         private bool TryPassingInteraction(Game g)
         {
             var item = g.Room.Items.Where(i => !i.Dragging && !i.Falling && !i.InUse && IsPassingInteractionKind(i.Kind))
-                .Where(i => Math.Abs(i.X - g.Boss.X) < 62 && Math.Abs(i.Floor(g.Ground) - (g.Boss.Y + 32)) < 15)
-                .OrderBy(i => Math.Abs(i.X - g.Boss.X)).FirstOrDefault();
+                .Where(i => Math.Abs(i.X - g.PetPosition.X) < 62 && Math.Abs(i.Floor(g.Ground) - (g.PetPosition.Y + 32)) < 15)
+                .OrderBy(i => Math.Abs(i.X - g.PetPosition.X)).FirstOrDefault();
             if (item == null)
             {
                 // The last-passed memory resets only once every item is more than 100 px away.
                 // This stops the same item being rolled again while the pet lingers near it.
-                if (g.Room.Items.All(i => Math.Abs(i.X - g.Boss.X) > 100)) lastPassedItem = ""; return false;
+                if (g.Room.Items.All(i => Math.Abs(i.X - g.PetPosition.X) > 100)) lastPassedItem = ""; return false;
             }
             if (lastPassedItem == item.Id) return false;
             lastPassedItem = item.Id;
@@ -399,7 +399,7 @@ namespace JaldeVik
         {
             var log = g.Room.Items.Where(i => i.Kind == ItemKind.HideLog && !i.Dragging && !i.Falling && !i.InUse)
                 .Where(i => g.IsPetPointAllowed(new Point(i.X, i.Floor(g.Ground) - 1)))
-                .OrderBy(i => Math.Pow(i.X - g.Boss.X, 2) + Math.Pow(i.Floor(g.Ground) - (g.Boss.Y + 32), 2)).FirstOrDefault();
+                .OrderBy(i => Math.Pow(i.X - g.PetPosition.X, 2) + Math.Pow(i.Floor(g.Ground) - (g.PetPosition.Y + 32), 2)).FirstOrDefault();
             // With no reachable hide log, the search is retried after HideLogStepUp seconds.
             if (log == null) { nextHideLogVisit = g.Time + HideLogStepUp; return false; }
             GoTo(g, log);
@@ -432,7 +432,7 @@ namespace JaldeVik
                 .Where(i => i.Filled && !i.Dragging && !i.Falling && !i.InUse &&
                     g.IsPetPointAllowed(new Point(i.X, i.Floor(g.Ground) - 1)))
                 .OrderBy(i => i.Kind == ItemKind.Fountain ? 0 : 1)
-                .ThenBy(i => Math.Pow(i.X - g.Boss.X, 2) + Math.Pow(i.Floor(g.Ground) - (g.Boss.Y + 32), 2))
+                .ThenBy(i => Math.Pow(i.X - g.PetPosition.X, 2) + Math.Pow(i.Floor(g.Ground) - (g.PetPosition.Y + 32), 2))
                 .ThenBy(i => i.Kind == ItemKind.Water ? 0 : 1)
                 .FirstOrDefault();
             if (item == null) return false;
@@ -457,7 +457,7 @@ namespace JaldeVik
                 .Where(i => !i.Dragging && !i.Falling && !i.InUse && g.IsPetPointAllowed(new Point(i.X, i.Floor(g.Ground) - 1)))
                 .Where(i => i.Kind is not (ItemKind.FoodBowl or ItemKind.AutoFeeder) || i.Filled)
                 .Where(i => i.Kind != ItemKind.Plant || i.Variant < 11)
-                .OrderBy(i => Math.Pow(i.X - g.Boss.X, 2) + Math.Pow(i.Floor(g.Ground) - (g.Boss.Y + 32), 2))
+                .OrderBy(i => Math.Pow(i.X - g.PetPosition.X, 2) + Math.Pow(i.Floor(g.Ground) - (g.PetPosition.Y + 32), 2))
                 .ThenBy(i => i.Kind == ItemKind.Plant ? 1 : 0)
                 .FirstOrDefault();
             if (item == null) return false;

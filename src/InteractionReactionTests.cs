@@ -41,7 +41,7 @@ internal static class InteractionReactionTests
             Check(!cancelled.Pet.CompleteManualReaction(cancelled,ItemKind.Ball),"Cancelled requests do not leak a later reaction",checks);
             // The plush is used, then a drink is started during the 55-frame carry; the loop waits
             // up to 300 frames for the pet to head back to the plush.
-            var carried=Make();var plush=new PetItem{Kind=ItemKind.Plush,X=600,Y=760};carried.Room.Items.Add(plush);carried.Room.Use(plush,carried);Run(carried,55);var drink=new PetItem{Kind=ItemKind.Water,X=carried.Boss.X,Y=760,Filled=true};carried.Room.Items.Add(drink);carried.Room.Use(drink,carried);for(var i=0;i<300&&carried.Pet.TargetItem!=plush;i++)Run(carried,1);
+            var carried=Make();var plush=new PetItem{Kind=ItemKind.Plush,X=600,Y=760};carried.Room.Items.Add(plush);carried.Room.Use(plush,carried);Run(carried,55);var drink=new PetItem{Kind=ItemKind.Water,X=carried.PetPosition.X,Y=760,Filled=true};carried.Room.Items.Add(drink);carried.Room.Use(drink,carried);for(var i=0;i<300&&carried.Pet.TargetItem!=plush;i++)Run(carried,1);
             Check(carried.Pet.RemoveBackpack(carried)&&InteractionDialogue.Banks[ItemKind.Plush].Contains(carried.Message),"Carried teddy retains its manual completion through a drink break",checks);
             foreach(var scale in new[]{.75,1.0,1.75})
             {
@@ -52,14 +52,14 @@ internal static class InteractionReactionTests
                 // the house bed; a rename breaks this at run time.
                 typeof(HedgehogBrain).GetMethod("SettleInBed",BindingFlags.Instance|BindingFlags.NonPublic)!.Invoke(sleeper.Pet,new object[]{sleeper,deed,true});Run(sleeper,24);
                 sleeper.Pet.Pet(sleeper);Check(sleeper.Pet.Pose==PetPose.Wake,"Click wakes house sleeper",checks);
-                var exitX=sleeper.Boss.X;var walking=false;var longest=0.0;
+                var exitX=sleeper.PetPosition.X;var walking=false;var longest=0.0;
                 // The loop ends early once the pose leaves Wake, so the exit is sampled for at
                 // most 70 frames (3.5 s).
                 for(var frame=0;frame<70&&sleeper.Pet.Pose==PetPose.Wake;frame++)
                 {
                     // The largest single-frame step has to stay under 12 to count as a continuous
                     // walk instead of a jump.
-                    Run(sleeper,1);walking|=sleeper.Pet.HouseExiting;longest=Math.Max(longest,Math.Abs(sleeper.Boss.X-exitX));exitX=sleeper.Boss.X;
+                    Run(sleeper,1);walking|=sleeper.Pet.HouseExiting;longest=Math.Max(longest,Math.Abs(sleeper.PetPosition.X-exitX));exitX=sleeper.PetPosition.X;
                     // Snapshots are saved only at scale 1, and only on these frames, which gives
                     // eight PNGs per run.
                     if(scale==1.0&&new[]{0,15,31,39,47,55,63}.Contains(frame))
@@ -72,13 +72,13 @@ internal static class InteractionReactionTests
                         using var file=File.Create(Path.Combine(directory,$"house-{frame:00}.png"));encoder.Save(file);
                     }
                 }
-                Check(walking&&longest<12&&Math.Abs(sleeper.Boss.X-deed.X)>30,$"House exit walks continuously at scale {scale}",checks);
+                Check(walking&&longest<12&&Math.Abs(sleeper.PetPosition.X-deed.X)>30,$"House exit walks continuously at scale {scale}",checks);
                 Check(sleeper.Pet.RestingBedForRender==null&&sleeper.Pet.Pose!=PetPose.Wake,"House exit finishes normally",checks);
                 Check(InteractionDialogue.Banks[ItemKind.House].Contains(sleeper.Message),"Manual house visit speaks after leaving",checks);
             }
             // Restores the default scale before the fall checks, which assume scale 1.
             PixelV2Assets.UserScale=1;
-            var fall=Make();fall.Boss=new Point(600,200);fall.Pet.Memory.Joy=100;fall.Pet.Fall(fall);Run(fall,30);
+            var fall=Make();fall.PetPosition=new Point(600,200);fall.Pet.Memory.Joy=100;fall.Pet.Fall(fall);Run(fall,30);
             Check(fall.Message=="ow"&&fall.Pet.Memory.Joy<100,"Joy-losing fall says ow",checks);
             var roll=Make();var weee=0;var set=typeof(HedgehogBrain).GetMethod("Set",BindingFlags.Instance|BindingFlags.NonPublic)!;var platformField=typeof(HedgehogBrain).GetField("platform",BindingFlags.Instance|BindingFlags.NonPublic)!;
             // Each pass resets the pose and the platform through reflection, so every one of the
@@ -101,7 +101,7 @@ internal static class InteractionReactionTests
 
     internal static Game Make()
     {
-        var game=new Game(315);game.Resize(1200,800,760);game.Companion();game.Room.Items.Clear();game.Boss=new Point(600,728);
+        var game=new Game(315);game.Resize(1200,800,760);game.Companion();game.Room.Items.Clear();game.PetPosition=new Point(600,728);
         // Sets the bond to the level-40 threshold and fills energy, thirst and hunger, so needs do
         // not interrupt a scripted reaction.
         game.Pet.Memory.BondPoints=PetMemory.Threshold(40);game.Pet.Memory.FriendshipVersion=1;

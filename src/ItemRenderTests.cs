@@ -50,7 +50,7 @@ internal static class ItemRenderTests
         var game = new Game(1414);
         game.Resize(400, 180, 180);
         game.Companion();
-        game.Boss = new(200, 148);
+        game.PetPosition = new(200, 148);
         game.Pet.BeginTogether("Water break", game);
         // Forty steps of 0.05 advance the scene by two seconds before it is drawn.
         for (int i = 0; i < 40; i++) game.Update(0.05, default);

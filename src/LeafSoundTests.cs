@@ -61,7 +61,7 @@ internal static class LeafSoundTests
             for(var second=1;second<=3;second++)
             {
                 asleepGame.Pet.CancelItem();
-                asleepGame.Boss=new System.Windows.Point(420,728);
+                asleepGame.PetPosition=new System.Windows.Point(420,728);
                 SatisfyLeafWants(asleepGame,food,true,checks);
                 // The third visit is not ticked here, so its resting phase is examined below.
                 if(second<3)for(var frames=0;frames<250&&asleepGame.Pet.ToyActive;frames++)Tick(asleepGame);
@@ -146,7 +146,7 @@ internal static class LeafSoundTests
     {
         // The fixed seed keeps every scene reproducible.
         var g=new Game(482_874);g.Resize(1200,800,760);g.Companion();
-        g.Room.Items.Clear();g.Boss=new System.Windows.Point(right?780:420,728);
+        g.Room.Items.Clear();g.PetPosition=new System.Windows.Point(right?780:420,728);
         // Bond is set to the level-50 threshold and all needs to 100, so the pet is free to use
         // toys.
         g.Pet.Memory.BondPoints=PetMemory.Threshold(50);g.Pet.Memory.FriendshipVersion=1;

@@ -31,7 +31,7 @@ internal static class LedgeRoomTests
             var tooHigh=HedgeScene();
             // A ledge at y 70 sits under 100 px from the ceiling, so it must be rejected.
             tooHigh.Room.Platforms.Add(new WindowPlatform(1,new System.Windows.Rect(200,70,500,400),"",""));
-            tooHigh.Boss=new System.Windows.Point(400,20);tooHigh.Pet.Fall(tooHigh);
+            tooHigh.PetPosition=new System.Windows.Point(400,20);tooHigh.Pet.Fall(tooHigh);
             for(var i=0;i<40;i++)tooHigh.Update(.05,new());
             Assert(tooHigh.Pet.SupportId!=1,"Dropping Hazel above a cramped restored window never catches its ledge",checks);
 
@@ -54,14 +54,14 @@ internal static class LedgeRoomTests
             // on the floor.
             roomy.Room.Platforms[0]=new WindowPlatform(3,new System.Windows.Rect(200,50,600,400),"","");
             for(var frames=0;frames<600&&roomy.Pet.Burrowing;frames++)roomy.Update(.05,new System.Windows.Point());
-            Assert(roomy.Pet.SupportId==0&&roomy.Boss.Y>600,
+            Assert(roomy.Pet.SupportId==0&&roomy.PetPosition.Y>600,
                 "Moving the destination near the ceiling during travel returns Hazel to the floor",checks);
             // A window narrower than 92 px has overlapping 46 px margins; bell play there must
             // still keep Hazel on it.
             var narrow=HedgeScene();
             var slim=new WindowPlatform(4,new System.Windows.Rect(500,500,60,300),"","");
             narrow.Room.Platforms.Add(slim);
-            narrow.Boss=new System.Windows.Point(530,300);narrow.Pet.Fall(narrow);
+            narrow.PetPosition=new System.Windows.Point(530,300);narrow.Pet.Fall(narrow);
             for(var i=0;i<60&&narrow.Pet.SupportId!=4;i++)narrow.Update(.05,new());
             var bell=new PetItem{Kind=ItemKind.Jingle,X=535,Y=500,SupportId=4,LastSupport=slim.Bounds};
             narrow.Room.Items.Add(bell);narrow.Room.Use(bell,narrow);
@@ -91,6 +91,6 @@ internal static class LedgeRoomTests
         // than from y 0.
         g.SetWorkAreas(new[]{new System.Windows.Rect(0,0,1000,800),new System.Windows.Rect(1100,top,1000,800)});
         g.SetPetWorkAreas(g.WorkAreas.ToArray());
-        g.Boss=new System.Windows.Point(400,768);g.Ground=800;return g;
+        g.PetPosition=new System.Windows.Point(400,768);g.Ground=800;return g;
     }
 }

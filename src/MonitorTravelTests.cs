@@ -14,13 +14,13 @@ static class MonitorTravelTests
    check(game.Pet.TryMonitorVisit(game),$"Idle roaming selects another monitor: {areas[1]}");
    // Travel is bounded at 800 steps of 0.05 so a stuck burrow ends the loop.
    for(int i=0;i<800 && game.Pet.Burrowing;i++) game.Update(.05,default);
-   check(!game.Pet.Burrowing && game.PetAreaAt(game.Boss)==areas[1],"Roaming finishes on the other selected monitor");
+   check(!game.Pet.Burrowing && game.PetAreaAt(game.PetPosition)==areas[1],"Roaming finishes on the other selected monitor");
    check(!game.Pet.TryMonitorVisit(game),"A cooldown prevents repeated immediate monitor hopping");
 
    var water=Setup(areas); var bowl=water.Room.Spawn(ItemKind.Water,water); bowl.X=areas[1].Left+350; bowl.Y=areas[1].Bottom; bowl.Falling=false; bowl.Filled=true;
    water.Pet.Memory.Thirst=10; check(water.Pet.TrySeekDrinkForTest(water) && water.Pet.Burrowing,"Thirst autonomously routes to a drink on another selected monitor");
    for(int i=0;i<1100;i++) water.Update(.05,default);
-   check(water.PetAreaAt(water.Boss)==areas[1] && water.Pet.Memory.Thirst>10,"Hazel arrives and drinks across monitor boundaries");
+   check(water.PetAreaAt(water.PetPosition)==areas[1] && water.Pet.Memory.Thirst>10,"Hazel arrives and drinks across monitor boundaries");
 
    var vacuum=Setup(areas); var robot=vacuum.Room.Spawn(ItemKind.Roomba,vacuum); var dock=vacuum.Room.DockFor(robot); robot.X=dock.X=areas[0].Left+300; robot.Y=dock.Y=areas[0].Bottom;
    var poop=new PetItem{Kind=ItemKind.Poop,X=areas[1].Left+300,Y=areas[1].Bottom}; var puddle=new PetItem{Kind=ItemKind.Puddle,X=areas[1].Left+500,Y=areas[1].Bottom}; vacuum.Room.Items.Add(poop); vacuum.Room.Items.Add(puddle);
@@ -47,7 +47,7 @@ static class MonitorTravelTests
   // monitor.
   var decisionDuringTravel=Setup(layouts[0]); decisionDuringTravel.Time=61; decisionDuringTravel.Pet.TryMonitorVisit(decisionDuringTravel); decisionDuringTravel.SetPetWorkAreas(new[]{layouts[0][0]});
   for(int i=0;i<800 && decisionDuringTravel.Pet.Burrowing;i++) decisionDuringTravel.Update(.05,default);
-  check(decisionDuringTravel.IsPetPointAllowed(decisionDuringTravel.Boss) && decisionDuringTravel.PetAreaAt(decisionDuringTravel.Boss)==layouts[0][0],"Deselecting the destination during travel keeps arrival on an allowed monitor");
+  check(decisionDuringTravel.IsPetPointAllowed(decisionDuringTravel.PetPosition) && decisionDuringTravel.PetAreaAt(decisionDuringTravel.PetPosition)==layouts[0][0],"Deselecting the destination during travel keeps arrival on an allowed monitor");
 
   var napPriority=Setup(layouts[0]); napPriority.Pet.Nap(napPriority,false,true); napPriority.Time=61;
   check(!napPriority.Pet.TryMonitorVisit(napPriority) && napPriority.Pet.Asleep,"Monitor roaming does not interrupt requested naps");
@@ -57,6 +57,6 @@ static class MonitorTravelTests
   // A fixed seed and cleared items keep runs repeatable; needs at 90 keep the pet from acting on
   // its own needs during the checks.
   var game=new Game(9471); game.Resize(3000,2200,2160); game.Companion(); game.Room.Items.Clear(); game.SetWorkAreas(areas); game.SetPetWorkAreas(areas);
-  game.Boss=new Point(areas[0].Left+400,areas[0].Bottom-32); game.Ground=areas[0].Bottom; game.Pet.Memory.Hunger=game.Pet.Memory.Thirst=game.Pet.Memory.Energy=90; game.Pet.FollowMouse=false; return game;
+  game.PetPosition=new Point(areas[0].Left+400,areas[0].Bottom-32); game.Ground=areas[0].Bottom; game.Pet.Memory.Hunger=game.Pet.Memory.Thirst=game.Pet.Memory.Energy=90; game.Pet.FollowMouse=false; return game;
  }
 }

@@ -123,7 +123,7 @@ internal static class NewToyArt
                 new RectangleGeometry(new Rect(-100000, -100000, 200000, 200000)),
                 LeafOcclusion(item, g.Ground, pet.ToyNesting)));
         }
-        HedgehogArt.Draw(d, g.Boss + new Vector(0, 32), .7 * scale, pet.ToyRenderPose, g.Time, pet.PoseTime,
+        HedgehogArt.Draw(d, g.PetPosition + new Vector(0, 32), .7 * scale, pet.ToyRenderPose, g.Time, pet.PoseTime,
             g.FacingRight, pet.StepDistance);
         if (isLeaf) d.Pop();
         // Between toy ages 6.7 and 9.5 a leaf bit rides on the pet, dropping from age 8.5 with a
@@ -133,8 +133,8 @@ internal static class NewToyArt
             var fall = Math.Clamp(pet.ToyAge - 8.5, 0, 1);
             var leafBit = new CroppedBitmap(Leaf, new Int32Rect(0, 31, 15, 12));
             d.DrawImage(leafBit, new Rect(
-                g.Boss.X + (pet.ToyDirectionForRender > 0 ? -15 : 5) * scale,
-                g.Boss.Y + 32 - 33 * scale + Math.Min(27, fall * fall * 45) * scale,
+                g.PetPosition.X + (pet.ToyDirectionForRender > 0 ? -15 : 5) * scale,
+                g.PetPosition.Y + 32 - 33 * scale + Math.Min(27, fall * fall * 45) * scale,
                 10 * scale, 8 * scale));
         }
     }

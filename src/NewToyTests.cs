@@ -83,11 +83,11 @@ internal static class NewToyTests
                         // during the session.
                         belt |= item.ToyPhase > phase;
                         phase = item.ToyPhase;
-                        Expect(double.IsFinite(g.Boss.X) && double.IsFinite(g.Boss.Y), "Finite position", ref checks);
+                        Expect(double.IsFinite(g.PetPosition.X) && double.IsFinite(g.PetPosition.Y), "Finite position", ref checks);
                     }
                     Expect(completed && g.Pet.TargetItem == null && !item.InUse,
                         kind + " completes at scale " + scale, ref checks);
-                    Expect(Math.Abs(g.Boss.Y - 728) < .01, kind + " exits onto floor", ref checks);
+                    Expect(Math.Abs(g.PetPosition.Y - 728) < .01, kind + " exits onto floor", ref checks);
                     if (kind == ItemKind.WalkingPad)
                     {
                         Expect(belt && item.ToyPhase == 0, "Belt moves only in session and resets on completion", ref checks);
@@ -176,7 +176,7 @@ internal static class NewToyTests
                 var g = Tiny();
                 // The pet is placed left of the toy before rendering so both appear in the saved
                 // image.
-                g.Boss = new Point(470, 728);
+                g.PetPosition = new Point(470, 728);
                 var item = new PetItem { Kind = kind, X = 600, Y = 760 };
                 g.Room.Items.Add(item);
                 g.Room.Use(item, g);

@@ -96,8 +96,8 @@ public sealed class Overlay : Window {
 		Rect workArea = SystemParameters.WorkArea;
 		game.Resize(Width, Height, workArea.Bottom - Top);
 		game.SetWorkAreas([new Rect(workArea.Left - Left, workArea.Top - Top, workArea.Width, workArea.Height)]);
-		game.Boss = new Point(workArea.Left - Left + workArea.Width * 0.7, game.Ground - 32);
-		game.Ground = game.GroundAt(game.Boss);
+		game.PetPosition = new Point(workArea.Left - Left + workArea.Width * 0.7, game.Ground - 32);
+		game.Ground = game.GroundAt(game.PetPosition);
 		SourceInitialized += (_, _) => AttachNativeWindow();
 		MouseLeftButtonDown += (_, e) => {
 			if (game.Mode is Mode.Victory or Mode.Defeat) {
@@ -323,7 +323,7 @@ public sealed class Overlay : Window {
 		}
 		// After a desktop change the pet position is clamped back inside the allowed areas so it
 		// cannot be left off-screen.
-		game.Boss = game.ClampPetPoint(game.Boss, 45, 40, 32);
+		game.PetPosition = game.ClampPetPoint(game.PetPosition, 45, 40, 32);
 	}
 
 	private void RefreshMonitorAreas() {
@@ -380,7 +380,7 @@ public sealed class Overlay : Window {
 		view.SetHiddenRegions(regions);
 		// This is the same box around the pet that SyncQuestion tests, so the question bubble
 		// hides whenever that area is covered.
-		if (questionWindow != null && RegionCovered(new Rect(game.Boss.X - 42, game.Boss.Y - 80, 84, 120))) {
+		if (questionWindow != null && RegionCovered(new Rect(game.PetPosition.X - 42, game.PetPosition.Y - 80, 84, 120))) {
 			questionWindow.Hide();
 		}
 	}
@@ -517,9 +517,9 @@ public sealed class Overlay : Window {
 			bool hedgehog = game.Pet.Kind == CompanionKind.Hedgehog;
 			double scale = hedgehog ? PixelV2Assets.UserScale : 1;
 			if (!hedgehog) {
-				return new Rect(game.Boss.X - 39, game.Boss.Y - 37, 82, 75);
+				return new Rect(game.PetPosition.X - 39, game.PetPosition.Y - 37, 82, 75);
 			}
-			return new Rect(game.Boss.X - 31 * scale, game.Boss.Y + 32 - 52 * scale, 63 * scale, 54 * scale);
+			return new Rect(game.PetPosition.X - 31 * scale, game.PetPosition.Y + 32 - 52 * scale, 63 * scale, 54 * scale);
 		}
 		// Outside active companion mode every input window is suspended but kept, so its drag
 		// state and handlers are reused later.
@@ -538,7 +538,7 @@ public sealed class Overlay : Window {
 			petInput = new InteractionWindow(this, "Click to pet · drag to carry · release a quick motion to toss safely",
 				() => game.Pet.Pet(game),
 				p => {
-					offset = game.Boss - p;
+					offset = game.PetPosition - p;
 					lastPointer = p;
 					lastDragTime = game.Time;
 					toss = default;
@@ -577,7 +577,7 @@ public sealed class Overlay : Window {
 		// belongs to the teddy's own window.
 		if (game.Pet.WornTeddy != null) {
 			double half = petBounds.Width / 2;
-			petBounds = new Rect(game.FacingRight ? game.Boss.X : petBounds.Left, petBounds.Top, half, petBounds.Height);
+			petBounds = new Rect(game.FacingRight ? game.PetPosition.X : petBounds.Left, petBounds.Top, half, petBounds.Height);
 		}
 		if (game.Pet.SpinDashActive || game.Pet.TogetherActive) {
 			petInput.Suspend();
@@ -609,7 +609,7 @@ public sealed class Overlay : Window {
 			if (item.Kind is not (ItemKind.Roomba or ItemKind.RoombaDock)) {
 				item.X = Math.Clamp(item.X, 55, game.Width - 55);
 				if (!item.Y.HasValue) {
-					item.Y = game.GroundAt(new Point(item.X, game.Boss.Y));
+					item.Y = game.GroundAt(new Point(item.X, game.PetPosition.Y));
 				}
 				if (item.Y.HasValue) {
 					item.Y = double.IsFinite(item.Y.Value) ? Math.Clamp(item.Y.Value, 80, game.Height - 8) : game.Ground;
@@ -701,7 +701,7 @@ public sealed class Overlay : Window {
 					input.Suspend();
 				} else {
 					double scale = PixelV2Assets.UserScale;
-					Rect teddyBounds = new(game.Boss.X + (game.FacingRight ? -31 : 1) * scale, game.Boss.Y + 32 - 52 * scale, 30 * scale, 35 * scale);
+					Rect teddyBounds = new(game.PetPosition.X + (game.FacingRight ? -31 : 1) * scale, game.PetPosition.Y + 32 - 52 * scale, 30 * scale, 35 * scale);
 					if (RegionCovered(teddyBounds)) {
 						input.Suspend();
 					} else {
@@ -730,7 +730,7 @@ public sealed class Overlay : Window {
 	/// companion mode, under a maximised window, or no question is pending.
 	/// </summary>
 	private void SyncQuestion() {
-		if (!Active || game.Mode != Mode.Companion || RegionCovered(new Rect(game.Boss.X - 42, game.Boss.Y - 80, 84, 120)) || !game.Conversation.Waiting(game.Pet.Memory)) {
+		if (!Active || game.Mode != Mode.Companion || RegionCovered(new Rect(game.PetPosition.X - 42, game.PetPosition.Y - 80, 84, 120)) || !game.Conversation.Waiting(game.Pet.Memory)) {
 			questionWindow?.Hide();
 			return;
 		}
@@ -739,7 +739,7 @@ public sealed class Overlay : Window {
 			GameStateChanged?.Invoke();
 		});
 		questionWindow.Sync();
-		questionWindow.Place(game.Boss);
+		questionWindow.Place(game.PetPosition);
 	}
 
 	/// <summary>
@@ -789,10 +789,10 @@ public sealed class Overlay : Window {
 		bool independentInput = petInput != null && petInput.IsVisible && petInput.Width < 100 && petInput.IndependentTopLevelForTest && IsClickThrough;
 		Check(independentInput, $"Pet has an independent topmost input window while desktop renderer stays click-through (active={Active}, hotkeys={HotkeyProblem}, input={petInput != null}, visible={petInput?.IsVisible}, width={petInput?.Width}, clickThrough={IsClickThrough})");
 
-		Point start = game.Boss;
+		Point start = game.PetPosition;
 		petInput!.PressForTest(start);
 		petInput.MovePointer(start + new Vector(80, -100));
-		bool dragged = game.Pet.Held && petInput.DragActive && (game.Boss - start).Length > 50;
+		bool dragged = game.Pet.Held && petInput.DragActive && (game.PetPosition - start).Length > 50;
 		Check(dragged, "Drag handlers pick up and move Hazel without taking keyboard focus");
 		DeactivatePet();
 		Check(!petInput.IsVisible && !petInput.IsMouseCaptured && !petInput.DragActive && !game.Pet.Held, "The Hide friend control hides the input window and releases an active drag");
@@ -802,9 +802,9 @@ public sealed class Overlay : Window {
 		petInput.TapForTest();
 		Check(game.Room.Diary.Has(CareAction.Petted, CareDiary.Today), "A short click routes through the petting handler");
 
-		PetItem teddy = game.Room.DeployAt(ItemKind.Plush, game, new Point(game.Boss.X, game.Boss.Y + 32));
-		teddy.X = game.Boss.X;
-		teddy.Y = game.Boss.Y + 32;
+		PetItem teddy = game.Room.DeployAt(ItemKind.Plush, game, new Point(game.PetPosition.X, game.PetPosition.Y + 32));
+		teddy.X = game.PetPosition.X;
+		teddy.Y = game.PetPosition.Y + 32;
 		game.Pet.WearPlushForUiTest(game, teddy);
 		game.Pet.Memory.Joy = 40;
 		SyncInteractions();

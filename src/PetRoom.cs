@@ -137,7 +137,7 @@ public sealed class PetRoom
         // One cleaner per room; asking again returns the existing one. The dock goes at the sample
         // point nearest the pet with nothing within 120 px, otherwise 125 px to the pet's right.
         // Clamp throws on a monitor narrower than 140 px.
-        if(kind==ItemKind.Roomba){var existing=Items.FirstOrDefault(i=>i.Kind==ItemKind.Roomba);if(existing!=null)return existing;var home=g.PetAreaAt(g.Boss);var cx=Enumerable.Range(0,15).Select(i=>home.Left+70+i*Math.Max(1,home.Width-140)/14).OrderBy(x=>Math.Abs(x-g.Boss.X));var x=Math.Clamp(g.Boss.X+125,home.Left+70,home.Right-70);var dx=cx.FirstOrDefault(x=>Items.All(i=>Math.Abs(i.X-x)>120),x);var dock=new PetItem{Kind=ItemKind.RoombaDock,X=dx,Y=home.Bottom,Label="cleaner",Filled=false};var cleaner=new PetItem{Kind=ItemKind.Roomba,X=dx,Y=home.Bottom,DockId=dock.Id,CleanerMode=CleanerMode.Docked,Powered=false,Filled=false,DirectionChangeIn=NextCleanerDirectionDelay(voice.NextDouble())};dock.Label=cleaner.Id;Items.Add(dock);Items.Add(cleaner);AlignCleanerToDock(cleaner,dock);Changed?.Invoke();return cleaner;}
+        if(kind==ItemKind.Roomba){var existing=Items.FirstOrDefault(i=>i.Kind==ItemKind.Roomba);if(existing!=null)return existing;var home=g.PetAreaAt(g.PetPosition);var cx=Enumerable.Range(0,15).Select(i=>home.Left+70+i*Math.Max(1,home.Width-140)/14).OrderBy(x=>Math.Abs(x-g.PetPosition.X));var x=Math.Clamp(g.PetPosition.X+125,home.Left+70,home.Right-70);var dx=cx.FirstOrDefault(x=>Items.All(i=>Math.Abs(i.X-x)>120),x);var dock=new PetItem{Kind=ItemKind.RoombaDock,X=dx,Y=home.Bottom,Label="cleaner",Filled=false};var cleaner=new PetItem{Kind=ItemKind.Roomba,X=dx,Y=home.Bottom,DockId=dock.Id,CleanerMode=CleanerMode.Docked,Powered=false,Filled=false,DirectionChangeIn=NextCleanerDirectionDelay(voice.NextDouble())};dock.Label=cleaner.Id;Items.Add(dock);Items.Add(cleaner);AlignCleanerToDock(cleaner,dock);Changed?.Invoke();return cleaner;}
         // Every kind is one per room. Asking again returns the existing item, and drinks are
         // refilled.
         var existingSingleton=Items.FirstOrDefault(i=>i.Kind==kind);if(existingSingleton!=null && kind is ItemKind.Water or ItemKind.Coffee)
@@ -148,7 +148,7 @@ public sealed class PetRoom
             var startX=Enumerable.Range(0,15).Select(i=>55+i*(g.Width-110)/14);
             // Fifteen evenly spaced slots from 55 to Width-55, nearest the pet first. The first
             // slot with no item within 105 px wins.
-            var x=startX.OrderBy(x=>Math.Abs(x-g.Boss.X)).FirstOrDefault(x=>Items.All(i=>Math.Abs(i.X-x)>105),Math.Clamp(g.Boss.X+110,55,g.Width-55));
+            var x=startX.OrderBy(x=>Math.Abs(x-g.PetPosition.X)).FirstOrDefault(x=>Items.All(i=>Math.Abs(i.X-x)>105),Math.Clamp(g.PetPosition.X+110,55,g.Width-55));
             // Food bowls start out empty.
             item=new PetItem{Kind=kind,X=x,Y=g.Ground,Filled=kind!=ItemKind.FoodBowl};
             if(kind==ItemKind.AutoFeeder){item.FeederUses=0;item.Servings=0;item.NextDispenseAt=item.DispenseUntil=0;}
@@ -162,7 +162,7 @@ public sealed class PetRoom
         // Negative FallVelocity is upward, so a new ball pops up while the pet is sent after it.
         if(kind==ItemKind.Ball){item.Falling=true;item.FallVelocity=-330;item.VelocityX=0;g.Pet.GoTo(g,item);g.Sound("bounce");}
         else if(kind==ItemKind.Bed && g.Pet.Memory.Energy<25)g.Pet.GoTo(g,item);
-        else if(kind==ItemKind.Apple && Math.Abs(item.X-g.Boss.X)<=150)g.Pet.GoTo(g,item);
+        else if(kind==ItemKind.Apple && Math.Abs(item.X-g.PetPosition.X)<=150)g.Pet.GoTo(g,item);
         else if(kind==ItemKind.Plant && !g.Pet.Asleep)g.Say(Dialogue.Pick(voice,Dialogue.Plant),5,false);
         else if(kind==ItemKind.TrashBin)g.Say(Dialogue.Pick(voice,Dialogue.Bin),5,false);
         return item;
@@ -211,7 +211,7 @@ public sealed class PetRoom
         if(kind==ItemKind.Ball){item.Falling=true;item.FallVelocity=40;}
         if(kind==ItemKind.Apple)
         {
-            if(Math.Abs(item.X-g.Boss.X)<=150)g.Pet.GoTo(g,item);
+            if(Math.Abs(item.X-g.PetPosition.X)<=150)g.Pet.GoTo(g,item);
             else if(ReferenceEquals(g.Pet.TargetItem,item))g.Pet.CancelItem();
         }
         if(kind==ItemKind.Snack)
@@ -230,8 +230,8 @@ public sealed class PetRoom
                 return item;
             }
         }
-        // Boss.Y+32 is the pet's floor line, the same level messes and tucked blankets use.
-        if(kind==ItemKind.Coffee && item.Filled && Math.Abs(item.X-g.Boss.X)<115 && Math.Abs(item.Floor(g.Ground)-(g.Boss.Y+32))<90)g.Pet.SmellCoffee(g,item);
+        // PetPosition.Y+32 is the pet's floor line, the same level messes and tucked blankets use.
+        if(kind==ItemKind.Coffee && item.Filled && Math.Abs(item.X-g.PetPosition.X)<115 && Math.Abs(item.Floor(g.Ground)-(g.PetPosition.Y+32))<90)g.Pet.SmellCoffee(g,item);
         Changed?.Invoke();return item;
     }
     public void Remove(PetItem item,Game g)
@@ -287,7 +287,7 @@ public sealed class PetRoom
             // A tired pet will not play fetch.
             if(g.Pet.Memory.Energy<=0)return;
             item.SupportId=0;item.Falling=true;item.FallVelocity=-145;item.VelocityX=0;
-            g.Pet.ChaseBall(g,item,new Vector(item.X<g.Boss.X?-80:80,-145));g.Sound("bounce");
+            g.Pet.ChaseBall(g,item,new Vector(item.X<g.PetPosition.X?-80:80,-145));g.Sound("bounce");
         }
         else if(item.Kind==ItemKind.Mop)g.Say(SpongeResponse(item),4,false);
         else if(item.Kind==ItemKind.Roomba)ToggleCleaner(item,g);
@@ -390,7 +390,7 @@ public sealed class PetRoom
         if(item.Kind==ItemKind.TrashLid)
         {var bin=BinFor(item);if(bin!=null && Math.Abs(bin.X-item.X)<58 && item.Floor(g.Ground)<=bin.Floor(g.Ground)+65)
         {bin.Filled=true;AttachLid(bin,item);g.Say(Dialogue.Pick(voice,bin.Variant>0?Dialogue.BinCloseFull:Dialogue.BinCloseEmpty),4,false);g.Sound("clean");Changed?.Invoke();return;}}
-        if(item.Kind==ItemKind.Apple && Math.Abs(item.X-g.Boss.X)<=120 && Math.Abs(item.Floor(g.Ground)-(g.Boss.Y+32))<90)g.Pet.GoTo(g,item);
+        if(item.Kind==ItemKind.Apple && Math.Abs(item.X-g.PetPosition.X)<=120 && Math.Abs(item.Floor(g.Ground)-(g.PetPosition.Y+32))<90)g.Pet.GoTo(g,item);
         if(item.Kind==ItemKind.Snack)
         {
             // The snack must land within 76 px sideways and 85 px vertically of the dish.
@@ -431,15 +431,15 @@ public sealed class PetRoom
         }
         // Tucking needs the pet asleep and the blanket within 92 px sideways and 85 px vertically.
         // The blanket then moves with the pet's support.
-        if(item.Kind==ItemKind.Blanket && g.Pet.Asleep && Math.Abs(item.X-g.Boss.X)<92 && Math.Abs(item.Floor(g.Ground)-(g.Boss.Y+32))<85)
+        if(item.Kind==ItemKind.Blanket && g.Pet.Asleep && Math.Abs(item.X-g.PetPosition.X)<92 && Math.Abs(item.Floor(g.Ground)-(g.PetPosition.Y+32))<85)
         {
-            item.Variant=1;item.BeingDraggedByPet=false;item.Cloth=null;item.TuckStartedAt=g.Time;item.X=g.Boss.X;item.Y=g.Boss.Y+32;
+            item.Variant=1;item.BeingDraggedByPet=false;item.Cloth=null;item.TuckStartedAt=g.Time;item.X=g.PetPosition.X;item.Y=g.PetPosition.Y+32;
             item.Falling=false;item.FallVelocity=item.VelocityX=0;item.SupportId=g.Pet.SupportId;
             // Platform Id 0 stands for no platform, so real platforms need nonzero ids.
             if(item.SupportId!=0){var p=Platforms.FirstOrDefault(p=>p.Id==item.SupportId);if(p.Id!=0)item.LastSupport=p.Bounds;}
             g.Say(Dialogue.Pick(voice,Dialogue.BlanketTuck),5,false);g.Sound("purr");HeartsUntil=g.Time+3;Changed?.Invoke();return;
         }
-        if(item.Kind==ItemKind.Coffee && item.Filled && Math.Abs(item.X-g.Boss.X)<115 && Math.Abs(item.Floor(g.Ground)-(g.Boss.Y+32))<90)g.Pet.SmellCoffee(g,item);
+        if(item.Kind==ItemKind.Coffee && item.Filled && Math.Abs(item.X-g.PetPosition.X)<115 && Math.Abs(item.Floor(g.Ground)-(g.PetPosition.Y+32))<90)g.Pet.SmellCoffee(g,item);
         Changed?.Invoke();
     }
 
@@ -844,7 +844,7 @@ public sealed class PetRoom
             if(g.Pet.Asleep || g.Pet.KeepingTuckedBlanket(blanket))
             {
                 // While tucked, the blanket follows the pet every frame and ignores gravity.
-                blanket.X=g.Boss.X;blanket.Y=g.Boss.Y+32;blanket.Falling=false;
+                blanket.X=g.PetPosition.X;blanket.Y=g.PetPosition.Y+32;blanket.Falling=false;
                 blanket.FallVelocity=blanket.VelocityX=0;
                 blanket.SupportId=g.Pet.SupportId;
             }
@@ -902,8 +902,8 @@ public sealed class PetRoom
         if(remaining.Length==0)return;
         var s=remaining[voice.Next(remaining.Length)];
         var variant=CompanionKeepsakes.VisualIndex(g.Pet.Kind,s);
-        double x=Math.Clamp(g.Boss.X+(g.FacingRight?48:-48),30,g.Width-30);
-        Items.Add(new(){Kind=ItemKind.Keepsake,Label=s,Variant=variant,X=x,Y=Math.Max(80,g.Boss.Y+8),Falling=true});
+        double x=Math.Clamp(g.PetPosition.X+(g.FacingRight?48:-48),30,g.Width-30);
+        Items.Add(new(){Kind=ItemKind.Keepsake,Label=s,Variant=variant,X=x,Y=Math.Max(80,g.PetPosition.Y+8),Falling=true});
         string foundLine=g.Pet.Kind==CompanionKind.Hedgehog
             ? string.Format(Dialogue.Pick(voice,Dialogue.KeepsakeFound),s)
             : CompanionKeepsakes.FoundLine(g.Pet.Kind,s);
@@ -1250,17 +1250,17 @@ public sealed class PetRoom
         if(wet)Diary.DrinkMessCountdown=0;
         else Diary.MealMessCountdown=0;
         // Placed 33 px behind the pet and at least 22 px from the screen edges.
-        double msX=Math.Clamp(g.Boss.X+(g.FacingRight?-33:33),22,g.Width-22);
+        double msX=Math.Clamp(g.PetPosition.X+(g.FacingRight?-33:33),22,g.Width-22);
         if(wet)
         {
             // Variant 2 marks a potty puddle, apart from spilled drinks.
-            CreatePuddle(g,msX,g.Boss.Y+32,2);g.Say(Dialogue.Pick(voice,Dialogue.WetPotty),5,false);
+            CreatePuddle(g,msX,g.PetPosition.Y+32,2);g.Say(Dialogue.Pick(voice,Dialogue.WetPotty),5,false);
         }
         else if(Items.Count(i=>i.Kind==ItemKind.Poop)<8)
         {
             // Poops stop at eight; further requests add nothing but still raise Changed.
             double partnerX=Math.Clamp(msX+(g.FacingRight?-11:11),22,g.Width-22);
-            Items.Add(new(){Kind=ItemKind.Poop,X=partnerX,Y=g.Boss.Y+32});
+            Items.Add(new(){Kind=ItemKind.Poop,X=partnerX,Y=g.PetPosition.Y+32});
             g.Say(Dialogue.Pick(voice,Dialogue.Mess),5,false);
         }
         Changed?.Invoke();

@@ -39,7 +39,7 @@ internal static class PrivateUiTests
                 napGame.Resize(1440, 900, 860);
                 napGame.Companion();
                 napGame.Room.Items.Clear();
-                if (hasBed) napGame.Room.Spawn(ItemKind.House, napGame).X = napGame.Boss.X;
+                if (hasBed) napGame.Room.Spawn(ItemKind.House, napGame).X = napGame.PetPosition.X;
                 napGame.Pet.Memory.Energy = 99;
                 napGame.Pet.Nap(napGame);
                 // Up to 100 ticks of 0.05 s, which gives the pet five seconds to reach sleep.
@@ -62,7 +62,7 @@ internal static class PrivateUiTests
             clickGame.Resize(1440, 900, 860); clickGame.Companion();
             clickGame.Room.Items.Clear();
             var bed = clickGame.Room.Spawn(ItemKind.House, clickGame);
-            bed.X = clickGame.Boss.X;
+            bed.X = clickGame.PetPosition.X;
             clickGame.Pet.Nap(clickGame);
             for (int i = 0; i < 100 && !clickGame.Pet.Asleep; i++) clickGame.Update(.05);
             Assert(clickGame.Pet.Asleep && ReferenceEquals(clickGame.Pet.RestingBedForRender, bed),

@@ -45,7 +45,7 @@ internal static class RenderMemoryTest
                         // steer away from the pose under test. Dress and crown sit on the floor
                         // line, as Sync keeps them.
                         g.Pet.Pose = pose; g.Pet.PoseTime = frame * .125; g.Time = 40 + frame * .125; g.FacingRight = frame % 2 == 0;
-                        g.Boss = new Point(240, 268);
+                        g.PetPosition = new Point(240, 268);
                         dress.X = crown.X = 240; dress.Y = crown.Y = 300;
                         view.InvalidateVisual();
                         view.Measure(new Size(480, 320)); view.Arrange(new Rect(0, 0, 480, 320)); view.UpdateLayout();

@@ -116,7 +116,7 @@ internal static class RoomArt
     }
 
     /// <summary>
-    /// The tucked blanket over a sleeping pet. The point is the pet's body point (Boss, 32 above
+    /// The tucked blanket over a sleeping pet. The point is the pet's body point (PetPosition, 32 above
     /// the ground), and the blanket leaves the head free on the facing side. It drops into place
     /// over half a second from tuckAge 0; -1 (no start time) draws it settled. GameView draws it
     /// outside the item scale, so it applies the user scale itself.

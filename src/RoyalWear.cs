@@ -30,7 +30,7 @@ internal static class RoyalWear
     {
         if (!Worn(item)) return;
         item.Worn = item.InUse = false;
-        item.X = g.Boss.X; item.Y = g.Boss.Y + 32; item.SupportId = 0; item.Falling = true; item.FallVelocity = item.VelocityX = 0;
+        item.X = g.PetPosition.X; item.Y = g.PetPosition.Y + 32; item.SupportId = 0; item.Falling = true; item.FallVelocity = item.VelocityX = 0;
         // The menu and a click are answered at once, like other reactions to the user.
         if (announce) g.SayReaction(Dialogue.Pick(random, item.Kind == ItemKind.PrincessDress ? DressOff : CrownOff));
         g.Room.LayoutChanged();
@@ -45,7 +45,7 @@ internal static class RoyalWear
     {
         foreach (var item in g.Room.Items.Where(Worn))
         {
-            item.X = g.Boss.X; item.Y = g.Boss.Y + 32; item.InUse = true;
+            item.X = g.PetPosition.X; item.Y = g.PetPosition.Y + 32; item.InUse = true;
             item.Falling = false; item.FallVelocity = item.VelocityX = 0; item.SupportId = 0;
         }
     }

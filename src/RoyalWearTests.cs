@@ -33,9 +33,9 @@ internal static class RoyalWearTests
                     $"{kind} goes on through the {HedgehogBrain.DressUpSeconds} s dress-up step", checks);
 
                 // Sync runs at the start of each update, before she takes her next step.
-                g.Boss = new Point(400, 728);
+                g.PetPosition = new Point(400, 728);
                 g.Update(.05);
-                Check(Math.Abs(item.X - g.Boss.X) < 12 && Math.Abs(item.Floor(g.Ground) - 760) < .5 && !item.Falling, $"Worn {kind} rides with Hazel", checks);
+                Check(Math.Abs(item.X - g.PetPosition.X) < 12 && Math.Abs(item.Floor(g.Ground) - 760) < .5 && !item.Falling, $"Worn {kind} rides with Hazel", checks);
                 g.Companion();
                 g.Update(.05);
                 Check(RoyalWear.Worn(item) && item.InUse, $"Worn {kind} stays on through a reset", checks);
@@ -48,7 +48,7 @@ internal static class RoyalWearTests
 
                 var said = (g.Message, g.MessageUntil);
                 RoyalWear.TakeOff(g, item, true);
-                Check(!RoyalWear.Worn(item) && !item.InUse && item.X == g.Boss.X && (g.Message, g.MessageUntil) != said, $"Outfit menu takes the {kind} off at her feet and she says so", checks);
+                Check(!RoyalWear.Worn(item) && !item.InUse && item.X == g.PetPosition.X && (g.Message, g.MessageUntil) != said, $"Outfit menu takes the {kind} off at her feet and she says so", checks);
                 Settle(g);
                 Check(!RoyalWear.Has(g, kind) && Math.Abs(item.Floor(g.Ground) - 760) < .5 && g.Pet.TargetItem != item, $"{kind} taken off from the menu rests on the floor", checks);
 
@@ -131,7 +131,7 @@ internal static class RoyalWearTests
         g.Room.Items.Clear();
         g.Pet.Memory.BondPoints = bondPoints; g.Pet.Memory.FriendshipVersion = 1;
         g.Pet.Memory.Hunger = g.Pet.Memory.Thirst = g.Pet.Memory.Energy = 100;
-        g.Boss = new(500, 728);
+        g.PetPosition = new(500, 728);
         return g;
     }
 }

@@ -82,12 +82,12 @@ internal static partial class SelfTest
         sim.Companion();
         // The boss point is set after Companion() so Hazel stands centered, 32 above the ground
         // line.
-        sim.Boss = new Point(720, sim.Ground - 32);
+        sim.PetPosition = new Point(720, sim.Ground - 32);
         Export(view, 1440, 900, Path.Combine(directory, "companion.png"));
         var floorNapWindow = new Game(2701);
         floorNapWindow.Resize(640, 260, 220);
         floorNapWindow.Companion();
-        floorNapWindow.Boss = new Point(320, 188);
+        floorNapWindow.PetPosition = new Point(320, 188);
         // Energy is lowered before Nap so the nap happens on the floor. The house window below
         // sets energy to 82 instead, and its sleep starts from using the house.
         floorNapWindow.Pet.Memory.Energy = 20;
@@ -101,7 +101,7 @@ internal static partial class SelfTest
         var heldCupWindow = new Game(2702);
         heldCupWindow.Resize(640, 260, 220);
         heldCupWindow.Companion();
-        heldCupWindow.Boss = new Point(320, 188);
+        heldCupWindow.PetPosition = new Point(320, 188);
         var cup = heldCupWindow.Room.Spawn(ItemKind.Coffee, heldCupWindow);
         cup.X = 320;
         cup.Y = 220;
@@ -114,7 +114,7 @@ internal static partial class SelfTest
         var houseSleepWindow = new Game(2703);
         houseSleepWindow.Resize(640, 260, 220);
         houseSleepWindow.Companion();
-        houseSleepWindow.Boss = new Point(320, 188);
+        houseSleepWindow.PetPosition = new Point(320, 188);
         houseSleepWindow.Pet.Memory.Energy = 82;
         var house = houseSleepWindow.Room.Spawn(ItemKind.House, houseSleepWindow);
         house.X = 320;

@@ -177,7 +177,7 @@ namespace JaldeVik
                 Width = 330,
                 Height = 270,
                 Ground = 245,
-                Boss = new Point(pose == PetPose.Type ? 165 : facing ? 95 : 235, 213),
+                PetPosition = new Point(pose == PetPose.Type ? 165 : facing ? 95 : 235, 213),
                 FacingRight = facing,
                 Message = "I saved a tiny thought for you!",
                 MessageUntil = 10,

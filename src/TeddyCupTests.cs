@@ -36,16 +36,16 @@ internal static class TeddyCupTests
                     eg.Resize(400, 300, 260);
                     eg.Companion();
                     eg.Room.Items.Clear();
-                    eg.Boss = new Point(200, 228);
+                    eg.PetPosition = new Point(200, 228);
                     eg.Pet.Memory.Hunger = eg.Pet.Memory.Thirst = eg.Pet.Memory.Energy = 80;
                     var plush = eg.Room.Spawn(ItemKind.Plush, eg);
-                    plush.X = eg.Boss.X; eg.Room.Use(plush, eg);
+                    plush.X = eg.PetPosition.X; eg.Room.Use(plush, eg);
                     eg.Update(.05, default);
                     // The bear's wear timer is captured before drinking, so the later check can
                     // show that drinking neither extends nor resets it.
                     double expiresAt = eg.Pet.PlushCarryUntilForTest;
                     var item = eg.Room.Spawn(kind, eg);
-                    item.X = eg.Boss.X; item.Falling = false; item.Y = 260;
+                    item.X = eg.PetPosition.X; item.Falling = false; item.Y = 260;
                     eg.Room.Use(item, eg);
                     // Steps up to 100 ticks of 0.05 s, which is 5 s, waiting for the pet to start
                     // drinking or eating.
@@ -82,7 +82,7 @@ internal static class TeddyCupTests
             var fresh = new Game(96031);
             fresh.Resize(1440, 900, 860); fresh.Companion();
             var freshPlush = fresh.Room.Spawn(ItemKind.Plush, fresh);
-            freshPlush.X = fresh.Boss.X; fresh.Room.Use(freshPlush, fresh); fresh.Update(.05, default);
+            freshPlush.X = fresh.PetPosition.X; fresh.Room.Use(freshPlush, fresh); fresh.Update(.05, default);
             // The shared "Water break" activity must use the same rear layer as a drink from the
             // room.
             Check(fresh.Pet.BeginTogether("Water break", fresh) && fresh.Pet.CareBackpackBehindForRender &&

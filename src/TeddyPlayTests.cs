@@ -15,7 +15,7 @@ internal static class TeddyPlayTests
 
         // The teddy is placed 80 above the ground, so the drop begins a fall rather than landing
         // at once.
-        g=Game();teddy=g.Room.Spawn(ItemKind.Plush,g);teddy.X=g.Boss.X+80;teddy.Y=g.Ground-80;
+        g=Game();teddy=g.Room.Spawn(ItemKind.Plush,g);teddy.X=g.PetPosition.X+80;teddy.Y=g.Ground-80;
         g.Room.BeginDrag(teddy,g,null);g.Room.Drop(teddy,g,new Vector(160,-120));
         check(g.Room.Diary.Has(CareAction.Played,CareDiary.Today)&&teddy.Falling&&teddy.VelocityX==160,
             "Throwing the teddy counts as play immediately without replacing its throw physics");

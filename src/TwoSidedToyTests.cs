@@ -26,12 +26,12 @@ internal static class TwoSidedToyTests
                         // relative starts true and is ANDed every frame, so a single frame facing
                         // the wrong way fails. previousCenter starts at the spawn point, so the
                         // first step's jump is measured too.
-                        var entered = false; var completed = false; var centered = false; var relative = true; var maxJump = 0.0; var previousCenter = g.Boss.X; var saved = 0;
+                        var entered = false; var completed = false; var centered = false; var relative = true; var maxJump = 0.0; var previousCenter = g.PetPosition.X; var saved = 0;
                         for (var i = 0; i < 1000; i++)
                         {
                             g.Update(.05, default);
-                            maxJump = Math.Max(maxJump, Math.Abs(g.Boss.X - previousCenter));
-                            previousCenter = g.Boss.X;
+                            maxJump = Math.Max(maxJump, Math.Abs(g.PetPosition.X - previousCenter));
+                            previousCenter = g.PetPosition.X;
                             if (g.Pet.ToyActive || g.Pet.CrossingHideLogForTest)
                             {
                                 entered = true;
@@ -41,8 +41,8 @@ internal static class TwoSidedToyTests
                                 // The hide log also requires the pet to be hidden, and it allows a
                                 // wider band. At scale 1.75 that is 35 px against 17.5 px for the
                                 // other toys.
-                                centered |= kind == ItemKind.HideLog ? g.Pet.HideLogOccludedForRender && Math.Abs(g.Boss.X - item.X) < 20 * scale
-                                    : Math.Abs(g.Boss.X - item.X) < 10 * scale;
+                                centered |= kind == ItemKind.HideLog ? g.Pet.HideLogOccludedForRender && Math.Abs(g.PetPosition.X - item.X) < 20 * scale
+                                    : Math.Abs(g.PetPosition.X - item.X) < 10 * scale;
                                 // Snapshots are taken only at scale 1 and every tenth step (0.5 s
                                 // simulated), numbered 00, 01, and so on.
                                 if (scale == 1 && i % 10 == 0) Save(g, $"{kind}-{(fromRight ? "right" : "left")}-{saved++:00}", directory);
@@ -57,7 +57,7 @@ internal static class TwoSidedToyTests
                         // The sign flip makes "beyond the item on the far side" positive for both
                         // directions. At scale 1 the pet must end more than 80 px past the item
                         // centre.
-                        Check((g.Boss.X - item.X) * (fromRight ? -1 : 1) > 80 * scale, $"Exits on the opposite side: {label}", checks);
+                        Check((g.PetPosition.X - item.X) * (fromRight ? -1 : 1) > 80 * scale, $"Exits on the opposite side: {label}", checks);
                         // The jump limit is not scaled: 10 px per 0.05 s step at every scale. The
                         // item must stay where CreateGame placed it.
                         Check(maxJump < 10 && item.X == 600 && item.Y == 760, $"No teleport or item movement: {label}", checks);
@@ -70,7 +70,7 @@ internal static class TwoSidedToyTests
                 // third trip waits for the pet to fall asleep.
                 for (var path = 0; path < 3; path++)
                 {
-                    g.Boss = new(fromRight ? 860 : 340, 728);
+                    g.PetPosition = new(fromRight ? 860 : 340, 728);
                     g.Room.Use(nest, g);
                     for (var step = 0; step < 1000 && g.Pet.TargetItem == nest; step++)
                     {
@@ -83,7 +83,7 @@ internal static class TwoSidedToyTests
                 // (7.5 s).
                 g.Pet.Pet(g);
                 for (var i = 0; i < 150 && g.Pet.TargetItem == nest; i++) g.Update(.05, default);
-                Check((g.Boss.X - nest.X) * (fromRight ? -1 : 1) > 80, $"Woken leaf nest exits opposite side {fromRight}", checks);
+                Check((g.PetPosition.X - nest.X) * (fromRight ? -1 : 1) > 80, $"Woken leaf nest exits opposite side {fromRight}", checks);
 
                 var belt = CreateGame(ItemKind.WalkingPad, fromRight, 1, out var pad);
                 belt.Room.Use(pad, belt);
@@ -92,7 +92,7 @@ internal static class TwoSidedToyTests
                 for (var i = 0; i < 500 && belt.Pet.ToyAge < 5; i++) belt.Update(.05, default);
                 belt.Room.Use(pad, belt);
                 for (var i = 0; i < 150 && belt.Pet.TargetItem == pad; i++) belt.Update(.05, default);
-                Check((belt.Boss.X - pad.X) * (fromRight ? -1 : 1) > 80 && !belt.Pet.ToyActive, $"Stopped walking pad exits opposite side {fromRight}", checks);
+                Check((belt.PetPosition.X - pad.X) * (fromRight ? -1 : 1) > 80 && !belt.Pet.ToyActive, $"Stopped walking pad exits opposite side {fromRight}", checks);
             }
             // This is reached only if every check passed, because Check throws on the first
             // failure.
@@ -129,7 +129,7 @@ internal static class TwoSidedToyTests
         g.Room.Items.Clear();
         g.Pet.Memory.BondPoints = PetMemory.Threshold(40); g.Pet.Memory.FriendshipVersion = 1;
         g.Pet.Memory.Thirst = g.Pet.Memory.Energy = g.Pet.Memory.Hunger = 100;
-        g.Boss = new(fromRight ? 860 : 340, 728);
+        g.PetPosition = new(fromRight ? 860 : 340, 728);
         item = new PetItem { Kind = kind, X = 600, Y = 760 };
         g.Room.Items.Add(item);
         return g;

@@ -16,7 +16,7 @@ internal static class VacuumRoamTests
         {
             foreach (var layout in layouts)
             {
-                var g=new Game(12); g.Resize(2800,1700,1650);g.Companion();g.SetWorkAreas(layout);g.SetPetWorkAreas(layout);g.Room.Items.Clear();g.Boss=new(400,618);
+                var g=new Game(12); g.Resize(2800,1700,1650);g.Companion();g.SetWorkAreas(layout);g.SetPetWorkAreas(layout);g.Room.Items.Clear();g.PetPosition=new(400,618);
                 var robot=g.Room.Spawn(ItemKind.Roomba,g);var dock=g.Room.DockFor(robot);robot.X=dock.X=300;robot.Y=dock.Y=650;g.Room.Use(robot,g);
                 var monitors=new HashSet<Rect>(); var upright=true;
                 // The area is sampled 15 px above the robot's floor. Upright means the floor is
