@@ -9,7 +9,7 @@ internal static class AutoCareTests
     internal static void Run(Action<bool,string> check)
     {
         // The teddy remains on Hazel's back while she investigates a pat.
-        Game game=ms();PetItem plush=game.Room.Spawn(ItemKind.Plush,game);plush.X=game.PetPosition.X;game.Room.Use(plush,game);
+        Game game=NewGame();PetItem plush=game.Room.Spawn(ItemKind.Plush,game);plush.X=game.PetPosition.X;game.Room.Use(plush,game);
         // Ninety 0.05 s ticks give 4.5 simulated seconds for the teddy to become worn before each
         // scenario starts.
         for(int i=0;i<90;i++)game.Update(.05,new Point());
@@ -28,7 +28,7 @@ internal static class AutoCareTests
         check(game.Pet.RemoveBackpack(game)&&!plush.InUse&&game.Pet.WornTeddy==null,"Removing the teddy detaches the bear without removing Hazel");
 
         // Falling asleep while wearing the teddy keeps it attached.
-        game=ms();plush=game.Room.Spawn(ItemKind.Plush,game);plush.X=game.PetPosition.X;game.Room.Use(plush,game);
+        game=NewGame();plush=game.Room.Spawn(ItemKind.Plush,game);plush.X=game.PetPosition.X;game.Room.Use(plush,game);
         for(int i=0;i<90;i++)game.Update(.05,new Point());
         // Zero energy with one tick forces sleep while the teddy is still worn.
         game.Pet.Memory.Energy=0;game.Update(.05,new Point());
@@ -42,7 +42,7 @@ internal static class AutoCareTests
             "Landing returns to the one baked-in walking teddy without a duplicate sleeping overlay");
 
         // Digging a tunnel keeps the teddy attached and resumes the outing afterwards.
-        game=ms();plush=game.Room.Spawn(ItemKind.Plush,game);plush.X=game.PetPosition.X;game.Room.Use(plush,game);
+        game=NewGame();plush=game.Room.Spawn(ItemKind.Plush,game);plush.X=game.PetPosition.X;game.Room.Use(plush,game);
         for(int i=0;i<90;i++)game.Update(.05,new Point());
         // The timer is captured before digging so the check can prove tunnelling neither restarts
         // nor extends the outing.
@@ -59,7 +59,7 @@ internal static class AutoCareTests
         // and finish remains the corresponding underlying action.
         foreach(bool clicked in new[]{false,true}) foreach(ItemKind kind in new[]{ItemKind.Water,ItemKind.Coffee,ItemKind.Fountain,ItemKind.FoodBowl,ItemKind.AutoFeeder,ItemKind.Strawberry,ItemKind.Apple,ItemKind.Plant})
         {
-            game=ms();plush=game.Room.Spawn(ItemKind.Plush,game);plush.X=game.PetPosition.X;game.Room.Use(plush,game);
+            game=NewGame();plush=game.Room.Spawn(ItemKind.Plush,game);plush.X=game.PetPosition.X;game.Room.Use(plush,game);
             for(int i=0;i<90;i++)game.Update(.05,new Point());
             double plushTimer=game.Pet.PlushCarryUntilForTest;
             // Only the meter matching the item is lowered to 22; the other stays at 90, so only
@@ -77,7 +77,7 @@ internal static class AutoCareTests
         }
 
         // A tired pet carrying the teddy puts it down before sleeping in the house.
-        game=ms();plush=game.Room.Spawn(ItemKind.Plush,game);plush.X=game.PetPosition.X;game.Room.Use(plush,game);
+        game=NewGame();plush=game.Room.Spawn(ItemKind.Plush,game);plush.X=game.PetPosition.X;game.Room.Use(plush,game);
         for(int i=0;i<90;i++)game.Update(.05,new Point());
         // The house sits 70 to the right, within reach during the 300-tick cap.
         PetItem house=game.Room.Spawn(ItemKind.House,game);house.X=game.PetPosition.X+70;house.Y=game.Ground;
@@ -90,7 +90,7 @@ internal static class AutoCareTests
         // containers and filling fountains as a click and stop at 70 percent.
         foreach(ItemKind kind in new[]{ItemKind.Water,ItemKind.Coffee,ItemKind.Fountain,ItemKind.FoodBowl,ItemKind.AutoFeeder,ItemKind.Strawberry,ItemKind.Apple,ItemKind.Plant})
         {
-            game=ms();bool drink=PetItem.IsDrink(kind);if(drink)game.Pet.Memory.Thirst=22;else game.Pet.Memory.Hunger=22;
+            game=NewGame();bool drink=PetItem.IsDrink(kind);if(drink)game.Pet.Memory.Thirst=22;else game.Pet.Memory.Hunger=22;
             PetItem target=game.Room.Spawn(kind,game);target.Filled=true;target.X=game.PetPosition.X+180;target.Y=game.Ground;target.Falling=false;
             // 600 ticks is 30 simulated seconds for her to walk 180 to the item and consume it
             // unprompted.
@@ -102,12 +102,12 @@ internal static class AutoCareTests
             if(kind is ItemKind.Water or ItemKind.Coffee or ItemKind.FoodBowl) check(!target.Filled,$"Automatic {kind} use leaves an empty container");
             if(kind is ItemKind.Fountain or ItemKind.AutoFeeder) check(target.Filled,$"Automatic {kind} remains available after use");
         }
-        game=ms();game.Pet.Memory.Thirst=22;game.Pet.Memory.Hunger=22;
+        game=NewGame();game.Pet.Memory.Thirst=22;game.Pet.Memory.Hunger=22;
         // Water is spawned without setting Filled while the bowl is filled, so the drink-first
         // ordering is checked even with that difference.
-        PetItem wa=game.Room.Spawn(ItemKind.Water,game),fo=game.Room.Spawn(ItemKind.FoodBowl,game);fo.Filled=true;
+        PetItem water=game.Room.Spawn(ItemKind.Water,game),foodBowl=game.Room.Spawn(ItemKind.FoodBowl,game);foodBowl.Filled=true;
         game.Update(.05,new Point());
-        check(game.Pet.TargetItem==wa,"At equal low hunger and thirst, drinking gets the first search");
+        check(game.Pet.TargetItem==water,"At equal low hunger and thirst, drinking gets the first search");
 
         // Care restoration never raises a meter past seventy percent.
         foreach(ItemKind food in new[]{ItemKind.Water,ItemKind.Coffee,ItemKind.Fountain,ItemKind.FoodBowl,ItemKind.AutoFeeder,ItemKind.Strawberry,ItemKind.Apple,ItemKind.Plant})
@@ -119,7 +119,7 @@ internal static class AutoCareTests
         }
     }
 
-    internal static Game ms()
+    internal static Game NewGame()
     {
         // A fixed seed keeps every scenario reproducible; all meters start at 90 so no need
         // interferes unless a test lowers it.

@@ -45,22 +45,22 @@ public sealed partial class ControlPanel : Window
             gracePicker.ApplyTemplate();
             // The item colours come from the ItemContainerStyle setters, not from realized items.
             // This lets contrast be checked before the popup has ever opened.
-            Color? gbg = (gracePicker.Background as SolidColorBrush)?.Color,
-                gfg = (gracePicker.Foreground as SolidColorBrush)?.Color,
-                ibg = (gracePicker.ItemContainerStyle?.Setters.OfType<Setter>().ToArray() ?? Array.Empty<Setter>())
-                    .FirstOrDefault(s => s.Property == Control.BackgroundProperty)?.Value as SolidColorBrush is { } ib ? ib.Color : null,
-                ifg = (gracePicker.ItemContainerStyle?.Setters.OfType<Setter>().ToArray() ?? Array.Empty<Setter>())
-                    .FirstOrDefault(s => s.Property == Control.ForegroundProperty)?.Value as SolidColorBrush is { } igf ? igf.Color : null;
-            var galleryTemplate = (gracePicker.ItemContainerStyle?.Setters.OfType<Setter>().ToArray() ?? Array.Empty<Setter>())
+            Color? pickerBackground = (gracePicker.Background as SolidColorBrush)?.Color,
+                pickerForeground = (gracePicker.Foreground as SolidColorBrush)?.Color,
+                rowBackground = (gracePicker.ItemContainerStyle?.Setters.OfType<Setter>().ToArray() ?? Array.Empty<Setter>())
+                    .FirstOrDefault(s => s.Property == Control.BackgroundProperty)?.Value as SolidColorBrush is { } rowBackgroundBrush ? rowBackgroundBrush.Color : null,
+                rowForeground = (gracePicker.ItemContainerStyle?.Setters.OfType<Setter>().ToArray() ?? Array.Empty<Setter>())
+                    .FirstOrDefault(s => s.Property == Control.ForegroundProperty)?.Value as SolidColorBrush is { } rowForegroundBrush ? rowForegroundBrush.Color : null;
+            var rowTemplate = (gracePicker.ItemContainerStyle?.Setters.OfType<Setter>().ToArray() ?? Array.Empty<Setter>())
                 .FirstOrDefault(s => s.Property == Control.TemplateProperty)?.Value as ControlTemplate;
             // The red channel stands in as the darkness check. The background must be at most 60
             // (45 for rows) and the text at least 230 (175 for rows), so a light theme or a
             // default style fails here.
-            if (gracePicker.Template is null || galleryTemplate is null ||
-                galleryTemplate.Triggers.Count < 2 ||
-                gbg is not { } gb || gb.R > 60 || gfg is not { } gf || gf.R < 230 ||
-                ibg is not { } ib2 || ib2.R > 45 || ifg is not { } ifg2 || ifg2.R < 175)
-                throw new Exception($"Grace Mode dropdown contrast failed: templates={gracePicker.Template is not null}/{galleryTemplate is not null}, colors={gbg}/{gfg}/{ibg}/{ifg}");
+            if (gracePicker.Template is null || rowTemplate is null ||
+                rowTemplate.Triggers.Count < 2 ||
+                pickerBackground is not { } pickerBackgroundColor || pickerBackgroundColor.R > 60 || pickerForeground is not { } pickerForegroundColor || pickerForegroundColor.R < 230 ||
+                rowBackground is not { } rowBackgroundColor || rowBackgroundColor.R > 45 || rowForeground is not { } rowForegroundColor || rowForegroundColor.R < 175)
+                throw new Exception($"Grace Mode dropdown contrast failed: templates={gracePicker.Template is not null}/{rowTemplate is not null}, colors={pickerBackground}/{pickerForeground}/{rowBackground}/{rowForeground}");
             gracePicker.IsDropDownOpen = true;
             // An empty invoke at ApplicationIdle priority lets the dispatcher finish layout and
             // generate the popup's item containers first. Otherwise ContainerFromIndex(0) returns
@@ -68,7 +68,7 @@ public sealed partial class ControlPanel : Window
             Dispatcher.Invoke(() => { }, System.Windows.Threading.DispatcherPriority.ApplicationIdle);
             if (gracePicker.ItemContainerGenerator.ContainerFromIndex(0) is not ComboBoxItem gracePopup ||
                 gracePopup.ActualHeight < 30 ||
-                gracePopup.Foreground is not SolidColorBrush gpf || gpf.Color.R < 175)
+                gracePopup.Foreground is not SolidColorBrush rowTextBrush || rowTextBrush.Color.R < 175)
                 throw new Exception("Grace Mode dropdown did not materialize its readable padded menu rows");
             gracePicker.IsDropDownOpen = false;
             tested.Add("Grace Mode uses a dark custom dropdown with readable cream text, padded rows, and distinct hover and selected states independent of the Windows theme");
@@ -430,16 +430,16 @@ public sealed partial class ControlPanel : Window
             Cursor = Cursors.Hand,
             Margin = new Thickness(0, marginTop, 0, 0)
         };
-        var fec = new FrameworkElementFactory(typeof(Border));
-        fec.SetValue(Border.CornerRadiusProperty, new CornerRadius(12));
+        var borderFactory = new FrameworkElementFactory(typeof(Border));
+        borderFactory.SetValue(Border.CornerRadiusProperty, new CornerRadius(12));
         // The template binding keeps the Background property effective. Replacing the template
         // otherwise drops the default chrome that draws it.
-        fec.SetValue(Border.BackgroundProperty, new TemplateBindingExtension(BackgroundProperty));
+        borderFactory.SetValue(Border.BackgroundProperty, new TemplateBindingExtension(BackgroundProperty));
         var presenter = new FrameworkElementFactory(typeof(ContentPresenter));
         presenter.SetValue(HorizontalAlignmentProperty, HorizontalAlignment.Center);
         presenter.SetValue(VerticalAlignmentProperty, VerticalAlignment.Center);
-        fec.AppendChild(presenter);
-        b.Template = new ControlTemplate(typeof(Button)) { VisualTree = fec };
+        borderFactory.AppendChild(presenter);
+        b.Template = new ControlTemplate(typeof(Button)) { VisualTree = borderFactory };
         // The click action is wrapped so callers pass a plain Action with no event arguments.
         b.Click += (_, _) => click();
         return b;

@@ -11,7 +11,7 @@ public sealed class Game
     public readonly CompanionConversation Conversation;
     public Mode Mode = Mode.Companion;
     private Mode previousMode = Mode.Companion;
-    public bool Hedgehog = true;
+    public bool UsesPetBrain = true;
     public readonly HedgehogBrain Pet = new();
     public double Time;
     public double StateTime;
@@ -261,7 +261,7 @@ public sealed class Game
     {
         if (Mode != Mode.Companion) return;
         // A hedgehog never climbs windows; only the next visit time is pushed back.
-        if (Hedgehog) { NextWindowVisit = Time + 22; return; }
+        if (UsesPetBrain) { NextWindowVisit = Time + 22; return; }
         platform = window; walkStage = window != null ? 1 : 0; NextWindowVisit = Time + 18;
         if (window != null) Say("Nice window. Mine now.", 4);
     }
@@ -298,7 +298,7 @@ public sealed class Game
         {
             // In hedgehog mode the pet brain, room and conversation drive movement; Walk is used
             // only otherwise.
-            if (Hedgehog) { Ground = PetGroundAt(PetPosition); UpdateFlies(dt); Pet.Update(this, dt, cursor); Room.Update(dt, this); Conversation.Update(this); return; }
+            if (UsesPetBrain) { Ground = PetGroundAt(PetPosition); UpdateFlies(dt); Pet.Update(this, dt, cursor); Room.Update(dt, this); Conversation.Update(this); return; }
             Walk(dt);
             return;
         }

@@ -13,13 +13,13 @@ internal const double HazelRenderScale=.7, HazelGroundAnchorOffset=32d;
  public Rect BackButton => new(Game.Width/2-190,Game.Height/2+145,182,46);
  public Rect RetryButton => new(Game.Width/2+8,Game.Height/2+145,182,46);
  protected override void OnRender(DrawingContext dc){ double w=ActualWidth,h=ActualHeight;
-  bool maskVisiblityWindow=(Game.Mode==Mode.Companion||Game.Mode==Mode.Paused)&&hiddenRegions.Count>0;
+  bool maskHiddenRegions=(Game.Mode==Mode.Companion||Game.Mode==Mode.Paused)&&hiddenRegions.Count>0;
   // The exclusion mask is rebuilt only when it was cleared by SetHiddenRegions or the control size
   // changed; it is frozen so the cached geometry can be reused across renders, and the clip pushed
   // here is popped once at the very end of OnRender.
-  if(maskVisiblityWindow){ if(visibilityMask==null||visibilityMaskSize!=new Size(w,h)){ Geometry g=new RectangleGeometry(new Rect(0,0,w,h)); foreach(Rect r in hiddenRegions)g=new CombinedGeometry(GeometryCombineMode.Exclude,g,new RectangleGeometry(r)); g.Freeze(); visibilityMask=g; visibilityMaskSize=new Size(w,h);} dc.PushClip(visibilityMask); }
+  if(maskHiddenRegions){ if(visibilityMask==null||visibilityMaskSize!=new Size(w,h)){ Geometry g=new RectangleGeometry(new Rect(0,0,w,h)); foreach(Rect r in hiddenRegions)g=new CombinedGeometry(GeometryCombineMode.Exclude,g,new RectangleGeometry(r)); g.Freeze(); visibilityMask=g; visibilityMaskSize=new Size(w,h);} dc.PushClip(visibilityMask); }
   if(PreviewBackground){Art.Box(dc,new Rect(0,0,w,h),Color.FromRgb(34,47,57));for(int x=0;x<w;x+=40)dc.DrawLine(new Pen(Art.Brush(Art.Cyan,.04),1),new Point(x,0),new Point(x,h));}
-  if(Game.Mode==Mode.Companion||Game.Mode==Mode.Paused){ if(Game.Hedgehog){ PetItem? pokeBed=Game.Pet.Kind==CompanionKind.Hedgehog ? Game.Pet.RestingBedForRender : null;
+  if(Game.Mode==Mode.Companion||Game.Mode==Mode.Paused){ if(Game.UsesPetBrain){ PetItem? pokeBed=Game.Pet.Kind==CompanionKind.Hedgehog ? Game.Pet.RestingBedForRender : null;
     var tuckBlanket=Game.Pet.Asleep ? Game.Room.Items.FirstOrDefault(i=>i.Kind==ItemKind.Blanket && i.Variant==1) : null;
     // A tuck age of -1 means no tuck start time has been recorded (or it is negative); otherwise
     // it is the seconds since the blanket was tucked.
@@ -45,7 +45,7 @@ internal const double HazelRenderScale=.7, HazelGroundAnchorOffset=32d;
     if(Game.Pet.Pose==PetPose.BreakingOut){ if(Game.Pet.WaterPortal)CompanionArt.Portal(dc,Game.Pet.ExitHole,3,true);else PixelV2Assets.DrawHole(dc,Game.Pet.ExitHole,Game.Pet.PoseTime/Game.Pet.BreakOutDuration,Game.FacingRight); } if(!Game.Pet.HiddenUnderground){ using var royalWear=RoyalWearArt.For(Game);
       // The hedgehog is drawn at 0.7 of the user scale, so a user scale of 2 gives 1.4; other
       // kinds draw at 1 with no ground offset.
-      bool hedgehog=Game.Pet.Kind==CompanionKind.Hedgehog; double renderScale=hedgehog ? HazelRenderScale*PixelV2Assets.UserScale : 1d,pivotX=hedgehog ? HazelGroundAnchorOffset : 0; double v=Game.Pet.Pose==PetPose.Dig?Math.Clamp(Game.Pet.PoseTime/Game.Pet.DigDuration,0,1):0, emergeT=Game.Pet.Pose==PetPose.Emerging? Math.Clamp(Game.Pet.PoseTime/Game.Pet.EmergeDuration,0,1):0;
+      bool hedgehog=Game.Pet.Kind==CompanionKind.Hedgehog; double renderScale=hedgehog ? HazelRenderScale*PixelV2Assets.UserScale : 1d,pivotY=hedgehog ? HazelGroundAnchorOffset : 0; double digT=Game.Pet.Pose==PetPose.Dig?Math.Clamp(Game.Pet.PoseTime/Game.Pet.DigDuration,0,1):0, emergeT=Game.Pet.Pose==PetPose.Emerging? Math.Clamp(Game.Pet.PoseTime/Game.Pet.EmergeDuration,0,1):0;
       bool scaleRestScene=pokeBed!=null&&Math.Abs(PixelV2Assets.UserScale-1)>.001;
       if(scaleRestScene)dc.PushTransform(new ScaleTransform(PixelV2Assets.UserScale,PixelV2Assets.UserScale,pokeBed!.X,pokeBed.Floor(Game.Ground)));
       // When a rest scene is drawn for the bed, it replaces the ordinary body drawing below.
@@ -57,11 +57,11 @@ internal const double HazelRenderScale=.7, HazelGroundAnchorOffset=32d;
       if(!drewRestScene){ if(hedgehog)dc.PushClip(new RectangleGeometry(new Rect(0,0,w,Math.Max(1,Game.PetPosition.Y+HazelGroundAnchorOffset))));
       // The layer is the dig or emerge progress from 0 to 1, 1 while settling, and -1 for any pose
       // that is not underground.
-      double layer=Game.Pet.Pose==PetPose.Dig?v:Game.Pet.Pose==PetPose.Emerging?emergeT:Game.Pet.Pose==PetPose.EmergeSettle?1:-1;
+      double layer=Game.Pet.Pose==PetPose.Dig?digT:Game.Pet.Pose==PetPose.Emerging?emergeT:Game.Pet.Pose==PetPose.EmergeSettle?1:-1;
       // Leaving the house reuses the emerge pose, and sleeping while held overrides the current
       // pose with sleep.
       var drawPose=Game.Pet.HouseExiting?PetPose.Emerging:Game.Pet.SleepingWhileHeld?PetPose.Sleep:Game.Pet.Pose;
-      var bodyPivot=Game.PetPosition+new Vector(0,pivotX);
+      var bodyPivot=Game.PetPosition+new Vector(0,pivotY);
       // A backpack marked as behind is drawn before the body so the body covers it; otherwise it
       // is drawn after the body further down.
       if(Game.Pet.CareBackpackBehindForRender){ if(Game.Pet.CareBackpackForRender is {} backpack)PixelV2Assets.DrawHeldItemForeground(dc,backpack,Game.Ground,Game.Pet,bodyPivot,false); }
@@ -98,7 +98,7 @@ internal const double HazelRenderScale=.7, HazelGroundAnchorOffset=32d;
    if(Game.Mode is Mode.Defeat or Mode.Victory)Result(dc,w,h);
    if(Game.Mode==Mode.Paused){Art.Box(dc,new Rect(0,0,w,h),Art.Ink,HazelRenderScale);Art.Center(dc,"PAWS ON BREAK",w/2,h/2-30,36,Art.Lime,true);Art.Center(dc,"Ctrl + Shift + P to resume  /  Esc to return to companion",w/2,h/2+30,17,Art.Paper,false);} }
   foreach(var s in Game.Sparks)Art.Box(dc,new Rect(s.P.X,s.P.Y,4,4),s.Color==1?Art.Coral:s.Color==2?Art.Cyan:s.Color==3?Art.Gold:Art.Lime,Math.Clamp(s.Life/s.MaxLife,0,1));
-  if(maskVisiblityWindow)dc.Pop(); }
+  if(maskHiddenRegions)dc.Pop(); }
  private void SpinDashAchievement(DrawingContext dc,double width,double height){
    const double cardWidth=212,cardHeight=48;
    // The card is centred above the pet and kept 10 pixels inside the screen; the Max keeps the
@@ -124,7 +124,7 @@ internal const double HazelRenderScale=.7, HazelGroundAnchorOffset=32d;
  /// The boss bar fill is BossHp out of 1800, clamped to 0..1, so 900 HP fills half the bar; the bar
  /// is at least 150 pixels wide.
  /// </summary>
- private void Hud(DrawingContext dc,double w){Art.Box(dc,new Rect(30,24,w-60,110),Art.Ink,.97,10,Color.FromRgb(58,76,78));Art.Text(dc,"PIXEL / PAWS",52,39,12,Art.Lime,true,true,2000);Art.Text(dc,Game.Phase switch{1=>"MINOR INCONVENIENCE",2=>"UNSCHEDULED UPDATE",_=>"ADMINISTRATOR OF CHAOS"},52,61,21,Art.Paper,true,false,2000);double bw=Math.Max(150,w-385);Art.Box(dc,new Rect(52,104,bw,8),Color.FromRgb(44,56,59),1,2);Art.Box(dc,new Rect(52,104,bw*Math.Clamp(Game.BossHp/1800,0,1),8),Game.Phase==3?Art.Coral:Art.Lime,1,2);for(int i=0;i<5;i++)Art.Text(dc,"♥",w-270+i*27,38,23,i<Game.Hearts?Art.Coral:Color.FromRgb(56,64,70),false,false,2000);Art.Text(dc,Game.ShieldCooldown<=0?"SHIELD READY / RMB":$"SHIELD  {Game.ShieldCooldown:0.0}s",w-270,77,12,Game.ShieldCooldown<=0?Art.Cyan:Art.Muted,false,true,2000);Art.Text(dc,"PIXEL PAWS COMPANION",w-220,103,11,Art.Coral,false,true,2000);}
+ private void Hud(DrawingContext dc,double w){Art.Box(dc,new Rect(30,24,w-60,110),Art.Ink,.97,10,Color.FromRgb(58,76,78));Art.Text(dc,"PIXEL / PAWS",52,39,12,Art.Lime,true,true,2000);Art.Text(dc,Game.Phase switch{1=>"MINOR INCONVENIENCE",2=>"UNSCHEDULED UPDATE",_=>"ADMINISTRATOR OF CHAOS"},52,61,21,Art.Paper,true,false,2000);double hpBarWidth=Math.Max(150,w-385);Art.Box(dc,new Rect(52,104,hpBarWidth,8),Color.FromRgb(44,56,59),1,2);Art.Box(dc,new Rect(52,104,hpBarWidth*Math.Clamp(Game.BossHp/1800,0,1),8),Game.Phase==3?Art.Coral:Art.Lime,1,2);for(int i=0;i<5;i++)Art.Text(dc,"♥",w-270+i*27,38,23,i<Game.Hearts?Art.Coral:Color.FromRgb(56,64,70),false,false,2000);Art.Text(dc,Game.ShieldCooldown<=0?"SHIELD READY / RMB":$"SHIELD  {Game.ShieldCooldown:0.0}s",w-270,77,12,Game.ShieldCooldown<=0?Art.Cyan:Art.Muted,false,true,2000);Art.Text(dc,"PIXEL PAWS COMPANION",w-220,103,11,Art.Coral,false,true,2000);}
  private Point CompanionFaceAnchor(){ if(Game.Pet.Pose is PetPose.Type or PetPose.HoleWave or PetPose.Cleaning or PetPose.CleanRub) return Game.PetPosition+new Vector(0,Game.Pet.Kind==CompanionKind.Hedgehog?5:-28); if(Game.Pet.Pose==PetPose.Climb)return Game.PetPosition+new Vector(0,-45); double side=Game.Pet.Kind switch{CompanionKind.Hedgehog=>27,CompanionKind.Dinosaur=>25,CompanionKind.Otter=>22,_=>18}; double y=Game.Pet.Kind==CompanionKind.Hedgehog?3:-34; return Game.PetPosition+new Vector(Game.FacingRight?side:-side,y); }
  internal static Size MeasureBubble(string message,double maximumWidth)
  { var formatted=new FormattedText(message,System.Globalization.CultureInfo.InvariantCulture,FlowDirection.LeftToRight,new Typeface(new FontFamily("Segoe UI"),FontStyles.Normal,FontWeights.Normal,FontStretches.Normal),13,Art.Brush(Color.FromRgb(57,43,53)),1); double textWidth=Math.Min(Math.Max(26,maximumWidth-28),Math.Ceiling(formatted.WidthIncludingTrailingWhitespace+1)); formatted.MaxTextWidth=Math.Max(1,textWidth); return new Size(Math.Max(54,textWidth+28),Math.Max(36,Math.Ceiling(formatted.Height)+18)); }

@@ -32,7 +32,7 @@ internal sealed class HazelAnimationCard(HazelAnimationCardSpec spec) : Framewor
         Art.Box(d, new(x, y, 184, 132), Color.FromRgb(29, 42, 48), 1, 9);
         double floor = y + 101;
         d.DrawLine(new Pen(Art.Brush(Color.FromRgb(79, 99, 106), .70), 1), new(x + 8, floor), new(x + TileWidth - 18, floor));
-        bool foREground = true;
+        bool facingRight = true;
         if (spec.Kind is HazelCardKind.BedRest or HazelCardKind.PuppyRest)
         {
             var item = new PetItem { Kind = spec.Kind == HazelCardKind.BedRest ? ItemKind.Bed : ItemKind.Cushion, X = x + 91, Y = floor, Filled = true };
@@ -43,7 +43,7 @@ internal sealed class HazelAnimationCard(HazelAnimationCardSpec spec) : Framewor
             // Nest scale grows from 0 to 1.10 over the first 58 percent, then sleep continues from
             // 1.2 and rises by 0.25 per unit of t, about 1.3 at t = 1.
             double scale = t < .58 ? t / .58 * 1.10 : 1.2 + (t - .58) * .25;
-            RoomArt.Draw(d, item, floor); PixelV2Assets.DrawRestScene(d, item, floor, pose, scale, foREground);
+            RoomArt.Draw(d, item, floor); PixelV2Assets.DrawRestScene(d, item, floor, pose, scale, facingRight);
             // Foreground goes last so the bed or cushion front covers the resting hedgehog.
             PixelV2Assets.DrawRestForeground(d, item, floor);
         }
@@ -58,24 +58,24 @@ internal sealed class HazelAnimationCard(HazelAnimationCardSpec spec) : Framewor
             // indexes 0, 1, 2, 3 give 1, 2, 3, 1.
             var emote = spec.Pose == PetPose.Emote ? (PetEmote)(1 + index % (Enum.GetValues<PetEmote>().Length - 1)) : PetEmote.Happy;
             double phase = spec.Pose == PetPose.PlushCarry ? cycle * 3.55 : spec.Pose == PetPose.BellPlay ? cycle * 4 : spec.Pose == PetPose.BallPlay ? cycle * 4.2 : spec.Pose == PetPose.HoleWave ? cycle * 2.1 : spec.Pose is >= PetPose.HoleRemove and <= PetPose.PanicHole ? cycle * 3 : t;
-            var origin = new Point(x + 91, floor); PetItem? mug = null;
-            if (spec.Pose == PetPose.FountainDrink) { mug = new PetItem { Kind = ItemKind.Fountain, X = origin.X, Y = floor, Filled = true, InUse = true }; RoomArt.Draw(d, mug, floor, t); }
+            var origin = new Point(x + 91, floor); PetItem? fountain = null;
+            if (spec.Pose == PetPose.FountainDrink) { fountain = new PetItem { Kind = ItemKind.Fountain, X = origin.X, Y = floor, Filled = true, InUse = true }; RoomArt.Draw(d, fountain, floor, t); }
             if (spec.Pose == PetPose.BallPlay)
             {
                 // arc maps the ball phase range 0 to 4.2 onto 0 to 1: the ball rolls in from 58 to
                 // 44, bounces in place, then rolls back out to 56.
                 double arc = Math.Clamp(phase / 4.2, 0, 1);
-                double bx = arc < .30 ? 58 - 14 * (arc / .30) : arc < .68 ? 44 + Math.Abs(Math.Sin(phase * 8)) * 8 : 44 + 12 * ((arc - .68) / .32);
-                RoomArt.Draw(d, new PetItem { Kind = ItemKind.Ball, X = origin.X + bx, Y = floor - Math.Max(0, Math.Sin(phase * 8)) * 12, Filled = true }, floor, t);
+                double ballX = arc < .30 ? 58 - 14 * (arc / .30) : arc < .68 ? 44 + Math.Abs(Math.Sin(phase * 8)) * 8 : 44 + 12 * ((arc - .68) / .32);
+                RoomArt.Draw(d, new PetItem { Kind = ItemKind.Ball, X = origin.X + ballX, Y = floor - Math.Max(0, Math.Sin(phase * 8)) * 12, Filled = true }, floor, t);
             }
-            HedgehogArt.Draw(d, origin, .72, spec.Pose, t, phase, foREground, distance, emote, cycle, spec.Kind == HazelCardKind.Sprint, mug?.Kind);
+            HedgehogArt.Draw(d, origin, .72, spec.Pose, t, phase, facingRight, distance, emote, cycle, spec.Kind == HazelCardKind.Sprint, fountain?.Kind);
             // The two rectangles are drawn after the hedgehog so the fountain base stays in front
             // of her.
-            if (mug is not null)
+            if (fountain is not null)
             {
                 const double s = 2.0;
-                d.DrawRectangle(new SolidColorBrush(Color.FromRgb(32, 52, 62)), null, new(mug.X - 18 * s, mug.Floor(floor) - 5 * s, 36 * s, 5 * s));
-                d.DrawRectangle(new SolidColorBrush(Color.FromRgb(126, 153, 158)), null, new(mug.X - 16 * s, mug.Floor(floor) - 5 * s, 32 * s, 3 * s));
+                d.DrawRectangle(new SolidColorBrush(Color.FromRgb(32, 52, 62)), null, new(fountain.X - 18 * s, fountain.Floor(floor) - 5 * s, 36 * s, 5 * s));
+                d.DrawRectangle(new SolidColorBrush(Color.FromRgb(126, 153, 158)), null, new(fountain.X - 16 * s, fountain.Floor(floor) - 5 * s, 32 * s, 3 * s));
             }
             if (spec.Pose == PetPose.Emote) HedgehogArt.DrawEmote(d, origin, emote, t, new(ActualWidth, ActualHeight));
         }

@@ -168,13 +168,13 @@ public sealed partial class HedgehogBrain
         var side = Math.Clamp(climbRightSide ? r.Right + 23 : r.Left - 23, area.Left + 40, area.Right - 40);
         var top = Math.Max(area.Top + 60, r.Top - 32);
         var floor = g.PetGroundAt(new Point(side, r.Bottom));
-        double x = side, deskY = floor - 32;
+        double x = side, targetY = floor - 32;
         if (stage == 1 && Math.Abs(g.PetPosition.X - side) < 2) { stage = 2; jumpStart = g.PetPosition; Set(Kind == CompanionKind.Treefrog ? PetPose.Jump : PetPose.Climb); }
         var rise = jumpStart.Y - top;
         // Only a treefrog with a rise of 5–520 px leaps straight to the top. Other kinds, or rises
         // out of range, climb up to the top and then pull up (stage 5).
-        var climbable = Kind == CompanionKind.Treefrog && rise is > 5 and <= 520;
-        if (stage == 2 && climbable)
+        var leapsToTop = Kind == CompanionKind.Treefrog && rise is > 5 and <= 520;
+        if (stage == 2 && leapsToTop)
         {
             const double duration = .68; // seconds for the frog's climb
             var t = Math.Clamp(PoseTime / duration, 0, 1);
@@ -182,13 +182,13 @@ public sealed partial class HedgehogBrain
             x = jumpStart.X + (topX - jumpStart.X) * t;
             // A straight-line interpolation minus a sine arc, giving a 95 px upward bulge halfway
             // through the leap.
-            deskY = jumpStart.Y + (top - jumpStart.Y) * t - Math.Sin(t * Math.PI) * 95;
-            g.PetPosition = new Point(x, deskY); g.FacingRight = topX >= jumpStart.X;
+            targetY = jumpStart.Y + (top - jumpStart.Y) * t - Math.Sin(t * Math.PI) * 95;
+            g.PetPosition = new Point(x, targetY); g.FacingRight = topX >= jumpStart.X;
             // Without braces, the return always runs: every frame in stage 2 ends here whether or
             // not the leap has finished.
             if (t >= 1) StartTopPatrol(g, r); return;
         }
-        if (stage == 2) { deskY = top; if (Math.Abs(g.PetPosition.Y - top) < 2) { BeginTopPull(g, r, top); return; } }
+        if (stage == 2) { targetY = top; if (Math.Abs(g.PetPosition.Y - top) < 2) { BeginTopPull(g, r, top); return; } }
         if (stage == 5)
         {
             // Smoothstep easing over .48 s, plus a 5 px lift at the midpoint.
@@ -199,7 +199,7 @@ public sealed partial class HedgehogBrain
         }
         if (stage == 3)
         {
-            deskY = top;
+            targetY = top;
             // Let the arrival landing settle before starting a walk;
             // otherwise the first arrival frame can visibly overlap the idle frame.
             if (Pose == PetPose.Land && PoseTime < .42) { g.PetPosition = new Point(g.PetPosition.X, top); return; }
@@ -261,7 +261,7 @@ public sealed partial class HedgehogBrain
         else if (stage == 3 && Kind == CompanionKind.Dinosaur) Set(PetPose.Chew);
         else Set(PetPose.Sniff);
         var dx = Math.Clamp(x - g.PetPosition.X, -dt * 52, dt * 52);
-        var dy = Math.Clamp(deskY - g.PetPosition.Y, -dt * 66, dt * 66);
+        var dy = Math.Clamp(targetY - g.PetPosition.Y, -dt * 66, dt * 66);
         // Only the first statement is conditional; the movement always applies. Distance is
         // counted only while not climbing.
         if (!g.Climbing && Math.Abs(dx) > .01) g.FacingRight = dx > 0; g.PetPosition += new Vector(dx, dy); if (!g.Climbing) StepDistance += Math.Abs(dx);

@@ -11,9 +11,9 @@ public sealed partial class HedgehogBrain {
         if (BackpackLocked(g)) {
             // Drinks, solid snacks and wearables count as care the user asked for; only those keep
             // the paused backpack marked in use so it is put back on afterwards.
-            bool user = PetItem.IsDrink(item.Kind) || PetItem.IsSolidSnack(item.Kind) || RoyalWear.IsWearable(item.Kind);
+            bool userRequestedCare = PetItem.IsDrink(item.Kind) || PetItem.IsSolidSnack(item.Kind) || RoyalWear.IsWearable(item.Kind);
             PauseBackpackForUserAction(g);
-            if (user && pausedBackpack != null) {
+            if (userRequestedCare && pausedBackpack != null) {
                 backpackDuringCare = true;
                 pausedBackpack.InUse = true;
             }

@@ -281,9 +281,9 @@ namespace JaldeVik
                 // Following lasts 5 s. The next follow can start 35 to 59 s after it ends.
                 nextFollowAt = followUntil + 35 + random.Next(25);
             }
-            bool enseco = FollowMouse && mouseRecent > 0 && g.Time < followUntil;
+            bool followingMouse = FollowMouse && mouseRecent > 0 && g.Time < followUntil;
             double goal;
-            if (enseco)
+            if (followingMouse)
             {
                 var delta = mouse.X - g.PetPosition.X;
                 // The pet stops 135 px short of the cursor. For example, with the cursor at 500
@@ -314,18 +314,18 @@ namespace JaldeVik
             double speed = baseSpeed * (g.Time < runUntil ? RunSpeedMultiplier : 1);
             // The step is limited by speed times dt. For example, at 42 px/s and dt 0.016 the pet
             // moves at most about 0.67 px per frame.
-            double step2 = Math.Clamp(goal - g.PetPosition.X, -dt * speed, dt * speed);
-            if (Math.Abs(step2) > .01) { Set(Kind == CompanionKind.Treefrog ? PetPose.Climb : enseco ? PetPose.Follow : PetPose.Walk); g.FacingRight = step2 > 0; } else Set(PetPose.Sniff);
-            if (Math.Abs(step2) > .01 && g.Time >= nextStepSound) { g.Sound("step"); nextStepSound = g.Time + (g.Time < runUntil ? .32 : .42); }
-            double nextX = g.PetPosition.X + step2;
+            double walkStep = Math.Clamp(goal - g.PetPosition.X, -dt * speed, dt * speed);
+            if (Math.Abs(walkStep) > .01) { Set(Kind == CompanionKind.Treefrog ? PetPose.Climb : followingMouse ? PetPose.Follow : PetPose.Walk); g.FacingRight = walkStep > 0; } else Set(PetPose.Sniff);
+            if (Math.Abs(walkStep) > .01 && g.Time >= nextStepSound) { g.Sound("step"); nextStepSound = g.Time + (g.Time < runUntil ? .32 : .42); }
+            double nextX = g.PetPosition.X + walkStep;
             double oldGround = g.Ground; nextX = g.ClampPetX(nextX, g.PetPosition.Y, 35);
             g.Ground = g.PetGroundAt(new Point(nextX, g.PetPosition.Y));
             // If the ground drops by more than 4 px, the pet falls instead of snapping down, so it
             // cannot step across a gap.
             if (g.Ground > oldGround + 4) { g.PetPosition = new Point(nextX, g.PetPosition.Y); Fall(g); return; }
             // A moving treefrog hops up to 24 px above the ground line.
-            g.PetPosition = new Point(nextX, g.Ground - 32 - (Kind == CompanionKind.Treefrog && Math.Abs(step2) > .01 ? Math.Abs(Math.Sin(g.Time * 7)) * 24 : 0));
-            StepDistance += Math.Abs(step2);
+            g.PetPosition = new Point(nextX, g.Ground - 32 - (Kind == CompanionKind.Treefrog && Math.Abs(walkStep) > .01 ? Math.Abs(Math.Sin(g.Time * 7)) * 24 : 0));
+            StepDistance += Math.Abs(walkStep);
         }
         private void UpdateDream(Game g)
         {

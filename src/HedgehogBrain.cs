@@ -126,13 +126,13 @@ public sealed partial class HedgehogBrain
    // One normalized cycle over four seconds keeps the animation seamless.
    if(togetherActivity=="Slow breathing"){double cycle=age/4,wave=.5-.5*Math.Cos((cycle-Math.Floor(cycle))*Math.PI*2);double v=1+.1*wave;return new(v,v);}
    // Rise, hold, and settle make one ending state explicit.
-   if(togetherActivity=="Gentle stretch"){double p=Math.Clamp(age/4.8,0,1),e=p<.25?TogetherEase(p/.25):p<.72?1:1-TogetherEase((p-.72)/.28);return new(1+.2*e,1);}
+   if(togetherActivity=="Gentle stretch"){double p=Math.Clamp(age/4.8,0,1),e=p<.25?SmoothStep(p/.25):p<.72?1:1-SmoothStep((p-.72)/.28);return new(1+.2*e,1);}
    return new Vector(1,1);}}
  /// <summary>
  /// This is the smoothstep curve, and it clamps its input first, so callers may pass progress
  /// values beyond [0,1]. At .5 it returns .5, and it is flat at both ends.
  /// </summary>
- static double TogetherEase(double p){p=Math.Clamp(p,0,1);return p*p*(3-2*p);}
+ static double SmoothStep(double p){p=Math.Clamp(p,0,1);return p*p*(3-2*p);}
  bool backpackFalling,sleepingWithBackpack;
  double backpackFallLag;
  internal bool BackpackFallingForRender=>backpackFalling;
@@ -176,9 +176,9 @@ public sealed partial class HedgehogBrain
  /// The lift has four zones measured from the log: zero outside the range from -48 to +96, an eased
  /// rise over the 30 units from -48 to -18, a flat 10 units of step-up through the interior up to
  /// +48, then an eased fall over the last 48 units. For example, a pet 33 units left of the log is
- /// halfway up the rise, so its lift is 10*TogetherEase(.5) = 5.
+ /// halfway up the rise, so its lift is 10*SmoothStep(.5) = 5.
  /// </summary>
- internal static double HideLogLiftForTest(double petX,double logX){double d=petX-logX;if(d<=-HideLogOpeningOffset||d>=HideLogExitOffset)return 0;if(d<-HideLogInteriorStartOffset)return HideLogStepUp*TogetherEase((d+HideLogOpeningOffset)/30);if(d<=HideLogOpeningOffset)return HideLogStepUp;return HideLogStepUp*(1-TogetherEase((d-HideLogOpeningOffset)/48));}
+ internal static double HideLogLiftForTest(double petX,double logX){double d=petX-logX;if(d<=-HideLogOpeningOffset||d>=HideLogExitOffset)return 0;if(d<-HideLogInteriorStartOffset)return HideLogStepUp*SmoothStep((d+HideLogOpeningOffset)/30);if(d<=HideLogOpeningOffset)return HideLogStepUp;return HideLogStepUp*(1-SmoothStep((d-HideLogOpeningOffset)/48));}
  /// <summary>
  /// The front shell covers the pet from 18 units left of the log up to one unit short of the
  /// opening offset, so a pet exactly at logX+47 is already drawn in front of the wood.

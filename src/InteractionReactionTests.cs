@@ -80,13 +80,13 @@ internal static class InteractionReactionTests
             PixelV2Assets.UserScale=1;
             var fall=Make();fall.PetPosition=new Point(600,200);fall.Pet.Memory.Joy=100;fall.Pet.Fall(fall);Run(fall,30);
             Check(fall.Message=="ow"&&fall.Pet.Memory.Joy<100,"Joy-losing fall says ow",checks);
-            var roll=Make();var weee=0;var set=typeof(HedgehogBrain).GetMethod("Set",BindingFlags.Instance|BindingFlags.NonPublic)!;var platformField=typeof(HedgehogBrain).GetField("platform",BindingFlags.Instance|BindingFlags.NonPublic)!;
+            var roll=Make();var cheerCount=0;var set=typeof(HedgehogBrain).GetMethod("Set",BindingFlags.Instance|BindingFlags.NonPublic)!;var platformField=typeof(HedgehogBrain).GetField("platform",BindingFlags.Instance|BindingFlags.NonPublic)!;
             // Each pass resets the pose and the platform through reflection, so every one of the
             // 200 falls begins from the same window-ledge state.
-            for(var i=0;i<200;i++){set.Invoke(roll.Pet,new object[]{PetPose.Sniff});platformField.SetValue(roll.Pet,(Rect?)new Rect(300,300,400,300));roll.SayReaction("baseline");roll.Pet.Fall(roll);if(roll.Message=="weeee")weee++;}
+            for(var i=0;i<200;i++){set.Invoke(roll.Pet,new object[]{PetPose.Sniff});platformField.SetValue(roll.Pet,(Rect?)new Rect(300,300,400,300));roll.SayReaction("baseline");roll.Pet.Fall(roll);if(roll.Message=="weeee")cheerCount++;}
             // A fair half-chance over 200 tries should give about 100 cheers, so 70 to 130 allows
             // normal random spread.
-            Check(weee is>=70 and<=130,$"Window falls roll a half-chance cheer: {weee}/200",checks);
+            Check(cheerCount is>=70 and<=130,$"Window falls roll a half-chance cheer: {cheerCount}/200",checks);
             File.WriteAllLines(Path.Combine(directory,"checks.txt"),checks);return 0;
         }
         catch(Exception ex){File.WriteAllText(Path.Combine(directory,"failure.txt"),ex.ToString());return 1;}

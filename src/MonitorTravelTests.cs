@@ -17,10 +17,10 @@ static class MonitorTravelTests
    check(!game.Pet.Burrowing && game.PetAreaAt(game.PetPosition)==areas[1],"Roaming finishes on the other selected monitor");
    check(!game.Pet.TryMonitorVisit(game),"A cooldown prevents repeated immediate monitor hopping");
 
-   var water=Setup(areas); var bowl=water.Room.Spawn(ItemKind.Water,water); bowl.X=areas[1].Left+350; bowl.Y=areas[1].Bottom; bowl.Falling=false; bowl.Filled=true;
-   water.Pet.Memory.Thirst=10; check(water.Pet.TrySeekDrinkForTest(water) && water.Pet.Burrowing,"Thirst autonomously routes to a drink on another selected monitor");
-   for(int i=0;i<1100;i++) water.Update(.05,default);
-   check(water.PetAreaAt(water.PetPosition)==areas[1] && water.Pet.Memory.Thirst>10,"Hazel arrives and drinks across monitor boundaries");
+   var thirstGame=Setup(areas); var cup=thirstGame.Room.Spawn(ItemKind.Water,thirstGame); cup.X=areas[1].Left+350; cup.Y=areas[1].Bottom; cup.Falling=false; cup.Filled=true;
+   thirstGame.Pet.Memory.Thirst=10; check(thirstGame.Pet.TrySeekDrinkForTest(thirstGame) && thirstGame.Pet.Burrowing,"Thirst autonomously routes to a drink on another selected monitor");
+   for(int i=0;i<1100;i++) thirstGame.Update(.05,default);
+   check(thirstGame.PetAreaAt(thirstGame.PetPosition)==areas[1] && thirstGame.Pet.Memory.Thirst>10,"Hazel arrives and drinks across monitor boundaries");
 
    var vacuum=Setup(areas); var robot=vacuum.Room.Spawn(ItemKind.Roomba,vacuum); var dock=vacuum.Room.DockFor(robot); robot.X=dock.X=areas[0].Left+300; robot.Y=dock.Y=areas[0].Bottom;
    var poop=new PetItem{Kind=ItemKind.Poop,X=areas[1].Left+300,Y=areas[1].Bottom}; var puddle=new PetItem{Kind=ItemKind.Puddle,X=areas[1].Left+500,Y=areas[1].Bottom}; vacuum.Room.Items.Add(poop); vacuum.Room.Items.Add(puddle);

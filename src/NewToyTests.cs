@@ -77,7 +77,7 @@ internal static class NewToyTests
                     var phase = 0d;
                     for (var i = 0; i < 1000 && g.Pet.TargetItem != null; i++)
                     {
-                        Run2(g, 1);
+                        RunFrames(g, 1);
                         completed |= g.Pet.ToyActive;
                         // belt records any frame where the phase grew, proving the pad moved
                         // during the session.
@@ -101,10 +101,10 @@ internal static class NewToyTests
                 cancel.Room.Use(removable, cancel);
                 // Waits up to 400 frames for the session to start before removing the item
                 // mid-session.
-                for (var i = 0; i < 400 && !cancel.Pet.ToyActive; i++) Run2(cancel, 1);
+                for (var i = 0; i < 400 && !cancel.Pet.ToyActive; i++) RunFrames(cancel, 1);
                 Expect(cancel.Pet.ToyActive, "Cancellation session starts", ref checks);
                 cancel.Room.Remove(removable, cancel);
-                Run2(cancel, 1);
+                RunFrames(cancel, 1);
                 Expect(!cancel.Pet.ToyActive && !removable.InUse, kind + " removal releases state", ref checks);
 
                 var reloaded = JsonSerializer.Deserialize<PetItem>(JsonSerializer.Serialize(
@@ -121,19 +121,19 @@ internal static class NewToyTests
 
             PixelV2Assets.UserScale = 1;
 
-            var leaf = Tiny();
-            // Despite the variable names this uses the walking pad; a second Use while active must
-            // slow the session, not restart it.
-            var pile = new PetItem { Kind = ItemKind.WalkingPad, X = 600, Y = 760 };
-            leaf.Room.Items.Add(pile);
-            leaf.Room.Use(pile, leaf);
-            for (var i = 0; i < 500 && leaf.Pet.ToyAge < 5; i++) Run2(leaf, 1);
-            var oldAge = leaf.Pet.ToyAge;
-            leaf.Room.Use(pile, leaf);
-            Expect(leaf.Pet.ToyActive && leaf.Pet.ToyAge == oldAge,
+            var padGame = Tiny();
+            // A second Use of the walking pad while it is active must slow the session, not
+            // restart it.
+            var pad = new PetItem { Kind = ItemKind.WalkingPad, X = 600, Y = 760 };
+            padGame.Room.Items.Add(pad);
+            padGame.Room.Use(pad, padGame);
+            for (var i = 0; i < 500 && padGame.Pet.ToyAge < 5; i++) RunFrames(padGame, 1);
+            var oldAge = padGame.Pet.ToyAge;
+            padGame.Room.Use(pad, padGame);
+            Expect(padGame.Pet.ToyActive && padGame.Pet.ToyAge == oldAge,
                 "Click requests slowdown without teleport/restart", ref checks);
-            Run2(leaf, 110);
-            Expect(!leaf.Pet.ToyActive && !pile.InUse, "Interrupted pad completes exit", ref checks);
+            RunFrames(padGame, 110);
+            Expect(!padGame.Pet.ToyActive && !pad.InUse, "Interrupted pad completes exit", ref checks);
 
             var rest = Tiny();
             var foliage = new PetItem { Kind = ItemKind.LeafPile, X = 600, Y = 760 };
@@ -145,13 +145,13 @@ internal static class NewToyTests
                 rest.Room.Use(foliage, rest);
                 for (var i = 0; i < 800 && rest.Pet.TargetItem != null; i++)
                 {
-                    Run2(rest, 1);
+                    RunFrames(rest, 1);
                     if (visit == 2 && rest.Pet.Pose == PetPose.Sleep) break;
                 }
             }
             Expect(rest.Pet.Pose == PetPose.Sleep && rest.Pet.ToyActive, "Third leaf visit rests", ref checks);
             rest.Pet.Pet(rest);
-            Run2(rest, 100);
+            RunFrames(rest, 100);
             Expect(!rest.Pet.ToyActive, "Click Hazel wakes and exits leaf rest", ref checks);
 
             // Occlusion geometry must follow transparent gaps so feet below the
@@ -167,7 +167,7 @@ internal static class NewToyTests
             var tightPad = new PetItem { Kind = ItemKind.WalkingPad, X = 50, Y = 760 };
             blocked.Room.Items.Add(tightPad);
             blocked.Room.Use(tightPad, blocked);
-            Run2(blocked, 400);
+            RunFrames(blocked, 400);
             Expect(!blocked.Pet.ToyActive, "Insufficient edge room rejects unsafe play path", ref checks);
 
             foreach (var kind in new[] { ItemKind.LeafPile, ItemKind.WalkingPad })
@@ -180,7 +180,7 @@ internal static class NewToyTests
                 var item = new PetItem { Kind = kind, X = 600, Y = 760 };
                 g.Room.Items.Add(item);
                 g.Room.Use(item, g);
-                for (var i = 0; i < 300 && g.Pet.ToyAge < 5; i++) Run2(g, 1);
+                for (var i = 0; i < 300 && g.Pet.ToyAge < 5; i++) RunFrames(g, 1);
                 var visual = new GameView(g) { Width = 1200, Height = 800, PreviewBackground = true };
                 visual.Measure(new Size(1200, 800));
                 visual.Arrange(new Rect(0, 0, 1200, 800));
@@ -231,7 +231,7 @@ internal static class NewToyTests
         g.Pet.Memory.Hunger = g.Pet.Memory.Thirst = g.Pet.Memory.Energy = 100;
         return g;
     }
-    internal static void Run2(Game g, int frames)
+    internal static void RunFrames(Game g, int frames)
     {
         // Steps at a fixed 0.05 per frame, so 20 frames make one simulated second.
         for (var i = 0; i < frames; i++) g.Update(.05);

@@ -211,7 +211,7 @@ public sealed class Overlay : Window {
 		foreach (InteractionWindow input in itemInputs.Values.ToArray()) {
 			input.PollDrag();
 		}
-		if (game.Mode == Mode.Companion && game.Hedgehog) {
+		if (game.Mode == Mode.Companion && game.UsesPetBrain) {
 			if (!movingWindows.Active) {
 				activity.Sample(now, game.Pet.RecognizeActivity);
 			}
@@ -523,7 +523,7 @@ public sealed class Overlay : Window {
 		}
 		// Outside active companion mode every input window is suspended but kept, so its drag
 		// state and handlers are reused later.
-		if (!(Active && game.Hedgehog && game.Mode == Mode.Companion)) {
+		if (!(Active && game.UsesPetBrain && game.Mode == Mode.Companion)) {
 			petInput?.Suspend();
 			foreach (InteractionWindow input in itemInputs.Values) {
 				input.Suspend();

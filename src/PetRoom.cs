@@ -12,7 +12,7 @@ public sealed class PetRoom
     /// <summary>
     /// Shared random source for dialogue, cleaner rolls and keepsake timing.
     /// </summary>
-    private readonly Random voice=new();
+    private readonly Random random=new();
     public CareDiary Diary=new();
     public List<PetItem> Items=new();
     public readonly List<WindowPlatform> Platforms=new();
@@ -137,7 +137,7 @@ public sealed class PetRoom
         // One cleaner per room; asking again returns the existing one. The dock goes at the sample
         // point nearest the pet with nothing within 120 px, otherwise 125 px to the pet's right.
         // Clamp throws on a monitor narrower than 140 px.
-        if(kind==ItemKind.Roomba){var existing=Items.FirstOrDefault(i=>i.Kind==ItemKind.Roomba);if(existing!=null)return existing;var home=g.PetAreaAt(g.PetPosition);var cx=Enumerable.Range(0,15).Select(i=>home.Left+70+i*Math.Max(1,home.Width-140)/14).OrderBy(x=>Math.Abs(x-g.PetPosition.X));var x=Math.Clamp(g.PetPosition.X+125,home.Left+70,home.Right-70);var dx=cx.FirstOrDefault(x=>Items.All(i=>Math.Abs(i.X-x)>120),x);var dock=new PetItem{Kind=ItemKind.RoombaDock,X=dx,Y=home.Bottom,Label="cleaner",Filled=false};var cleaner=new PetItem{Kind=ItemKind.Roomba,X=dx,Y=home.Bottom,DockId=dock.Id,CleanerMode=CleanerMode.Docked,Powered=false,Filled=false,DirectionChangeIn=NextCleanerDirectionDelay(voice.NextDouble())};dock.Label=cleaner.Id;Items.Add(dock);Items.Add(cleaner);AlignCleanerToDock(cleaner,dock);Changed?.Invoke();return cleaner;}
+        if(kind==ItemKind.Roomba){var existing=Items.FirstOrDefault(i=>i.Kind==ItemKind.Roomba);if(existing!=null)return existing;var home=g.PetAreaAt(g.PetPosition);var cx=Enumerable.Range(0,15).Select(i=>home.Left+70+i*Math.Max(1,home.Width-140)/14).OrderBy(x=>Math.Abs(x-g.PetPosition.X));var x=Math.Clamp(g.PetPosition.X+125,home.Left+70,home.Right-70);var dx=cx.FirstOrDefault(x=>Items.All(i=>Math.Abs(i.X-x)>120),x);var dock=new PetItem{Kind=ItemKind.RoombaDock,X=dx,Y=home.Bottom,Label="cleaner",Filled=false};var cleaner=new PetItem{Kind=ItemKind.Roomba,X=dx,Y=home.Bottom,DockId=dock.Id,CleanerMode=CleanerMode.Docked,Powered=false,Filled=false,DirectionChangeIn=NextCleanerDirectionDelay(random.NextDouble())};dock.Label=cleaner.Id;Items.Add(dock);Items.Add(cleaner);AlignCleanerToDock(cleaner,dock);Changed?.Invoke();return cleaner;}
         // Every kind is one per room. Asking again returns the existing item, and drinks are
         // refilled.
         var existingSingleton=Items.FirstOrDefault(i=>i.Kind==kind);if(existingSingleton!=null && kind is ItemKind.Water or ItemKind.Coffee)
@@ -163,8 +163,8 @@ public sealed class PetRoom
         if(kind==ItemKind.Ball){item.Falling=true;item.FallVelocity=-330;item.VelocityX=0;g.Pet.GoTo(g,item);g.Sound("bounce");}
         else if(kind==ItemKind.Bed && g.Pet.Memory.Energy<25)g.Pet.GoTo(g,item);
         else if(kind==ItemKind.Apple && Math.Abs(item.X-g.PetPosition.X)<=150)g.Pet.GoTo(g,item);
-        else if(kind==ItemKind.Plant && !g.Pet.Asleep)g.Say(Dialogue.Pick(voice,Dialogue.Plant),5,false);
-        else if(kind==ItemKind.TrashBin)g.Say(Dialogue.Pick(voice,Dialogue.Bin),5,false);
+        else if(kind==ItemKind.Plant && !g.Pet.Asleep)g.Say(Dialogue.Pick(random,Dialogue.Plant),5,false);
+        else if(kind==ItemKind.TrashBin)g.Say(Dialogue.Pick(random,Dialogue.Bin),5,false);
         return item;
     }
 
@@ -238,9 +238,9 @@ public sealed class PetRoom
     {
         // An item the pet holds under a backpack lock stays.
         if(g.Pet.BackpackLocked(g)&&ReferenceEquals(g.Pet.TargetItem,item))return;
-        if(item.Kind==ItemKind.TrashLid){g.Say(Dialogue.Pick(voice,Dialogue.LidBelongs),4,false);return;}
+        if(item.Kind==ItemKind.TrashLid){g.Say(Dialogue.Pick(random,Dialogue.LidBelongs),4,false);return;}
         // An open bin cannot be stored.
-        if(item.Kind==ItemKind.TrashBin && !item.Filled){g.Say(Dialogue.Pick(voice,Dialogue.BinStoreBlocked),5,false);return;}
+        if(item.Kind==ItemKind.TrashBin && !item.Filled){g.Say(Dialogue.Pick(random,Dialogue.BinStoreBlocked),5,false);return;}
         if(ReferenceEquals(g.Pet.TargetItem,item))g.Pet.CancelItem();
         // A bin goes together with its lid, and a cleaner together with its dock.
         if(item.Kind==ItemKind.TrashBin){var l=LidFor(item);if(l!=null)Items.Remove(l);}
@@ -279,9 +279,9 @@ public sealed class PetRoom
         if(g.Pet.FountainExitingForTest){g.Pet.QueueAfterFountain(item);return;}
         if(item.Kind==ItemKind.Plush && ReferenceEquals(g.Pet.TargetItem,item) && g.Pet.RemoveBackpack(g))return;
         if(item.Kind==ItemKind.Jingle)Shake(item,g);
-        else if(item.Kind==ItemKind.TrashBin)g.Say(Dialogue.Pick(voice,item.Filled?Dialogue.BinCloseFull:Dialogue.BinOpen),4,false);
-        else if(item.Kind==ItemKind.TrashLid)g.Say(Dialogue.Pick(voice,Dialogue.LidBelongs),4,false);
-        else if(item.Kind==ItemKind.Poop)g.Say(Dialogue.Pick(voice,Dialogue.BinNeedsOpen),4,false);
+        else if(item.Kind==ItemKind.TrashBin)g.Say(Dialogue.Pick(random,item.Filled?Dialogue.BinCloseFull:Dialogue.BinOpen),4,false);
+        else if(item.Kind==ItemKind.TrashLid)g.Say(Dialogue.Pick(random,Dialogue.LidBelongs),4,false);
+        else if(item.Kind==ItemKind.Poop)g.Say(Dialogue.Pick(random,Dialogue.BinNeedsOpen),4,false);
         else if(item.Kind==ItemKind.Ball)
         {
             // A tired pet will not play fetch.
@@ -291,9 +291,9 @@ public sealed class PetRoom
         }
         else if(item.Kind==ItemKind.Mop)g.Say(SpongeResponse(item),4,false);
         else if(item.Kind==ItemKind.Roomba)ToggleCleaner(item,g);
-        else if(item.Kind==ItemKind.Snack)g.Say(Dialogue.Pick(voice,Dialogue.KibbleInstructions),4,false);
-        else if(item.Kind==ItemKind.FoodBowl && !item.Filled)g.Say(Dialogue.Pick(voice,Dialogue.EmptyBowl),4,false);
-        else if(PetItem.IsDrink(item.Kind)&&!item.Filled)g.Say(Dialogue.Pick(voice,Dialogue.EmptyDrink),5,false);
+        else if(item.Kind==ItemKind.Snack)g.Say(Dialogue.Pick(random,Dialogue.KibbleInstructions),4,false);
+        else if(item.Kind==ItemKind.FoodBowl && !item.Filled)g.Say(Dialogue.Pick(random,Dialogue.EmptyBowl),4,false);
+        else if(PetItem.IsDrink(item.Kind)&&!item.Filled)g.Say(Dialogue.Pick(random,Dialogue.EmptyDrink),5,false);
         else g.Pet.GoTo(g,item);
         // These kinds get no movement route, so the click completes the reaction here.
         switch(item.Kind)
@@ -319,7 +319,7 @@ public sealed class PetRoom
         // Picking up the cleaner switches it off and clears its target.
         if(item.Kind==ItemKind.Roomba){item.Powered=false;item.CleanerMode=CleanerMode.Docked;item.CleanerTargetId=null;}
         // Lifting the lid opens its bin.
-        if(item.Kind==ItemKind.TrashLid){var bin=BinFor(item);if(bin!=null){bin.Filled=false;g.Say(Dialogue.Pick(voice,Dialogue.BinOpen),4,false);}}
+        if(item.Kind==ItemKind.TrashLid){var bin=BinFor(item);if(bin!=null){bin.Filled=false;g.Say(Dialogue.Pick(random,Dialogue.BinOpen),4,false);}}
         if(item.Kind==ItemKind.Blanket)
         {
             item.Variant=0;item.BeingDraggedByPet=false;item.Cloth=null;item.ClothSettleUntil=item.ClothImpact=0;
@@ -360,7 +360,7 @@ public sealed class PetRoom
         // Releasing a filled drink faster than 275 px/s spills it. The puddle variant is 0 for
         // water and 1 for coffee.
         if(item.Kind is ItemKind.Water or ItemKind.Coffee && item.Filled && release.Length>275)
-        {item.Filled=false;CreatePuddle(g,item.X,item.Floor(g.Ground),item.Kind==ItemKind.Coffee?1:0);g.Say(Dialogue.Pick(voice,Dialogue.DrinkSpill),5,false);g.Sound("splash");}
+        {item.Filled=false;CreatePuddle(g,item.X,item.Floor(g.Ground),item.Kind==ItemKind.Coffee?1:0);g.Say(Dialogue.Pick(random,Dialogue.DrinkSpill),5,false);g.Sound("splash");}
         if(item.Kind==ItemKind.Ball)
         {
             // BallDropHeight is the gap to the floor below and raises later bounce strength.
@@ -389,7 +389,7 @@ public sealed class PetRoom
         // bin's. The line spoken depends on whether the bin holds messes.
         if(item.Kind==ItemKind.TrashLid)
         {var bin=BinFor(item);if(bin!=null && Math.Abs(bin.X-item.X)<58 && item.Floor(g.Ground)<=bin.Floor(g.Ground)+65)
-        {bin.Filled=true;AttachLid(bin,item);g.Say(Dialogue.Pick(voice,bin.Variant>0?Dialogue.BinCloseFull:Dialogue.BinCloseEmpty),4,false);g.Sound("clean");Changed?.Invoke();return;}}
+        {bin.Filled=true;AttachLid(bin,item);g.Say(Dialogue.Pick(random,bin.Variant>0?Dialogue.BinCloseFull:Dialogue.BinCloseEmpty),4,false);g.Sound("clean");Changed?.Invoke();return;}}
         if(item.Kind==ItemKind.Apple && Math.Abs(item.X-g.PetPosition.X)<=120 && Math.Abs(item.Floor(g.Ground)-(g.PetPosition.Y+32))<90)g.Pet.GoTo(g,item);
         if(item.Kind==ItemKind.Snack)
         {
@@ -405,7 +405,7 @@ public sealed class PetRoom
                 dish.Filled=true;Items.Remove(item);
                 // Only the first feeding of the day grants bond, scaled by the streak.
                 if(Diary.Record(CareAction.Fed,CareDiary.Today)) AddBond(50*Math.Max(1,Diary.Streak(CareAction.Fed,CareDiary.Today)),g);
-                g.Say(Dialogue.Pick(voice,dish.Kind==ItemKind.AutoFeeder?Dialogue.FeederLoaded:Dialogue.BowlFilled),4,false);
+                g.Say(Dialogue.Pick(random,dish.Kind==ItemKind.AutoFeeder?Dialogue.FeederLoaded:Dialogue.BowlFilled),4,false);
                 g.Sound("land");
                 Changed?.Invoke();return;
             }
@@ -415,8 +415,8 @@ public sealed class PetRoom
             // Only an open bin within 62 px sideways and 70 px vertically takes the mess, and
             // Variant counts its contents. A closed bin nearby prompts the player to open it.
             var empty=Items.FirstOrDefault(i=>i.Kind==ItemKind.TrashBin && !i.Filled && Math.Abs(i.X-item.X)<62 && Math.Abs(i.Floor(g.Ground)-item.Floor(g.Ground))<70);
-            if(empty!=null){Items.Remove(item);empty.Variant++;Diary.MessesCleaned++;g.Pet.Memory.CleanUp();HeartsUntil=g.Time+2.5;g.Say(Dialogue.Pick(voice,Dialogue.BinDeposit),5,false);g.Sound("clean");Changed?.Invoke();return;}
-            if(Items.Any(i=>i.Kind==ItemKind.TrashBin && i.Filled && Math.Abs(i.X-item.X)<62 && Math.Abs(i.Floor(g.Ground)-item.Floor(g.Ground))<70))g.Say(Dialogue.Pick(voice,Dialogue.BinNeedsOpen),4,false);
+            if(empty!=null){Items.Remove(item);empty.Variant++;Diary.MessesCleaned++;g.Pet.Memory.CleanUp();HeartsUntil=g.Time+2.5;g.Say(Dialogue.Pick(random,Dialogue.BinDeposit),5,false);g.Sound("clean");Changed?.Invoke();return;}
+            if(Items.Any(i=>i.Kind==ItemKind.TrashBin && i.Filled && Math.Abs(i.X-item.X)<62 && Math.Abs(i.Floor(g.Ground)-item.Floor(g.Ground))<70))g.Say(Dialogue.Pick(random,Dialogue.BinNeedsOpen),4,false);
         }
         // A dirty sponge is thrown away the same way as a mess.
         if(item.Kind==ItemKind.Mop && item.Variant>0)
@@ -437,7 +437,7 @@ public sealed class PetRoom
             item.Falling=false;item.FallVelocity=item.VelocityX=0;item.SupportId=g.Pet.SupportId;
             // Platform Id 0 stands for no platform, so real platforms need nonzero ids.
             if(item.SupportId!=0){var p=Platforms.FirstOrDefault(p=>p.Id==item.SupportId);if(p.Id!=0)item.LastSupport=p.Bounds;}
-            g.Say(Dialogue.Pick(voice,Dialogue.BlanketTuck),5,false);g.Sound("purr");HeartsUntil=g.Time+3;Changed?.Invoke();return;
+            g.Say(Dialogue.Pick(random,Dialogue.BlanketTuck),5,false);g.Sound("purr");HeartsUntil=g.Time+3;Changed?.Invoke();return;
         }
         if(item.Kind==ItemKind.Coffee && item.Filled && Math.Abs(item.X-g.PetPosition.X)<115 && Math.Abs(item.Floor(g.Ground)-(g.PetPosition.Y+32))<90)g.Pet.SmellCoffee(g,item);
         Changed?.Invoke();
@@ -478,11 +478,11 @@ public sealed class PetRoom
         if(cleaner.Powered)
         {
             cleaner.CleanerMode=CleanerMode.Patrolling;
-            if(cleaner.DirectionChangeIn<=0)cleaner.DirectionChangeIn=NextCleanerDirectionDelay(voice.NextDouble());
+            if(cleaner.DirectionChangeIn<=0)cleaner.DirectionChangeIn=NextCleanerDirectionDelay(random.NextDouble());
             InitializePatrolDistance(cleaner,g);
-            g.Say(Dialogue.Pick(voice,Dialogue.CleanerOn),5,false);
+            g.Say(Dialogue.Pick(random,Dialogue.CleanerOn),5,false);
         }
-        else{cleaner.CleanerMode=CleanerMode.Returning;g.Say(Dialogue.Pick(voice,Dialogue.CleanerOff),5,false);}
+        else{cleaner.CleanerMode=CleanerMode.Returning;g.Say(Dialogue.Pick(random,Dialogue.CleanerOff),5,false);}
         Changed?.Invoke();
     }
     private void UpdateCleaners(double dt,Game g)
@@ -541,7 +541,7 @@ public sealed class PetRoom
                 if((CleanerCenter(cleaner,g)-dockTop).Length<3)
                 {
                     AlignCleanerToDock(cleaner,dock);
-                    if(cleaner.CleanRemaining>0){cleaner.CleanerMode=CleanerMode.SelfCleaning;g.Say(Dialogue.Pick(voice,Dialogue.CleanerDocking),5,false);}
+                    if(cleaner.CleanRemaining>0){cleaner.CleanerMode=CleanerMode.SelfCleaning;g.Say(Dialogue.Pick(random,Dialogue.CleanerDocking),5,false);}
                     else cleaner.CleanerMode=CleanerMode.Docked;
                     Changed?.Invoke();
                 }
@@ -565,8 +565,8 @@ public sealed class PetRoom
                         // succeeds. Otherwise, unless an earlier retry time is still pending, a
                         // retry time 35 to 90 active seconds ahead is set; the cleaner keeps its
                         // current mode.
-                        if(platform!=null && (platform.Value.Bounds.Bottom<g.GroundAt(new Point(platform.Value.Bounds.Left+platform.Value.Bounds.Width/2,platform.Value.Bounds.Bottom))-12 || g.Pet.Memory.ActiveSeconds<cleaner.CleanerRetryAt || !CleanerWillClimb(voice.NextDouble())))
-                        {if(g.Pet.Memory.ActiveSeconds>=cleaner.CleanerRetryAt)cleaner.CleanerRetryAt=g.Pet.Memory.ActiveSeconds+35+voice.NextDouble()*55;target=null;}
+                        if(platform!=null && (platform.Value.Bounds.Bottom<g.GroundAt(new Point(platform.Value.Bounds.Left+platform.Value.Bounds.Width/2,platform.Value.Bounds.Bottom))-12 || g.Pet.Memory.ActiveSeconds<cleaner.CleanerRetryAt || !CleanerWillClimb(random.NextDouble())))
+                        {if(g.Pet.Memory.ActiveSeconds>=cleaner.CleanerRetryAt)cleaner.CleanerRetryAt=g.Pet.Memory.ActiveSeconds+35+random.NextDouble()*55;target=null;}
                         else if(platform!=null)
                         {
                             cleaner.CleanerClimbPlatformId=platform.Value.Id;
@@ -614,7 +614,7 @@ public sealed class PetRoom
                         // then down the wall.
                         if(cleaner.CleanerClimbStage>0)cleaner.CleanerClimbStage=4;
                         cleaner.CleanerMode=CleanerMode.Returning;
-                        g.Say(Dialogue.Pick(voice,Dialogue.CleanerFoundMess),5,false);g.Sound("clean");Changed?.Invoke();
+                        g.Say(Dialogue.Pick(random,Dialogue.CleanerFoundMess),5,false);g.Sound("clean");Changed?.Invoke();
                     }
                 }
                 else UpdateCleanerPatrol(cleaner,dt,g);
@@ -888,7 +888,7 @@ public sealed class PetRoom
         if(m.PassiveBondSeconds>=900)m.PassiveBondSeconds-=900;
         if(!KeepsakesEnabled)return;
         // The first keepsake is due 180 to 360 active seconds in.
-        if(m.NextKeepsakeAt<=0)m.NextKeepsakeAt=m.ActiveSeconds+180+voice.Next(181);
+        if(m.NextKeepsakeAt<=0)m.NextKeepsakeAt=m.ActiveSeconds+180+random.Next(181);
         if(m.ActiveSeconds<m.NextKeepsakeAt || g.Pet.Asleep || g.Pet.Burrowing || g.Pet.Held)return;
         if(Items.Any(i=>i.Kind==ItemKind.Keepsake))return; DropKeepsake(g);
     }
@@ -898,14 +898,14 @@ public sealed class PetRoom
         var m=g.Pet.Memory;
         var remaining=CompanionKeepsakes.For(g.Pet.Kind).Where(x=>!m.Keepsakes.Contains(x)).ToArray();
         // The next drop is scheduled 20 to 45 minutes ahead, even when the collection is complete.
-        m.NextKeepsakeAt=m.ActiveSeconds+20*60+voice.Next(25*60+1);
+        m.NextKeepsakeAt=m.ActiveSeconds+20*60+random.Next(25*60+1);
         if(remaining.Length==0)return;
-        var s=remaining[voice.Next(remaining.Length)];
+        var s=remaining[random.Next(remaining.Length)];
         var variant=CompanionKeepsakes.VisualIndex(g.Pet.Kind,s);
         double x=Math.Clamp(g.PetPosition.X+(g.FacingRight?48:-48),30,g.Width-30);
         Items.Add(new(){Kind=ItemKind.Keepsake,Label=s,Variant=variant,X=x,Y=Math.Max(80,g.PetPosition.Y+8),Falling=true});
         string foundLine=g.Pet.Kind==CompanionKind.Hedgehog
-            ? string.Format(Dialogue.Pick(voice,Dialogue.KeepsakeFound),s)
+            ? string.Format(Dialogue.Pick(random,Dialogue.KeepsakeFound),s)
             : CompanionKeepsakes.FoundLine(g.Pet.Kind,s);
         HeartsUntil=g.Time+4;g.Say(foundLine+" Click the tagged parcel to save it in our Friendship Journal.",8,false);g.Sound("chirp");Changed?.Invoke();
     }
@@ -936,7 +936,7 @@ public sealed class PetRoom
         {
             g.Pet.Memory.AddMoment("Milestone","Your friendship became "+g.Pet.Memory.BondTitle.ToLowerInvariant(),
                 "A collection of ordinary little moments grew into a new chapter of your friendship.","❀");
-            g.Say(string.Format(Dialogue.Pick(voice,Dialogue.BondGrowth),g.Pet.Memory.BondTitle),7,false);
+            g.Say(string.Format(Dialogue.Pick(random,Dialogue.BondGrowth),g.Pet.Memory.BondTitle),7,false);
             HeartsUntil=g.Time+5;g.Sound("jingle");
         }
         else if(ordinaryMessage!=null)
@@ -1250,18 +1250,18 @@ public sealed class PetRoom
         if(wet)Diary.DrinkMessCountdown=0;
         else Diary.MealMessCountdown=0;
         // Placed 33 px behind the pet and at least 22 px from the screen edges.
-        double msX=Math.Clamp(g.PetPosition.X+(g.FacingRight?-33:33),22,g.Width-22);
+        double messX=Math.Clamp(g.PetPosition.X+(g.FacingRight?-33:33),22,g.Width-22);
         if(wet)
         {
             // Variant 2 marks a potty puddle, apart from spilled drinks.
-            CreatePuddle(g,msX,g.PetPosition.Y+32,2);g.Say(Dialogue.Pick(voice,Dialogue.WetPotty),5,false);
+            CreatePuddle(g,messX,g.PetPosition.Y+32,2);g.Say(Dialogue.Pick(random,Dialogue.WetPotty),5,false);
         }
         else if(Items.Count(i=>i.Kind==ItemKind.Poop)<8)
         {
             // Poops stop at eight; further requests add nothing but still raise Changed.
-            double partnerX=Math.Clamp(msX+(g.FacingRight?-11:11),22,g.Width-22);
+            double partnerX=Math.Clamp(messX+(g.FacingRight?-11:11),22,g.Width-22);
             Items.Add(new(){Kind=ItemKind.Poop,X=partnerX,Y=g.PetPosition.Y+32});
-            g.Say(Dialogue.Pick(voice,Dialogue.Mess),5,false);
+            g.Say(Dialogue.Pick(random,Dialogue.Mess),5,false);
         }
         Changed?.Invoke();
     }
@@ -1307,20 +1307,20 @@ public sealed class PetRoom
             g.Pet.Memory.AddMoment("Discovery","Hazel tasted the fern","One curious nibble turned a leafy houseplant into an unexpected snack.","★");
         // Meals bring a mess 60 to 120 s later.
         if(action==CareAction.Fed && item is ItemKind.Strawberry or ItemKind.Apple or ItemKind.FoodBowl or ItemKind.AutoFeeder)
-            Diary.MealMessCountdown=60+voice.NextDouble()*60;
+            Diary.MealMessCountdown=60+random.NextDouble()*60;
         // Coffee brings a puddle 4 to 8 s later, other drinks 30 to 60 s later.
         if(action==CareAction.Fed && item is ItemKind.Water or ItemKind.Coffee or ItemKind.Fountain)
-            Diary.DrinkMessCountdown=item==ItemKind.Coffee?4+voice.NextDouble()*4:30+voice.NextDouble()*30;
+            Diary.DrinkMessCountdown=item==ItemKind.Coffee?4+random.NextDouble()*4:30+random.NextDouble()*30;
         bool firstToday=Diary.Record(action,CareDiary.Today);
         HeartsUntil=g.Time+3;
         if(action==CareAction.Fed)
             g.Say(CompanionVoice.Pick(g.Pet.Kind,
-                item!=null && PetItem.IsDrink(item.Value)?"drink":"food",voice),5,false);
+                item!=null && PetItem.IsDrink(item.Value)?"drink":"food",random),5,false);
         else if(action==CareAction.Petted)
             g.Say(g.Pet.Kind==CompanionKind.Hedgehog
-                ? Dialogue.Pick(voice,firstToday?Dialogue.PetFirst:Dialogue.PetAgain)
-                : CompanionVoice.Pick(g.Pet.Kind,"pet",voice),5,false);
-        else g.Say(CompanionVoice.Pick(g.Pet.Kind,"play",voice),5,false);
+                ? Dialogue.Pick(random,firstToday?Dialogue.PetFirst:Dialogue.PetAgain)
+                : CompanionVoice.Pick(g.Pet.Kind,"pet",random),5,false);
+        else g.Say(CompanionVoice.Pick(g.Pet.Kind,"play",random),5,false);
         // A ball rendezvous is one uninterrupted retrieve/play event. Preserve its
         // care latch until the pet later completes the queued act after the drop.
         // A thrown or released ball must recalculate hunger and energy after landing.
@@ -1348,7 +1348,7 @@ public sealed class PetRoom
                 ? $"Meet {g.Pet.Profile.Name}, your new {g.Pet.Profile.Animal.ToLowerInvariant()} friend!"
                 : last==null?g.Pet.Profile.Name+" missed you. Welcome back!":
                     g.Pet.Profile.Name+" missed you. Last time: "+last.Text
-            : Dialogue.Pick(voice,Diary.LastVisit==null?Dialogue.Greeting:Dialogue.WelcomeBack),7,true);
+            : Dialogue.Pick(random,Diary.LastVisit==null?Dialogue.Greeting:Dialogue.WelcomeBack),7,true);
         Diary.LastVisit=CareDiary.Today;
         Changed?.Invoke();
     }

@@ -399,7 +399,7 @@ internal static class SpriteAssets
             var progress = Math.Clamp(clock,0,1);
             var beat = Cycle(progress * 5.5);
             var hindPush = 12 * Ease(beat);
-            var scritter = -7 * Math.Sin(beat * Math.PI);
+            var hindLift = -7 * Math.Sin(beat * Math.PI);
             // The dig entry runs the emerging motion backwards (1 - progress), so the body sinks
             // and pitches into the hole as progress grows.
             var enter=HedgehogArt.EmergingMotion(1-progress); var entryLift=1-enter.Rise; var entryPitch=-enter.Pitch;
@@ -412,7 +412,7 @@ internal static class SpriteAssets
             motionTransform.Freeze(); d.PushTransform(motionTransform);
             RigPaw(d,4,-26,GaitFoot(beat,.5,7,3,.64),9.5,10,far:false);
             RigBody(d,false,-3,2,20-entryLift*2,2+entryLift*3,8+entryPitch*.12+Math.Sin(beat*Math.PI*2)*2*(1-entryLift));
-            RigPaw(d,6,10,new Foot(hindPush-6,scritter,(hindPush-6)*1.8),9.5,10,far:false);
+            RigPaw(d,6,10,new Foot(hindPush-6,hindLift,(hindPush-6)*1.8),9.5,10,far:false);
             RigPaw(d,6,7,new Foot(6-hindPush,-Math.Sin(Cycle(beat+.5)*Math.PI)*6,(6-hindPush)*1.8),9,9.5,far:false);
             d.Pop();
             var earth = Art.Brush(Color.FromRgb(121,70,31));

@@ -32,32 +32,32 @@ internal static class TeddyCupTests
                 foreach (bool facingRight in new[] { false, true })
                 {
                     // A fixed seed makes each cell reproducible.
-                    var eg = new Game(96030);
-                    eg.Resize(400, 300, 260);
-                    eg.Companion();
-                    eg.Room.Items.Clear();
-                    eg.PetPosition = new Point(200, 228);
-                    eg.Pet.Memory.Hunger = eg.Pet.Memory.Thirst = eg.Pet.Memory.Energy = 80;
-                    var plush = eg.Room.Spawn(ItemKind.Plush, eg);
-                    plush.X = eg.PetPosition.X; eg.Room.Use(plush, eg);
-                    eg.Update(.05, default);
+                    var game = new Game(96030);
+                    game.Resize(400, 300, 260);
+                    game.Companion();
+                    game.Room.Items.Clear();
+                    game.PetPosition = new Point(200, 228);
+                    game.Pet.Memory.Hunger = game.Pet.Memory.Thirst = game.Pet.Memory.Energy = 80;
+                    var plush = game.Room.Spawn(ItemKind.Plush, game);
+                    plush.X = game.PetPosition.X; game.Room.Use(plush, game);
+                    game.Update(.05, default);
                     // The bear's wear timer is captured before drinking, so the later check can
                     // show that drinking neither extends nor resets it.
-                    double expiresAt = eg.Pet.PlushCarryUntilForTest;
-                    var item = eg.Room.Spawn(kind, eg);
-                    item.X = eg.PetPosition.X; item.Falling = false; item.Y = 260;
-                    eg.Room.Use(item, eg);
+                    double expiresAt = game.Pet.PlushCarryUntilForTest;
+                    var item = game.Room.Spawn(kind, game);
+                    item.X = game.PetPosition.X; item.Falling = false; item.Y = 260;
+                    game.Room.Use(item, game);
                     // Steps up to 100 ticks of 0.05 s, which is 5 s, waiting for the pet to start
                     // drinking or eating.
-                    for (int step = 0; step < 100 && eg.Pet.Pose != PetPose.Drink && eg.Pet.Pose != PetPose.Eat; step++)
-                        eg.Update(.05, default);
-                    Check(eg.Pet.CareBackpackBehindForRender && ReferenceEquals(eg.Pet.CareBackpackForRender, plush),
+                    for (int step = 0; step < 100 && game.Pet.Pose != PetPose.Drink && game.Pet.Pose != PetPose.Eat; step++)
+                        game.Update(.05, default);
+                    Check(game.Pet.CareBackpackBehindForRender && ReferenceEquals(game.Pet.CareBackpackForRender, plush),
                         $"{kind}, facing {facingRight}: bear enters rear layer while drinking");
-                    eg.FacingRight = facingRight;
-                    for (int step = 0; step < 15; step++) eg.Update(.05, default);
+                    game.FacingRight = facingRight;
+                    for (int step = 0; step < 15; step++) game.Update(.05, default);
                     // The message is cleared so no speech bubble covers the pet in the snapshot.
-                    eg.MessageUntil = 0;
-                    var view = new GameView(eg) { Width = 400, Height = 300 };
+                    game.MessageUntil = 0;
+                    var view = new GameView(game) { Width = 400, Height = 300 };
                     view.Measure(new Size(400, 300)); view.Arrange(new Rect(0, 0, 400, 300)); view.UpdateLayout();
                     var bitmap = new RenderTargetBitmap(400, 300, 96, 96, PixelFormats.Pbgra32);
                     bitmap.Render(view);
@@ -67,10 +67,10 @@ internal static class TeddyCupTests
                         (index % 2) * 400 + 20, (index / 2) * 300 + 20, 16, Art.Paper);
                     index++;
                     // Waits up to 15 s for the pet to target the bear again once drinking is over.
-                    for (int step = 0; step < 300 && !ReferenceEquals(eg.Pet.TargetItem, plush); step++)
-                        eg.Update(.05, default);
-                    Check(ReferenceEquals(eg.Pet.TargetItem, plush) && item.InUse
-                        && eg.Pet.PlushCarryUntilForTest == expiresAt && !eg.Pet.CareBackpackBehindForRender,
+                    for (int step = 0; step < 300 && !ReferenceEquals(game.Pet.TargetItem, plush); step++)
+                        game.Update(.05, default);
+                    Check(ReferenceEquals(game.Pet.TargetItem, plush) && item.InUse
+                        && game.Pet.PlushCarryUntilForTest == expiresAt && !game.Pet.CareBackpackBehindForRender,
                         $"{kind}: drinking ends with the same bear and original wear timer");
                 }
             }
