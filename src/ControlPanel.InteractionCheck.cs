@@ -334,7 +334,7 @@ public sealed partial class ControlPanel : Window
         var card = new Border {
             Child = labelStack,
             Width = 145,
-            Height = CompanionPickerRightReserveForTest,
+            Height = 56,
             Background = Art.Brush(Color.FromRgb(45, 57, 60)),
             BorderBrush = Art.Brush(accent),
             BorderThickness = new Thickness(1),

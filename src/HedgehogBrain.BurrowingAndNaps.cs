@@ -44,7 +44,7 @@ public sealed partial class HedgehogBrain
         // The hole has to outlast the dig, so it lives 6 s longer than digDuration.
         Hole=new Point(digTargetX,g.PetPosition.Y+32); HoleLife=digDuration+6;
         Set(PetPose.Dig); nextDig=g.Time+120+random.Next(61); followUntil=0;
-        g.Say(item == null && WaterPortal ? CompanionVoice.Pick(Kind, "water", voice) : Dialogue.Pick(voice,item==null?Dialogue.Dig:Dialogue.DigToItem),DressUpSeconds);
+        g.Say(item == null && WaterPortal ? CompanionVoice.Pick(Kind, "water", voice) : Dialogue.Pick(voice,item==null?Dialogue.Dig:Dialogue.DigToItem),1.8);
         g.Sound(WaterPortal ? "splash" : "dig");
     }
     private void BurrowStep(Game g)

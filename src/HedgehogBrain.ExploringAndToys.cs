@@ -40,7 +40,7 @@ public sealed partial class HedgehogBrain
         var floor = g.PetGroundAt(new Point(g.PetPosition.X + dx, g.PetPosition.Y));
         // The hop height oscillates with |sin|, but the pet stays on or above its floor (floor −
         // 32).
-        g.PetPosition = new Point(g.PetPosition.X + dx, Math.Min(floor - 32, fly.P.Y + 25 + Math.Abs(Math.Sin(g.Time * 8)) * HideLogInteriorStartOffset));
+        g.PetPosition = new Point(g.PetPosition.X + dx, Math.Min(floor - 32, fly.P.Y + 25 + Math.Abs(Math.Sin(g.Time * 8)) * 18));
         if ((fly.P - g.PetPosition).Length < 45)
         {
             g.Flies.Remove(fly);
@@ -401,10 +401,10 @@ public sealed partial class HedgehogBrain
                 item.ToyPhase = heldTraveled + settleVelocity * (driveEnd - driveEnd * driveEnd / 3);
             }
             item.ToyPhase = Math.Max(0, item.ToyPhase);
-            if (age < 3) { x = item.X + Lerp(-64, 0, age / 3) * scale; y -= Lerp(0, HideLogInteriorStartOffset, age / 3) * scale; Set(PetPose.Walk); }
-            else if (age < actualStop + 1.5) { y = floor - HideLogInteriorStartOffset * scale; Set(age < actualStop + 1.25 ? PetPose.Walk : PetPose.Sit);
+            if (age < 3) { x = item.X + Lerp(-64, 0, age / 3) * scale; y -= Lerp(0, 18, age / 3) * scale; Set(PetPose.Walk); }
+            else if (age < actualStop + 1.5) { y = floor - 18 * scale; Set(age < actualStop + 1.25 ? PetPose.Walk : PetPose.Sit);
                 StepDistance += Math.Max(0, item.ToyPhase - oldPhase) * scale; }
-            else { x = item.X + Lerp(0, 94, (age - actualStop - 1.5) / 3) * scale; y -= Lerp(HideLogInteriorStartOffset, 0, (x - (item.X + 45 * scale)) / (28 * scale)) * scale; Set(PetPose.Walk); }
+            else { x = item.X + Lerp(0, 94, (age - actualStop - 1.5) / 3) * scale; y -= Lerp(18, 0, (x - (item.X + 45 * scale)) / (28 * scale)) * scale; Set(PetPose.Walk); }
             // The exit point mirrors by toyDirection, matching the mirroring of x applied to
             // g.PetPosition below.
             if (age >= actualStop + 4.5) { FinishNewToy(g, item, new Point(item.X + toyDirection * 94 * scale, floor - 32)); return true; }

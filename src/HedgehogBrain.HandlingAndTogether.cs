@@ -128,7 +128,7 @@ public sealed partial class HedgehogBrain
             return;
         }
         // The pet yawns when sleepy, at night from 21:00 to 06:00, or when the next nap is close.
-        if (Memory.Sleepy || DateTime.Now.Hour >= 21 || DateTime.Now.Hour < 6 || nextNap - g.Time < HideLogInteriorStartOffset)
+        if (Memory.Sleepy || DateTime.Now.Hour >= 21 || DateTime.Now.Hour < 6 || nextNap - g.Time < 18)
             Set(PetPose.Yawn);
         else if (Memory.Hunger < 28 || Memory.Thirst < 28)
             Set(PetPose.Sniff);

@@ -365,7 +365,7 @@ public sealed partial class HedgehogBrain {
                 if (backpackFalling) { FinishBackpackFall(g); return; }
                 // Falls over 100 px cost joy and play an "ow" reaction instead of the landing
                 // line.
-                if (LastFallDistance > 100) { Memory.Joy = Math.Max(0, Memory.Joy - HideLogStepUp); Emote = PetEmote.Grumpy; emoteUntil = g.Time + 4; g.SayReaction("ow"); }
+                if (LastFallDistance > 100) { Memory.Joy = Math.Max(0, Memory.Joy - 10); Emote = PetEmote.Grumpy; emoteUntil = g.Time + 4; g.SayReaction("ow"); }
                 else g.Say(Dialogue.Pick(voice, Dialogue.Landing), 3);
                 g.Sound("land"); if (sleepAfterLanding) { bool exhausted = exhaustedAfterLanding; sleepAfterLanding = exhaustedAfterLanding = false; CollapseAsleep(g, exhausted); return; }
                 ResumeLiftRequest(g);
@@ -441,7 +441,7 @@ public sealed partial class HedgehogBrain {
             ItemKind.FoodBowl or ItemKind.AutoFeeder or ItemKind.Fountain => item.X,
             ItemKind.HideLog => item.X + entryDirection * HideLogExitOffset * PixelV2Assets.UserScale,
             ItemKind.LeafPile or ItemKind.WalkingPad => g.ClampPetX(item.X + entryDirection * 64 * PixelV2Assets.UserScale, item.Floor(g.Ground) - 32, 35),
-            _ when PetItem.IsFood(item.Kind) => item.X + entryDirection * HideLogInteriorStartOffset,
+            _ when PetItem.IsFood(item.Kind) => item.X + entryDirection * 18,
             _ => item.X
         };
         // Logs and toys need a 2 px exact stop; other items accept 18 px.

@@ -257,9 +257,9 @@ namespace JaldeVik
             if (mouseRecent > 0 && (mouse - g.PetPosition).Length < 180)
             {
                 nearJoyTick += dt;
-                // Staying within 180 px of a recently moved cursor adds 1 joy every HideLogStepUp
+                // Staying within 180 px of a recently moved cursor adds 1 joy every 10
                 // seconds, capped at 100. The leftover time is kept rather than discarded.
-                if (nearJoyTick >= HideLogStepUp) { Memory.Joy = Math.Min(100, Memory.Joy + 1); nearJoyTick -= HideLogStepUp; }
+                if (nearJoyTick >= 10) { Memory.Joy = Math.Min(100, Memory.Joy + 1); nearJoyTick -= 10; }
             }
             else nearJoyTick = 0;
             // The new toy outranks a default hide log, which in turn outranks comfort and routine objects.
@@ -400,14 +400,14 @@ namespace JaldeVik
             var log = g.Room.Items.Where(i => i.Kind == ItemKind.HideLog && !i.Dragging && !i.Falling && !i.InUse)
                 .Where(i => g.IsPetPointAllowed(new Point(i.X, i.Floor(g.Ground) - 1)))
                 .OrderBy(i => Math.Pow(i.X - g.PetPosition.X, 2) + Math.Pow(i.Floor(g.Ground) - (g.PetPosition.Y + 32), 2)).FirstOrDefault();
-            // With no reachable hide log, the search is retried after HideLogStepUp seconds.
-            if (log == null) { nextHideLogVisit = g.Time + HideLogStepUp; return false; }
+            // With no reachable hide log, the search is retried after 10 seconds.
+            if (log == null) { nextHideLogVisit = g.Time + 10; return false; }
             GoTo(g, log);
             // GoTo may set a target, start a burrow or only show a thought. Any of these counts as
             // committing to the log.
             bool committed = TargetItem == log || Burrowing || ThoughtItem == ItemKind.HideLog;
             // A committed visit waits 90 to 180 seconds before the next one.
-            nextHideLogVisit = g.Time + (committed ? 90 + random.NextDouble() * 90 : HideLogStepUp);
+            nextHideLogVisit = g.Time + (committed ? 90 + random.NextDouble() * 90 : 10);
             return committed;
         }
         private bool TryComfortInteraction(Game g)

@@ -531,7 +531,7 @@ internal static class SpriteAssets
     private static bool DrawQuadrupedClimb(DrawingContext d,Point pivot,double scale,double poseTime,bool right)
     {
         d.PushTransform(new RotateTransform(right?78:-78,pivot.X,pivot.Y));
-        var drawn=DrawRiggedHazel(d,pivot,scale,RigMotion.Walk,poseTime*HazelFootOffset,!right);
+        var drawn=DrawRiggedHazel(d,pivot,scale,RigMotion.Walk,poseTime*34,!right);
         d.Pop(); return drawn;
     }
 
