@@ -104,7 +104,7 @@ internal sealed class CompanionQuestionWindow : Window
 
     private void BuildFact(Panel panel)
     {
-        var box = new TextBox { MaxLength = 24, FontSize = 13, Padding = new Thickness(6) };
+        var box = new TextBox { MaxLength = CompanionConversation.AnswerLimit, FontSize = 13, Padding = new Thickness(6) };
         panel.Children.Add(box);
         var row = new StackPanel { Orientation = Orientation.Horizontal };
         // The window closes only when AnswerFact accepts the text. A rejected answer leaves the
@@ -120,7 +120,7 @@ internal sealed class CompanionQuestionWindow : Window
         var grid = new Grid();
         grid.ColumnDefinitions.Add(new ColumnDefinition());
         grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(102) });
-        var box = new TextBox { MaxLength = 24, FontSize = 13, Padding = new Thickness(9, 7, 9, 7), Background = Art.Brush(Colors.White), Foreground = Art.Brush(Color.FromRgb(57, 43, 53)), BorderBrush = Art.Brush(Color.FromRgb(211, 151, 173)), BorderThickness = new Thickness(1), ToolTip = "Letters, spaces, apostrophes, and hyphens" };
+        var box = new TextBox { MaxLength = CompanionConversation.AnswerLimit, FontSize = 13, Padding = new Thickness(9, 7, 9, 7), Background = Art.Brush(Colors.White), Foreground = Art.Brush(Color.FromRgb(57, 43, 53)), BorderBrush = Art.Brush(Color.FromRgb(211, 151, 173)), BorderThickness = new Thickness(1), ToolTip = "Letters, spaces, apostrophes, and hyphens" };
         grid.Children.Add(box);
         // As with facts, the bubble stays open when AnswerName rejects the text.
         var remember = Choice("Remember", () => { if (game.Conversation.AnswerName(game, box.Text)) Finish(); });

@@ -70,7 +70,7 @@ static class Friendship
   foreach(var(key,question) in new[]{("Name","What should Hazel call you?")}.Concat(Questions))
   { panel.Children.Add(new TextBlock{FontFamily=UiTheme.Body,Text=question,TextWrapping=TextWrapping.Wrap,Margin=new Thickness(0,10,0,4)});
    var isNameRow=key=="Name";memory.PlayerFacts.TryGetValue(key,out PlayerFact fact);
-   var box=new TextBox{Text=isNameRow?memory.HumanName:fact?.Answer ?? "",Padding=new Thickness(8,6,8,6),FontSize=14,Background=Art.Brush(System.Windows.Media.Color.FromRgb(41,55,64)),Foreground=Art.Brush(Art.Paper),BorderBrush=Art.Brush(Art.Cyan),MaxLength=24};
+   var box=new TextBox{Text=isNameRow?memory.HumanName:fact?.Answer ?? "",Padding=new Thickness(8,6,8,6),FontSize=14,Background=Art.Brush(System.Windows.Media.Color.FromRgb(41,55,64)),Foreground=Art.Brush(Art.Paper),BorderBrush=Art.Brush(Art.Cyan),MaxLength=CompanionConversation.AnswerLimit};
    panel.Children.Add(box);
    // Making the name private also removes the moment that records learning it, so the name does
    // not stay visible through that moment. Toggling privacy on a question that has no stored fact
@@ -81,7 +81,7 @@ static class Friendship
    if(!isNameRow){var support=new CheckBox{Content="Use for gentle suggestions",Foreground=Art.Brush(Art.Paper),IsChecked=!memory.DisabledSupportTopics.Contains(key),Margin=new Thickness(4)};support.Click+=(_,_)=>{if(support.IsChecked==true)memory.DisabledSupportTopics.Remove(key);else memory.DisabledSupportTopics.Add(key);save();};row.Children.Add(support);}
    // The trimmed answer is cut to 24 characters to match MaxLength. An empty answer removes the
    // fact instead of storing a blank one; for the name an empty value is stored as the name.
-   var saveButton=new Button{Content="Save",Padding=new Thickness(12,5,12,5),Background=Art.Brush(System.Windows.Media.Color.FromRgb(64,89,82)),Foreground=Art.Brush(Art.Paper),Margin=new Thickness(4)};saveButton.Click+=(_,_)=>{var value=new string(box.Text.Trim().Take(24).ToArray());if(isNameRow){memory.HumanName=value;memory.NamePrivate=privacy.IsChecked==true;memory.Moments.RemoveAll(m=>m.Title=="Hazel learned your name");}else if(value.Length==0)memory.PlayerFacts.Remove(key);else memory.PlayerFacts[key]=new PlayerFact{Answer=value,Private=privacy.IsChecked==true};save();};row.Children.Add(saveButton);
+   var saveButton=new Button{Content="Save",Padding=new Thickness(12,5,12,5),Background=Art.Brush(System.Windows.Media.Color.FromRgb(64,89,82)),Foreground=Art.Brush(Art.Paper),Margin=new Thickness(4)};saveButton.Click+=(_,_)=>{var value=new string(box.Text.Trim().Take(CompanionConversation.AnswerLimit).ToArray());if(isNameRow){memory.HumanName=value;memory.NamePrivate=privacy.IsChecked==true;memory.Moments.RemoveAll(m=>m.Title=="Hazel learned your name");}else if(value.Length==0)memory.PlayerFacts.Remove(key);else memory.PlayerFacts[key]=new PlayerFact{Answer=value,Private=privacy.IsChecked==true};save();};row.Children.Add(saveButton);
    // Clears the text box too so the window matches the deleted state. Deleting the name also drops
    // the learned-name moment.
    var delete=new Button{Content="Delete",Padding=new Thickness(12,5,12,5),Background=Art.Brush(System.Windows.Media.Color.FromRgb(86,58,77)),Foreground=Art.Brush(Art.Paper),Margin=new Thickness(4)};delete.Click+=(_,_)=>{if(isNameRow){memory.HumanName="";memory.Moments.RemoveAll(m=>m.Title=="Hazel learned your name");}else memory.PlayerFacts.Remove(key);box.Text="";save();};row.Children.Add(delete);

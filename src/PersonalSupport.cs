@@ -54,7 +54,7 @@ internal static class PersonalSupport
         // Control characters are removed and the answer is capped at 24 characters before
         // trimming. Curly apostrophes are made straight so that the "don't" pattern below still
         // matches.
-        string clean = new string(((f.Answer ?? "").Where(c => !char.IsControl(c)).Take(24)).ToArray()).Trim().Replace("’", "'");
+        string clean = new string(((f.Answer ?? "").Where(c => !char.IsControl(c)).Take(CompanionConversation.AnswerLimit)).ToArray()).Trim().Replace("’", "'");
         // Rejects empty answers, refusals, uncertainty, bereavement or dislike words, a bare "no",
         // and anything that contains "http".
         if (clean.Length == 0 || Regex.IsMatch(clean,

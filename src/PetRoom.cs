@@ -1230,14 +1230,14 @@ public sealed class PetRoom
     }
 
     /// <summary>
-    /// 1680 is twice BallGravity, so the square root is the free-fall speed from BallDropHeight. A
-    /// 100 px drop gives about 410 px/s, and the reported impact speed never goes below that even
-    /// when the measured speed is smaller.
+    /// The square root of twice BallGravity times BallDropHeight is the free-fall speed from that
+    /// height. A 100 px drop gives about 410 px/s, and the reported impact speed never goes below
+    /// that even when the measured speed is smaller.
     /// </summary>
     private static void Bounce(PetItem ball,Game g,ref bool changed,double impactAngle=0)
     {
         double impact=Math.Max(Math.Abs(ball.FallVelocity),Math.Abs(ball.VelocityX));
-        ball.BallImpactSpeed=Math.Max(impact,Math.Sqrt(Math.Max(0,1680*ball.BallDropHeight)));
+        ball.BallImpactSpeed=Math.Max(impact,Math.Sqrt(Math.Max(0,2*BallGravity*ball.BallDropHeight)));
         // Suppress fast-frame flutter: only report a real visible impact.
         if(impact>=55 && g.Time-ball.LastBounceAt>.12){g.Sound("bounce");ball.LastBounceAt=g.Time;ball.BallImpactAngle=impactAngle;}
         changed=true;

@@ -233,7 +233,7 @@ internal static partial class SelfTest
         {
             var card = new HazelAnimationCard(spec);
             // Card height comes from each card, so cards of different lengths export at full size.
-            Export(card, 1600, card.CardHeight, Path.Combine(cardDirectory, spec.Slug + ".png"));
+            Export(card, HazelAnimationCard.CardWidth, card.CardHeight, Path.Combine(cardDirectory, spec.Slug + ".png"));
         }
         HazelAnimationCardSpec.WriteGallery(cardDirectory);
         // Every size is rendered on its own from the vector IconView rather than scaled down from

@@ -483,7 +483,7 @@ internal static class SpriteAssets
     {
         // Frames advance at 3.2 per second. The absolute value keeps the index in 0..7 when time
         // is negative.
-        var index=Math.Abs((int)Math.Floor(time*3.2))%8;return DrawIdleFrame(d,pivot,scale,index,right,1);
+        var index=Math.Abs((int)Math.Floor(time*3.2))%IdleFrameCount;return DrawIdleFrame(d,pivot,scale,index,right,1);
     }
     private static bool DrawIdleFrame(DrawingContext d,Point pivot,double scale,int frame,bool right,double opacity)
     {
@@ -554,7 +554,7 @@ internal static class SpriteAssets
     {
         // One seamless neighboring-frame walk-in/settle-out envelope: the
         // wave/nibble is modulated by a small positive sine and returns home.
-        var globalIndex=Math.Clamp((int)Math.Floor(Math.Clamp(poseTime/Math.Max(.01,duration),0,.999999)*64),0,63);
+        var globalIndex=Math.Clamp((int)Math.Floor(Math.Clamp(poseTime/Math.Max(.01,duration),0,.999999)*GeneratedInteractionFrameCount),0,GeneratedInteractionFrameCount-1);
         // phase runs from 0 at the first cell to just over 1 on the last cell's later sub-steps.
         // For example, step 62 is cell 15 plus 0.5, giving 15.5/15.
         var index=globalIndex/4;var phase=(index+(globalIndex%4/4.0))/15;
@@ -641,7 +641,7 @@ internal static class SpriteAssets
         group.Freeze();d.PushTransform(group);
         // When no other case applies, the idle sheet steps at 3.2 frames per second through its 8
         // cells.
-        var index=pose switch{PetPose.Wake=>7,PetPose.Groom=>((int)(time*5)+4)%8,PetPose.Yawn=>6,PetPose.Curl or PetPose.Sleep=>5,_=>(int)(time*3.2)%8};
+        var index=pose switch{PetPose.Wake=>7,PetPose.Groom=>((int)(time*5)+4)%IdleFrameCount,PetPose.Yawn=>6,PetPose.Curl or PetPose.Sleep=>5,_=>(int)(time*3.2)%IdleFrameCount};
         var result=DrawModernBase(d,pivot,scale,index,pose==PetPose.Climb?!right:right);d.Pop();return result;
     }
 
@@ -652,7 +652,7 @@ internal static class SpriteAssets
     internal static bool ModernOnlyProduction=>true;
     internal static bool TryDrawModernFallback(DrawingContext d,Point pivot,double scale,PetPose pose,double time,bool right)
     {
-        var frame=pose is PetPose.Curl or PetPose.Sleep?5:pose is PetPose.Wake?7:(int)(time*3.2)%8;
+        var frame=pose is PetPose.Curl or PetPose.Sleep?5:pose is PetPose.Wake?7:(int)(time*3.2)%IdleFrameCount;
         return DrawModernBase(d,pivot,scale,frame,right);
     }
 
@@ -666,7 +666,7 @@ internal static class SpriteAssets
     internal static bool TryDrawCuddle(DrawingContext d,Point pivot,double scale,double poseTime,bool right)
     {
         // The cuddle runs 12 cells over 2 s and then holds the last cell.
-        var index=Math.Clamp((int)Math.Floor(Math.Clamp(poseTime/2.0,0,.999999)*12),0,11);
+        var index=Math.Clamp((int)Math.Floor(Math.Clamp(poseTime/2.0,0,.999999)*CuddleFrameCount),0,CuddleFrameCount-1);
         var image=Load(new("hazel-cuddle-v4.png",index%4,index/4,4,3,PreserveCanvas:true)); if (image is null) return false;
         if (!right) d.PushTransform(new ScaleTransform(-1,1,pivot.X,pivot.Y));
         d.DrawImage(image,HazelAtlasRect(pivot,scale,image.PixelWidth,image.PixelHeight,106,193));
@@ -682,9 +682,9 @@ internal static class SpriteAssets
     /// </summary>
     internal static bool TryDrawPlushCarry(DrawingContext d,Point pivot,double scale,double poseTime,double gait,bool right)
     {
-        if (poseTime < 2.4)
+        if (poseTime < HedgehogBrain.BackpackPutOnSeconds)
         {
-            var frame=Math.Min(63,(int)Math.Floor(Math.Clamp(poseTime/2.4,0,.999999)*64));
+            var frame=Math.Min(BackpackPutOnFrameCount-1,(int)Math.Floor(Math.Clamp(poseTime/HedgehogBrain.BackpackPutOnSeconds,0,.999999)*BackpackPutOnFrameCount));
             return DrawBackpackPutOnFrame(d,pivot,scale,frame,right,1);
         }
         DrawWornBackpackBase(d,pivot,scale,gait,right);
@@ -880,8 +880,8 @@ internal static class SpriteAssets
     /// <summary>
     /// Rounds to the nearest 1/23. For example, 0.5 becomes 12/23, about 0.522.
     /// </summary>
-    private static double TurnSample(double progress)=>Math.Round(Math.Clamp(progress,0,1)*23)/23;
-    internal static int DirectionalTurnSampleForTest(double progress)=>(int)Math.Round(Math.Clamp(progress,0,1)*23);
+    private static double TurnSample(double progress)=>Math.Round(Math.Clamp(progress,0,1)*(DirectionalTurnFrameCount-1))/(DirectionalTurnFrameCount-1);
+    internal static int DirectionalTurnSampleForTest(double progress)=>(int)Math.Round(Math.Clamp(progress,0,1)*(DirectionalTurnFrameCount-1));
 
     internal static int TypeTurnFrameForTest(double progress)
     {
