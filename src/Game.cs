@@ -124,8 +124,7 @@ public sealed class Game
     }
     public double ClampPetX(double x, double y, double margin = 35)
     {
-        Point desired = new(x, y);
-        if (IsPetPointAllowed(desired)) return x;
+        if (IsPetPointAllowed(new(x, y))) return x;
         // A disallowed X is clamped within the pet's current area, not the area nearest the
         // requested point.
         Rect area = PetAreaAt(PetPosition);
@@ -239,8 +238,7 @@ public sealed class Game
     public void Companion()
     {
         Mode = Mode.Companion; StateTime = 0; Firing = false; Shielding = false; Shots.Clear();
-        Point point = ClampPetPoint(new Point(PetPosition.X, PetGroundAt(PetPosition) - 32), 44);
-        PetPosition = point; Ground = PetGroundAt(PetPosition);
+        PetPosition = ClampPetPoint(new Point(PetPosition.X, PetGroundAt(PetPosition) - 32), 44); Ground = PetGroundAt(PetPosition);
         platform = null; walkStage = 0; wanderTarget = Math.Clamp(PetPosition.X + 160, 60, Width - 60);
         NextWindowVisit = Time + 10; Pet.Reset(this);
         Say($"Hi, I'm {Pet.Profile.Name}. Your little desktop {Pet.Profile.Animal.ToLowerInvariant()}.", 4);

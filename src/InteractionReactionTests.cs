@@ -83,7 +83,7 @@ internal static class InteractionReactionTests
             var roll=Make();var cheerCount=0;var set=typeof(HedgehogBrain).GetMethod("Set",BindingFlags.Instance|BindingFlags.NonPublic)!;var platformField=typeof(HedgehogBrain).GetField("platform",BindingFlags.Instance|BindingFlags.NonPublic)!;
             // Each pass resets the pose and the platform through reflection, so every one of the
             // 200 falls begins from the same window-ledge state.
-            for(var i=0;i<200;i++){set.Invoke(roll.Pet,new object[]{PetPose.Sniff});platformField.SetValue(roll.Pet,(Rect?)new Rect(300,300,400,300));roll.SayReaction("baseline");roll.Pet.Fall(roll);if(roll.Message=="weeee")cheerCount++;}
+            for(var i=0;i<200;i++){set.Invoke(roll.Pet,new object[]{PetPose.Sniff});platformField.SetValue(roll.Pet,new Rect(300,300,400,300));roll.SayReaction("baseline");roll.Pet.Fall(roll);if(roll.Message=="weeee")cheerCount++;}
             // A fair half-chance over 200 tries should give about 100 cheers, so 70 to 130 allows
             // normal random spread.
             Check(cheerCount is>=70 and<=130,$"Window falls roll a half-chance cheer: {cheerCount}/200",checks);

@@ -909,7 +909,7 @@ public sealed class Overlay : Window {
 			Check(itemInputs.Values.All(i => !i.IsVisible), "The Hide friend control hides all item interaction windows");
 			return checks;
 		} finally {
-			((IDisposable)support).Dispose();
+			support.Dispose();
 		}
 	}
 }

@@ -770,7 +770,7 @@ internal static class SpriteAssets
         var t=RestSceneFrameForTest(bed.Kind,pose,poseTime,tucked,tuckAge)/63.0;var p=t*t*(3-2*t);
         var floor=bed.Floor(ground);if(!TryDrawItem(d,bed,ground,poseTime))return false;
         var house=bed.Kind==ItemKind.House;var chair=bed.Kind==ItemKind.Cushion;
-        var startX=bed.X-(house?52:chair?34:44);var endX=bed.X+(house?0:0);
+        var startX=bed.X-(house?52:chair?34:44);var endX=bed.X;
         var x=startX+(endX-startX)*p;var y0=floor-(house?27:chair?21:18);
         var y=floor-32+(y0-(floor-32))*p;
         // The idle cell changes at fixed points along the way: below 0.30, below 0.56, below 0.78

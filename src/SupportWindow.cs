@@ -40,8 +40,7 @@ internal sealed class SupportWindow : Window
         Foreground = Art.Brush(Art.Paper);
         FontFamily = UiTheme.Body;
         body.Margin = new Thickness(20);
-        var scroll = new ScrollViewer { Content = body, VerticalScrollBarVisibility = ScrollBarVisibility.Auto };
-        Content = scroll;
+        Content = new ScrollViewer { Content = body, VerticalScrollBarVisibility = ScrollBarVisibility.Auto };
         Build();
         // Refreshes the acknowledgment and the personal line every second, because both are
         // derived from memory that can change while the window is open.

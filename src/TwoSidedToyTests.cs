@@ -13,7 +13,7 @@ internal static class TwoSidedToyTests
     internal static int Run(string directory)
     {
         Directory.CreateDirectory(directory);
-        var app = new Application();
+        _ = new Application();
         var checks = new List<string>();
         try
         {
