@@ -478,7 +478,7 @@ public sealed partial class HedgehogBrain {
             if (!item.Filled) { FinishItem(g); g.Say(Dialogue.Pick(voice, item.Kind == ItemKind.FoodBowl ? Dialogue.EmptyBowl : item.Kind == ItemKind.AutoFeeder ? item.Servings > 0 ? Dialogue.FeederWaiting : Dialogue.FeederEmpty : Dialogue.EmptyDrink), 4); return true; }
             bool drink = PetItem.IsDrink(item.Kind);
             PetPose eating = item.Kind switch { ItemKind.Coffee => PetPose.Coffee, ItemKind.Fountain => PetPose.FountainDrink, ItemKind.Strawberry => PetPose.StrawberryEat, ItemKind.Apple => PetPose.AppleEat, ItemKind.AutoFeeder => PetPose.FeederEat, _ => drink ? PetPose.Drink : PetPose.Eat };
-            double foodBowlX = item.Kind is ItemKind.FoodBowl or ItemKind.AutoFeeder or ItemKind.Fountain ? item.X : item.X + (g.FacingRight ? -18 : 18);
+            double eatX = item.Kind is ItemKind.FoodBowl or ItemKind.AutoFeeder or ItemKind.Fountain ? item.X : item.X + (g.FacingRight ? -18 : 18);
             if (Pose != eating) {
                 item.InUse = true; foodActionDuration = item.Kind == ItemKind.Coffee ? CoffeeSipSeconds(random.NextDouble())
                     : item.Kind == ItemKind.Fountain ? 4
@@ -486,10 +486,10 @@ public sealed partial class HedgehogBrain {
                     : item.Kind is ItemKind.FoodBowl or ItemKind.AutoFeeder ? 3.5 : 4;
                 g.FacingRight = item.X >= g.PetPosition.X;
                 // Recomputed after facing the item, since the side offset depends on facing.
-                foodBowlX = item.Kind is ItemKind.FoodBowl or ItemKind.AutoFeeder or ItemKind.Fountain ? item.X : item.X + (g.FacingRight ? -18 : 18);
-                g.PetPosition = new(foodBowlX, item.Floor(g.Ground) - 32);
+                eatX = item.Kind is ItemKind.FoodBowl or ItemKind.AutoFeeder or ItemKind.Fountain ? item.X : item.X + (g.FacingRight ? -18 : 18);
+                g.PetPosition = new(eatX, item.Floor(g.Ground) - 32);
                 if (drink) g.Sound("sip"); else g.EatingSound(); Set(eating);
-            } else g.PetPosition = new(foodBowlX, item.Floor(g.Ground) - 32);
+            } else g.PetPosition = new(eatX, item.Floor(g.Ground) - 32);
             if (PoseTime > foodActionDuration) {
                 ItemKind finishedFood = item.Kind;
                 g.Room.Complete(CareAction.Fed, g, finishedFood, item.PlayerRequestedCare);

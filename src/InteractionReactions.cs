@@ -23,13 +23,13 @@ internal static class InteractionDialogueTests
                 Check(bank.Length > 1 && bank.All(line => line.Length > 0) && bank.Distinct().Count() == bank.Length, $"{kind} has its own bank of distinct lines", checks);
             var random = new Random(41);
             var memory = new PetMemory();
-            var bank0 = InteractionDialogue.Banks[ItemKind.Ball];
-            var first = Enumerable.Range(0, bank0.Length).Select(_ => InteractionDialogue.Next(memory, ItemKind.Ball, random)).ToList();
-            Check(first.Distinct().Count() == bank0.Length, "One bag speaks every ball line once before any line repeats", checks);
+            var ballBank = InteractionDialogue.Banks[ItemKind.Ball];
+            var first = Enumerable.Range(0, ballBank.Length).Select(_ => InteractionDialogue.Next(memory, ItemKind.Ball, random)).ToList();
+            Check(first.Distinct().Count() == ballBank.Length, "One bag speaks every ball line once before any line repeats", checks);
             var second = InteractionDialogue.Next(memory, ItemKind.Ball, random);
             Check(second != first[^1], "A new bag never opens with the line just spoken", checks);
-            memory.InteractionLineBags[nameof(ItemKind.Ball)] = [0, 0, bank0.Length + 3];
-            Check(bank0.Contains(InteractionDialogue.Next(memory, ItemKind.Ball, random)) && memory.InteractionLineBags[nameof(ItemKind.Ball)].Count == bank0.Length - 1,
+            memory.InteractionLineBags[nameof(ItemKind.Ball)] = [0, 0, ballBank.Length + 3];
+            Check(ballBank.Contains(InteractionDialogue.Next(memory, ItemKind.Ball, random)) && memory.InteractionLineBags[nameof(ItemKind.Ball)].Count == ballBank.Length - 1,
                 "A saved bag with duplicates or an index outside the bank is rebuilt", checks);
             memory.InteractionLineBags = null!; memory.LastInteractionLines = null!;
             Check(InteractionDialogue.Banks[ItemKind.Plush].Contains(InteractionDialogue.Next(memory, ItemKind.Plush, random)), "Missing line maps are recreated", checks);

@@ -81,18 +81,18 @@ internal static class ItemRenderTests
         // many opaque pixels that row has.
         for (int y = 0; y < 160; y++)
         {
-            int there = 0;
-            for (int x = 0; x < 160; x++) if (bell[(y * 160 + x) * 4 + 3] > 100) there++;
-            if (there > 0) { low = y; pixels = there; }
+            int opaqueInRow = 0;
+            for (int x = 0; x < 160; x++) if (bell[(y * 160 + x) * 4 + 3] > 100) opaqueInRow++;
+            if (opaqueInRow > 0) { low = y; pixels = opaqueInRow; }
         }
         check(low == 119 && pixels <= 4, "The bell's bottommost rendered pixels belong to its narrow clapper, not its rim");
 
         foreach (int variant in new[] { 0, 1 })
         {
-            var view2 = new DrawingVisual();
-            using (var dc = view2.RenderOpen())
+            var puddleVisual = new DrawingVisual();
+            using (var dc = puddleVisual.RenderOpen())
                 PixelV2Assets.DrawItem(dc, new PetItem { Kind = ItemKind.Puddle, X = 80, Y = 120, Variant = variant }, 120, 0);
-            var puddle = Pixels(view2, 160, 160);
+            var puddle = Pixels(puddleVisual, 160, 160);
             // Samples one pixel at x 80, y 115, five rows above the puddle's anchor at y 120.
             int offset = (115 * 160 + 80) * 4;
             // Pbgra32 bytes in memory are Blue, Green, Red, Alpha.

@@ -29,8 +29,8 @@ internal sealed class MotionStudySheet : FrameworkElement
             Art.Box(d, new Rect(x, 105, 164, 205), Color.FromRgb(31, 44, 47), 1, 8);
             // Jump frames are lifted along a half sine over time/.86, peaking 50 up at mid-jump;
             // time .43 gives about sin(.5π)·50 = 50, and other poses stay at ground.
-            var ht = keys[i] == PetPose.Jump ? -Math.Sin(Math.Clamp(times[i] / .86, 0, 1) * Math.PI) * 50 : 0;
-            HedgehogArt.Draw(d, new Point(x + 78, 235 + ht), 1.25, keys[i], i * .25, times[i]);
+            var jumpHeight = keys[i] == PetPose.Jump ? -Math.Sin(Math.Clamp(times[i] / .86, 0, 1) * Math.PI) * 50 : 0;
+            HedgehogArt.Draw(d, new Point(x + 78, 235 + jumpHeight), 1.25, keys[i], i * .25, times[i]);
             d.DrawLine(new Pen(Art.Brush(Art.Muted, .35), 1), new Point(x + 18, 275), new Point(x + 146, 275));
             Art.Center(d, labels[i], x + 82, 328, 11, Art.Cyan, true);
         }
