@@ -19,7 +19,7 @@ internal static class BallBoundaryTests
             {
                 // Items are cleared so only the test ball is present; the pet is limited to the
                 // left half of a two-monitor 1600-wide desktop.
-                PixelV2Assets.UserScale=scale;Game game=new Game(314);game.Resize(1600,800,760);game.Companion();game.Room.Items.Clear();
+                PixelAssets.UserScale=scale;Game game=new Game(314);game.Resize(1600,800,760);game.Companion();game.Room.Items.Clear();
                 game.SetWorkAreas([new Rect(0,0,800,760),new Rect(800,0,800,760)]);
                 game.SetPetWorkAreas([new Rect(0,0,800,760)]);
                 // Pet and ball start near either edge of the allowed monitor; 777 sits 23 from the
@@ -33,7 +33,7 @@ internal static class BallBoundaryTests
                     $"Held ball stays inside selected monitor at {scale} left={left}");
                 for(int step=0;step<300;step++){game.Update(.05,new Point());Assert(game.IsPetPointAllowed(new Point(ball.X,ball.Floor(game.Ground)-20*scale)),"Play and release remain on selected screen");}
             }
-            PixelV2Assets.UserScale=1;
+            PixelAssets.UserScale=1;
             Assert(BallBounds.Fits(new Rect(780,100,40,40),[new Rect(0,0,800,760),new Rect(800,0,800,760)]),"Contiguous selected monitor seam remains open");
             Assert(!BallBounds.Fits(new Rect(780,100,40,40),[new Rect(0,0,800,760)]),"Disabled neighbor does not count as allowed space");
             Assert(!BallBounds.Fits(new Rect(780,100,40,40),[new Rect(0,0,790,760),new Rect(810,0,800,760)]),"A gap between enabled monitors is not a held-ball surface");
@@ -48,7 +48,7 @@ internal static class BallBoundaryTests
             File.WriteAllLines(Path.Combine(directory,"checks.txt"),checks.Distinct());return 0;
         }
         catch(Exception ex){File.WriteAllText(Path.Combine(directory,"failure.txt"),ex.ToString());return 1;}
-        finally{PixelV2Assets.UserScale=1;}
+        finally{PixelAssets.UserScale=1;}
         void Assert(bool condition,string text){if(!condition)throw new Exception(text);checks.Add(text);}
     }
 }

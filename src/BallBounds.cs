@@ -7,7 +7,7 @@ namespace JaldeVik;
 
 internal static class BallBounds
 {
-    internal static double Radius=>20*PixelV2Assets.UserScale;
+    internal static double Radius=>20*PixelAssets.UserScale;
     internal static bool Fits(Rect box,IReadOnlyList<Rect> areas)
     {
         // Fast path: a box wholly inside one area fits.

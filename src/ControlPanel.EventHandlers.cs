@@ -248,7 +248,7 @@ public sealed partial class ControlPanel : Window
     {
         // The value is clamped to 0.75–1.75 whatever the slider sends. For example, 1.25 shows as
         // "125%".
-        data.DesktopScale = PixelV2Assets.UserScale = Math.Clamp(scaleSlider.Value, 0.75, 1.75);
+        data.DesktopScale = PixelAssets.UserScale = Math.Clamp(scaleSlider.Value, 0.75, 1.75);
         scaleValue.Text = $"{data.DesktopScale * 100:0}%";
         overlay.InvalidateVisual();
         Save();

@@ -34,7 +34,7 @@ internal sealed class DrawnStateStudySheet : FrameworkElement
             var item=new PetItem{Kind=ItemKind.House,X=x+125,Y=y};RoomArt.Draw(d,item,y);
             // Card 0 shows the house alone, card 1 the House pose at 0.58, and cards 2 and 3 the
             // Sleep pose at 1.2.
-            if(i>0)PixelV2Assets.DrawRestScene(d,item,y,i==1?PetPose.Curl:PetPose.Sleep,i==1?.58:1.2,true);
+            if(i>0)PixelAssets.DrawRestScene(d,item,y,i==1?PetPose.Curl:PetPose.Sleep,i==1?.58:1.2,true);
         }
     }
 }

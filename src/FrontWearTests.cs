@@ -62,10 +62,10 @@ static class FrontWearTests
             using (RoyalWearArt.For(game))
             foreach (var (sheet, rowOf, frames) in sheets)
             {
-                BitmapSource atlas = PixelV2Assets.Load(sheet);
+                BitmapSource atlas = PixelAssets.Load(sheet);
                 for (int frame = 0; frame < frames; frame++)
                 {
-                    CroppedBitmap bareCut = PixelV2Assets.Frame(atlas, new Int32Rect(frame * 64, rowOf * 64, 64, 64));
+                    CroppedBitmap bareCut = PixelAssets.Frame(atlas, new Int32Rect(frame * 64, rowOf * 64, 64, 64));
                     byte[] bare = Bytes(bareCut);
                     dress.Worn = false;
                     // Reference equality: with nothing worn, Frame must return the same instance

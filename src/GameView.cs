@@ -27,29 +27,29 @@ internal const double HazelRenderScale=.7, HazelGroundAnchorOffset=32d;
     // Items are drawn before flies, holes and the pet so the pet always appears in front of room
     // items.
     foreach(var it in Game.Room.Items) if(ShouldDrawCompanionItem(it,Game.Pet,pokeBed,Game.Room.Items)){ var itemAnchor=Game.PetPosition+new Vector(0,HazelGroundAnchorOffset);
-      var hedgehogItemScale=PixelV2Assets.UserScale;
+      var hedgehogItemScale=PixelAssets.UserScale;
       // Items are scaled around their own floor point so a user scale other than 1 keeps them
       // standing on the ground; the 0.001 tolerance skips the transform for a scale of effectively
       // 1, and the matching Pop below uses the same test so pushes and pops stay paired.
       if(Math.Abs(hedgehogItemScale-1)>.001)dc.PushTransform(new ScaleTransform(hedgehogItemScale,hedgehogItemScale,it.X,it.Floor(Game.Ground)));
-      bool drewItem=PixelV2Assets.DrawInteractiveItem(dc,it,Game.Ground,Game.Pet,itemAnchor,Game.FacingRight);
+      bool drewItem=PixelAssets.DrawInteractiveItem(dc,it,Game.Ground,Game.Pet,itemAnchor,Game.FacingRight);
       if(!drewItem)RoomArt.Draw(dc,it,Game.Ground,Game.Time);
       if(Math.Abs(hedgehogItemScale-1)>.001)dc.Pop(); }
     foreach(var f in Game.Flies) CompanionArt.Fly(dc,f.P,Game.Time);
     // The hole is drawn as growing with dig progress, PoseTime over DigDuration, and is fully open
     // (1) in any other pose.
-    if(Game.Pet.HoleLife>0){ if(Game.Pet.Kind==CompanionKind.Hedgehog)PixelV2Assets.DrawHole(dc,Game.Pet.Hole,Game.Pet.Pose==PetPose.Dig?Game.Pet.PoseTime/Game.Pet.DigDuration:1,Game.FacingRight); else CompanionArt.Portal(dc,Game.Pet.Hole,Game.Pet.HoleLife,Game.Pet.WaterPortal); }
+    if(Game.Pet.HoleLife>0){ if(Game.Pet.Kind==CompanionKind.Hedgehog)PixelAssets.DrawHole(dc,Game.Pet.Hole,Game.Pet.Pose==PetPose.Dig?Game.Pet.PoseTime/Game.Pet.DigDuration:1,Game.FacingRight); else CompanionArt.Portal(dc,Game.Pet.Hole,Game.Pet.HoleLife,Game.Pet.WaterPortal); }
     // While settling after emerging, the exit hole shrinks from 1 to 0.65 over
     // EmergeSettleDuration, for example halfway through it is drawn at 1 - 0.5*0.35 = 0.825.
-    if(Game.Pet.ExitHoleLife>0){ if(Game.Pet.Kind==CompanionKind.Hedgehog&&Game.Pet.Pose==PetPose.Emerging)PixelV2Assets.DrawHole(dc,Game.Pet.ExitHole,1,Game.FacingRight); else if(Game.Pet.Kind==CompanionKind.Hedgehog&&Game.Pet.Pose==PetPose.EmergeSettle)PixelV2Assets.DrawHole(dc,Game.Pet.ExitHole,1-Game.Pet.PoseTime/Game.Pet.EmergeSettleDuration*.35,Game.FacingRight); else if(Game.Pet.Kind==CompanionKind.Hedgehog)PixelV2Assets.DrawHole(dc,Game.Pet.ExitHole,1,Game.FacingRight); else CompanionArt.Portal(dc,Game.Pet.ExitHole,Game.Pet.ExitHoleLife,Game.Pet.WaterPortal); }
-    if(Game.Pet.Pose==PetPose.BreakingOut){ if(Game.Pet.WaterPortal)CompanionArt.Portal(dc,Game.Pet.ExitHole,3,true);else PixelV2Assets.DrawHole(dc,Game.Pet.ExitHole,Game.Pet.PoseTime/Game.Pet.BreakOutDuration,Game.FacingRight); } if(!Game.Pet.HiddenUnderground){ using var royalWear=RoyalWearArt.For(Game);
+    if(Game.Pet.ExitHoleLife>0){ if(Game.Pet.Kind==CompanionKind.Hedgehog&&Game.Pet.Pose==PetPose.Emerging)PixelAssets.DrawHole(dc,Game.Pet.ExitHole,1,Game.FacingRight); else if(Game.Pet.Kind==CompanionKind.Hedgehog&&Game.Pet.Pose==PetPose.EmergeSettle)PixelAssets.DrawHole(dc,Game.Pet.ExitHole,1-Game.Pet.PoseTime/Game.Pet.EmergeSettleDuration*.35,Game.FacingRight); else if(Game.Pet.Kind==CompanionKind.Hedgehog)PixelAssets.DrawHole(dc,Game.Pet.ExitHole,1,Game.FacingRight); else CompanionArt.Portal(dc,Game.Pet.ExitHole,Game.Pet.ExitHoleLife,Game.Pet.WaterPortal); }
+    if(Game.Pet.Pose==PetPose.BreakingOut){ if(Game.Pet.WaterPortal)CompanionArt.Portal(dc,Game.Pet.ExitHole,3,true);else PixelAssets.DrawHole(dc,Game.Pet.ExitHole,Game.Pet.PoseTime/Game.Pet.BreakOutDuration,Game.FacingRight); } if(!Game.Pet.HiddenUnderground){ using var royalWear=RoyalWearArt.For(Game);
       // The hedgehog is drawn at 0.7 of the user scale, so a user scale of 2 gives 1.4; other
       // kinds draw at 1 with no ground offset.
-      bool hedgehog=Game.Pet.Kind==CompanionKind.Hedgehog; double renderScale=hedgehog ? HazelRenderScale*PixelV2Assets.UserScale : 1d,pivotY=hedgehog ? HazelGroundAnchorOffset : 0; double digT=Game.Pet.Pose==PetPose.Dig?Math.Clamp(Game.Pet.PoseTime/Game.Pet.DigDuration,0,1):0, emergeT=Game.Pet.Pose==PetPose.Emerging? Math.Clamp(Game.Pet.PoseTime/Game.Pet.EmergeDuration,0,1):0;
-      bool scaleRestScene=pokeBed!=null&&Math.Abs(PixelV2Assets.UserScale-1)>.001;
-      if(scaleRestScene)dc.PushTransform(new ScaleTransform(PixelV2Assets.UserScale,PixelV2Assets.UserScale,pokeBed!.X,pokeBed.Floor(Game.Ground)));
+      bool hedgehog=Game.Pet.Kind==CompanionKind.Hedgehog; double renderScale=hedgehog ? HazelRenderScale*PixelAssets.UserScale : 1d,pivotY=hedgehog ? HazelGroundAnchorOffset : 0; double digT=Game.Pet.Pose==PetPose.Dig?Math.Clamp(Game.Pet.PoseTime/Game.Pet.DigDuration,0,1):0, emergeT=Game.Pet.Pose==PetPose.Emerging? Math.Clamp(Game.Pet.PoseTime/Game.Pet.EmergeDuration,0,1):0;
+      bool scaleRestScene=pokeBed!=null&&Math.Abs(PixelAssets.UserScale-1)>.001;
+      if(scaleRestScene)dc.PushTransform(new ScaleTransform(PixelAssets.UserScale,PixelAssets.UserScale,pokeBed!.X,pokeBed.Floor(Game.Ground)));
       // When a rest scene is drawn for the bed, it replaces the ordinary body drawing below.
-      bool drewRestScene=pokeBed!=null&&PixelV2Assets.DrawRestScene(dc,pokeBed,Game.Ground,Game.Pet.Pose,Game.Pet.PoseTime,Game.FacingRight);
+      bool drewRestScene=pokeBed!=null&&PixelAssets.DrawRestScene(dc,pokeBed,Game.Ground,Game.Pet.Pose,Game.Pet.PoseTime,Game.FacingRight);
       if(scaleRestScene)dc.Pop();
       // The clip cuts the hedgehog off at the ground line (PetPosition.Y plus the 32 pixel anchor offset)
       // so it appears to sink into the hole; the height is kept at least 1 so the clip rectangle
@@ -64,17 +64,17 @@ internal const double HazelRenderScale=.7, HazelGroundAnchorOffset=32d;
       var bodyPivot=Game.PetPosition+new Vector(0,pivotY);
       // A backpack marked as behind is drawn before the body so the body covers it; otherwise it
       // is drawn after the body further down.
-      if(Game.Pet.CareBackpackBehindForRender){ if(Game.Pet.CareBackpackForRender is {} backpack)PixelV2Assets.DrawHeldItemForeground(dc,backpack,Game.Ground,Game.Pet,bodyPivot,false); }
+      if(Game.Pet.CareBackpackBehindForRender){ if(Game.Pet.CareBackpackForRender is {} backpack)PixelAssets.DrawHeldItemForeground(dc,backpack,Game.Ground,Game.Pet,bodyPivot,false); }
       if(Game.Pet.SpinDashActive)
-        PixelV2Assets.DrawSpinDash(dc,bodyPivot,renderScale,Game.Pet.SpinDashStageForRender,Game.Pet.SpinDashStageProgressForRender,Game.Pet.PoseTime,Game.FacingRight,Game.Pet.SpinDashVelocityForRender);
+        PixelAssets.DrawSpinDash(dc,bodyPivot,renderScale,Game.Pet.SpinDashStageForRender,Game.Pet.SpinDashStageProgressForRender,Game.Pet.PoseTime,Game.FacingRight,Game.Pet.SpinDashVelocityForRender);
       else if(Game.Pet.ToyActive)NewToyArt.DrawHazel(dc,Game);
-      else if(Game.Pet.QuietTogetherActive)PixelV2Assets.DrawTogetherQuiet(dc,bodyPivot,renderScale,Game.Pet.PoseTime,Game.FacingRight);
+      else if(Game.Pet.QuietTogetherActive)PixelAssets.DrawTogetherQuiet(dc,bodyPivot,renderScale,Game.Pet.PoseTime,Game.FacingRight);
       else{var scale=Game.Pet.TogetherScaleForRender;bool scaleBody=Math.Abs(scale.X-1)>.001||Math.Abs(scale.Y-1)>.001;if(scaleBody)dc.PushTransform(new ScaleTransform(scale.X,scale.Y,bodyPivot.X,bodyPivot.Y));CompanionArt.Draw(dc,Game.Pet.Kind,bodyPivot,renderScale,drawPose,Game.Time,Game.Pet.PoseTime,Game.FacingRight,Game.Pet.StepDistance,Game.Pet.Emote,Game.Pet.CareBackpackForRender!=null||Game.Pet.SleepingWithBackpackForRender||Game.Pet.BackpackFallingForRender?drawPose:Game.Pet.PreviousPose,Game.Pet.TransitionProgress,layer,Game.Pet.Running||Game.Pet.TogetherDeskResetActive,Game.Pet.TargetItem?.Kind??Game.Pet.TogetherRenderItemForRender);if(scaleBody)dc.Pop();}
       if(Game.Pet.Kind==CompanionKind.Hedgehog)dc.Pop(); }
-      if(drewRestScene&&pokeBed!=null)PixelV2Assets.DrawRestForeground(dc,pokeBed,Game.Ground);
-      if(!Game.Pet.CareBackpackBehindForRender){var backpack=Game.Pet.CareBackpackForRender;if(backpack!=null)PixelV2Assets.DrawHeldItemForeground(dc,backpack,Game.Ground,Game.Pet,Game.PetPosition+new Vector(0,HazelGroundAnchorOffset),false);}
-      if(!Game.Pet.SpinDashActive){var heldItem=Game.Pet.TargetItem;if(heldItem!=null)PixelV2Assets.DrawHeldItemForeground(dc,heldItem,Game.Ground,Game.Pet,Game.PetPosition+new Vector(0,HazelGroundAnchorOffset),false);}
-      if(Game.Pet.TogetherRenderItemForRender==ItemKind.Water){var water=new PetItem{Kind=ItemKind.Water,InUse=true,Filled=true,X=Game.PetPosition.X,Y=Game.PetPosition.Y+HazelGroundAnchorOffset};PixelV2Assets.DrawHeldItemForeground(dc,water,Game.Ground,Game.Pet,Game.PetPosition+new Vector(0,HazelGroundAnchorOffset),true);}      if(PixelV2Assets.ShouldDrawSnoozeBubbles(Game.Pet.Pose))PixelV2Assets.DrawSnoozeBubbles(dc,Game.PetPosition+new Vector(0,HazelGroundAnchorOffset),renderScale,Game.Time,Game.FacingRight); }
+      if(drewRestScene&&pokeBed!=null)PixelAssets.DrawRestForeground(dc,pokeBed,Game.Ground);
+      if(!Game.Pet.CareBackpackBehindForRender){var backpack=Game.Pet.CareBackpackForRender;if(backpack!=null)PixelAssets.DrawHeldItemForeground(dc,backpack,Game.Ground,Game.Pet,Game.PetPosition+new Vector(0,HazelGroundAnchorOffset),false);}
+      if(!Game.Pet.SpinDashActive){var heldItem=Game.Pet.TargetItem;if(heldItem!=null)PixelAssets.DrawHeldItemForeground(dc,heldItem,Game.Ground,Game.Pet,Game.PetPosition+new Vector(0,HazelGroundAnchorOffset),false);}
+      if(Game.Pet.TogetherRenderItemForRender==ItemKind.Water){var water=new PetItem{Kind=ItemKind.Water,InUse=true,Filled=true,X=Game.PetPosition.X,Y=Game.PetPosition.Y+HazelGroundAnchorOffset};PixelAssets.DrawHeldItemForeground(dc,water,Game.Ground,Game.Pet,Game.PetPosition+new Vector(0,HazelGroundAnchorOffset),true);}      if(PixelAssets.ShouldDrawSnoozeBubbles(Game.Pet.Pose))PixelAssets.DrawSnoozeBubbles(dc,Game.PetPosition+new Vector(0,HazelGroundAnchorOffset),renderScale,Game.Time,Game.FacingRight); }
     if(tuckActive)RoomArt.DrawTuckedBlanket(dc,Game.PetPosition,tuckAge,Game.FacingRight);
     // Only one bubble shows at a time, in priority order speech, thought, dream, emote; each key
     // holds the content and its end time, so a new message or a new end time counts as a different

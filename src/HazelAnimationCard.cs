@@ -43,9 +43,9 @@ internal sealed class HazelAnimationCard(HazelAnimationCardSpec spec) : Framewor
             // Nest scale grows from 0 to 1.10 over the first 58 percent, then sleep continues from
             // 1.2 and rises by 0.25 per unit of t, about 1.3 at t = 1.
             double scale = t < .58 ? t / .58 * 1.10 : 1.2 + (t - .58) * .25;
-            RoomArt.Draw(d, item, floor); PixelV2Assets.DrawRestScene(d, item, floor, pose, scale, facingRight);
+            RoomArt.Draw(d, item, floor); PixelAssets.DrawRestScene(d, item, floor, pose, scale, facingRight);
             // Foreground goes last so the bed or cushion front covers the resting hedgehog.
-            PixelV2Assets.DrawRestForeground(d, item, floor);
+            PixelAssets.DrawRestForeground(d, item, floor);
         }
         else
         {

@@ -9,7 +9,7 @@ internal readonly record struct EmergingPose(double Rise, double Brace, double P
 
 /// <summary>
 /// Hazel's animated drawing path, which CompanionArt forwards the hedgehog to. The pivot is her
-/// ground point. Poses come from the Hazel-B sheets through PixelV2Assets; if a sheet cannot load,
+/// ground point. Poses come from the Hazel-B sheets through PixelAssets; if a sheet cannot load,
 /// the illustrated sprites draw the pose instead.
 /// </summary>
 internal static class HedgehogArt
@@ -24,14 +24,14 @@ internal static class HedgehogArt
             // Turning between a side and a front pose walks the paper turn, backwards when she
             // turns away.
             bool toFront = PetAnimation.FrontFacing(pose);
-            if (!PixelV2Assets.DrawFrame(d, p, scale, PetAnimation.Turn, PetAnimation.TurnFrame(blend, toFront), right))
+            if (!PixelAssets.DrawFrame(d, p, scale, PetAnimation.Turn, PetAnimation.TurnFrame(blend, toFront), right))
                 SpriteAssets.TryDrawTurnToType(d, Body(p, scale), scale, toFront ? blend : 1 - blend, right);
             return;
         }
         // Pixel frames do not cross-fade: the old pose holds to the middle of the blend, so one
         // solid Hazel shows throughout. It shows where it ended, on the game clock.
         if (blend < .5 && previousPose != pose) { pose = previousPose; poseTime = time; }
-        if (!PixelV2Assets.DrawHazel(d, p, scale, pose, time, poseTime, right, actionProgress, steps, interactionItem))
+        if (!PixelAssets.DrawHazel(d, p, scale, pose, time, poseTime, right, actionProgress, steps, interactionItem))
             Illustrated(d, Body(p, scale), scale, pose, time, poseTime, right, steps, emote, actionProgress);
     }
 
@@ -56,7 +56,7 @@ internal static class HedgehogArt
     public static void Hole(DrawingContext d, Point p, double life)
     {
         d.PushOpacity(Math.Clamp(life / 3, 0, 1));
-        PixelV2Assets.DrawHole(d, p, 1, true);
+        PixelAssets.DrawHole(d, p, 1, true);
         d.Pop();
     }
 
@@ -70,7 +70,7 @@ internal static class HedgehogArt
         var c = new Point(Math.Clamp(pet.X, 26, Math.Max(26, canvas.Width - 26)), Math.Clamp(pet.Y - 62 + Math.Sin(time * 3) * 2, 26, Math.Max(26, canvas.Height - 26)));
         Art.Box(d, new Rect(c.X - 22, c.Y - 20, 44, 40), Art.Paper, .96, 12, Color.FromRgb(58, 76, 78), 1.5);
         d.DrawGeometry(Art.Brush(Art.Paper, .96), null, RoomArt.Polygon(new(c.X - 5, c.Y + 19), new(c.X + 5, c.Y + 19), new(c.X, c.Y + 27)));
-        if (PixelV2Assets.DrawCell(d, PixelV2Assets.Emoji, (int)emote, 0, new Rect(c.X - 16, c.Y - 16, 32, 32))) return;
+        if (PixelAssets.DrawCell(d, PixelAssets.Emoji, (int)emote, 0, new Rect(c.X - 16, c.Y - 16, 32, 32))) return;
         d.PushTransform(new TranslateTransform(c.X, c.Y + 4));
         d.PushTransform(new ScaleTransform(.42, .42));
         SpriteAssets.TryDrawHazelFace(d, emote, PetPose.Emote);

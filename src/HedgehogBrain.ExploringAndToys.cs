@@ -296,7 +296,7 @@ public sealed partial class HedgehogBrain
     bool StepHouseExit(Game g)
     {
         if (!HouseExiting) return false;
-        var house = restingBed!; var bedY = house.Floor(g.Ground); var scale = PixelV2Assets.UserScale; var area = g.PetAreaAt(new Point(house.X, bedY - 1));
+        var house = restingBed!; var bedY = house.Floor(g.Ground); var scale = PixelAssets.UserScale; var area = g.PetAreaAt(new Point(house.X, bedY - 1));
         var supportArea = g.Room.Platforms.FirstOrDefault(p => p.Id == house.SupportId && p.Id != 0);
         var exitLeft = Math.Max(area.Left + 45, supportArea.Id != 0 ? supportArea.Bounds.Left + 45 : area.Left + 45);
         var exitRight = Math.Min(area.Right - 45, supportArea.Id != 0 ? supportArea.Bounds.Right - 45 : area.Right - 45);
@@ -346,7 +346,7 @@ public sealed partial class HedgehogBrain
     }
     bool BeginNewToy(Game g, PetItem item)
     {
-        var scale = PixelV2Assets.UserScale; var area = g.PetAreaAt(new Point(item.X, item.Floor(g.Ground) - 1));
+        var scale = PixelAssets.UserScale; var area = g.PetAreaAt(new Point(item.X, item.Floor(g.Ground) - 1));
         var halfWidth = 94 * scale;
         // The play animation spans ±94·scale horizontally and 70·scale upward. The toy must fit
         // with margins inside the pet area and, when standing on a window, inside that platform
@@ -372,7 +372,7 @@ public sealed partial class HedgehogBrain
         {
             CancelItem(); if (!Falling) Fall(g); return false;
         }
-        var scale = PixelV2Assets.UserScale; var floor = item.Floor(g.Ground); var oldX = g.PetPosition.X; var oldPhase = item.ToyPhase;
+        var scale = PixelAssets.UserScale; var floor = item.Floor(g.Ground); var oldX = g.PetPosition.X; var oldPhase = item.ToyPhase;
         toyAge += dt; SyncLeafSound(g); var age = toyAge; var x = item.X; var y = floor;
         if (item.Kind == ItemKind.WalkingPad)
         {

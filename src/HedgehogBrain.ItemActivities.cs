@@ -21,7 +21,7 @@ public sealed partial class HedgehogBrain
     }
     private bool HideLogStep(Game g,double dt,PetItem log){
         if(!crossingLog){
-            double direction=g.PetPosition.X<=log.X?1:-1;double s=PixelV2Assets.UserScale;
+            double direction=g.PetPosition.X<=log.X?1:-1;double s=PixelAssets.UserScale;
             var area=g.PetAreaAt(new Point(log.X,log.Floor(g.Ground)-1));
             var exit=HideLogExitOffset*s;
             // The log is only crossed if both exit points, one offset on each side, sit at least
@@ -43,7 +43,7 @@ public sealed partial class HedgehogBrain
         // The pending pause (-1) triggers once the pet is within 2 px of the log centre; it
         // becomes a real end time 1.8 s ahead, so this branch runs only once per pass.
         if(logPauseUntil<0&&Math.Abs(g.PetPosition.X-log.X)<2){
-            g.PetPosition=new(log.X,log.Floor(g.Ground)-32-HideLogLiftForTest(log.X,log.X)*PixelV2Assets.UserScale);logPauseUntil=g.Time+1.8;Set(PetPose.Sniff);
+            g.PetPosition=new(log.X,log.Floor(g.Ground)-32-HideLogLiftForTest(log.X,log.X)*PixelAssets.UserScale);logPauseUntil=g.Time+1.8;Set(PetPose.Sniff);
             g.Say(logPassCount%2==0?"It's dark in here.":"Haha, you can't see me!",3.5,false);return true;
         }
         if(g.Time<logPauseUntil){Set(PetPose.Sniff);return true;}
@@ -54,7 +54,7 @@ public sealed partial class HedgehogBrain
         // The lift helper takes an offset in unscaled units, so the distance from the log centre
         // is divided by UserScale and its result multiplied back; at scale 2, 40 px right of
         // centre is looked up as 20.
-        double nextX=g.PetPosition.X+dx;g.PetPosition=new(nextX,log.Floor(g.Ground)-32-HideLogLiftForTest(log.X+(nextX-log.X)/PixelV2Assets.UserScale,log.X)*PixelV2Assets.UserScale);StepDistance+=Math.Abs(dx);
+        double nextX=g.PetPosition.X+dx;g.PetPosition=new(nextX,log.Floor(g.Ground)-32-HideLogLiftForTest(log.X+(nextX-log.X)/PixelAssets.UserScale,log.X)*PixelAssets.UserScale);StepDistance+=Math.Abs(dx);
         hideLogOccluded=true;
         // Arrival within 2 px ends the crossing; both flags must be cleared here, because
         // hideLogOccluded was forced back to true above on every walking frame.

@@ -274,7 +274,7 @@ public sealed partial class HedgehogBrain {
         // Ledge settling must match the visible footprint. A fixed 78 px reserve
         // dropped the hedgehog when a 0.55× monitor was displayed at 0.7×, even
         // though the shelf was comfortably wide enough on screen.
-        double scale = 0.7 * PixelV2Assets.UserScale;
+        double scale = 0.7 * PixelAssets.UserScale;
         // At UserScale 1, scale 0.7 gives 78 × 0.7 + 8 ≈ 62.6, so the 100 px floor wins; the
         // scaled term only dominates above about UserScale 1.68.
         double reserveHeight = Math.Max(100, 78 * scale + 8);
@@ -439,8 +439,8 @@ public sealed partial class HedgehogBrain {
         // from.
         double entryDirection = g.PetPosition.X <= item.X ? -1 : 1, targetX = item.Kind switch {
             ItemKind.FoodBowl or ItemKind.AutoFeeder or ItemKind.Fountain => item.X,
-            ItemKind.HideLog => item.X + entryDirection * HideLogExitOffset * PixelV2Assets.UserScale,
-            ItemKind.LeafPile or ItemKind.WalkingPad => g.ClampPetX(item.X + entryDirection * 64 * PixelV2Assets.UserScale, item.Floor(g.Ground) - 32, 35),
+            ItemKind.HideLog => item.X + entryDirection * HideLogExitOffset * PixelAssets.UserScale,
+            ItemKind.LeafPile or ItemKind.WalkingPad => g.ClampPetX(item.X + entryDirection * 64 * PixelAssets.UserScale, item.Floor(g.Ground) - 32, 35),
             _ when PetItem.IsFood(item.Kind) => item.X + entryDirection * 18,
             _ => item.X
         };

@@ -45,7 +45,7 @@ internal static class InteractionReactionTests
             Check(carried.Pet.RemoveBackpack(carried)&&InteractionDialogue.Banks[ItemKind.Plush].Contains(carried.Message),"Carried teddy retains its manual completion through a drink break",checks);
             foreach(var scale in new[]{.75,1.0,1.75})
             {
-                PixelV2Assets.UserScale=scale;
+                PixelAssets.UserScale=scale;
                 var sleeper=Make();var deed=new PetItem{Kind=ItemKind.House,X=600,Y=760};sleeper.Room.Items.Add(deed);
                 sleeper.Pet.Memory.Energy=50;sleeper.Pet.RequestManualReaction(deed);
                 // SettleInBed is non-public, so reflection calls it to put the pet straight into
@@ -77,7 +77,7 @@ internal static class InteractionReactionTests
                 Check(InteractionDialogue.Banks[ItemKind.House].Contains(sleeper.Message),"Manual house visit speaks after leaving",checks);
             }
             // Restores the default scale before the fall checks, which assume scale 1.
-            PixelV2Assets.UserScale=1;
+            PixelAssets.UserScale=1;
             var fall=Make();fall.PetPosition=new Point(600,200);fall.Pet.Memory.Joy=100;fall.Pet.Fall(fall);Run(fall,30);
             Check(fall.Message=="ow"&&fall.Pet.Memory.Joy<100,"Joy-losing fall says ow",checks);
             var roll=Make();var cheerCount=0;var set=typeof(HedgehogBrain).GetMethod("Set",BindingFlags.Instance|BindingFlags.NonPublic)!;var platformField=typeof(HedgehogBrain).GetField("platform",BindingFlags.Instance|BindingFlags.NonPublic)!;
@@ -90,7 +90,7 @@ internal static class InteractionReactionTests
             File.WriteAllLines(Path.Combine(directory,"checks.txt"),checks);return 0;
         }
         catch(Exception ex){File.WriteAllText(Path.Combine(directory,"failure.txt"),ex.ToString());return 1;}
-        finally{PixelV2Assets.UserScale=1;}
+        finally{PixelAssets.UserScale=1;}
     }
 
     private static void Check(bool condition,string label,List<string> checks)

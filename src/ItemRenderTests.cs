@@ -74,7 +74,7 @@ internal static class ItemRenderTests
 
         var bellView = new DrawingVisual();
         using (var dc = bellView.RenderOpen())
-            PixelV2Assets.DrawItem(dc, new PetItem { Kind = ItemKind.Jingle, X = 80, Y = 120 }, 120, 0);
+            PixelAssets.DrawItem(dc, new PetItem { Kind = ItemKind.Jingle, X = 80, Y = 120 }, 120, 0);
         var bell = Pixels(bellView, 160, 160, preview is null ? null : Path.Combine(preview, "bell.png"));
         int low = -1, pixels = 0;
         // After the scan, low holds the last row that has any opaque pixel, and pixels holds how
@@ -91,7 +91,7 @@ internal static class ItemRenderTests
         {
             var puddleVisual = new DrawingVisual();
             using (var dc = puddleVisual.RenderOpen())
-                PixelV2Assets.DrawItem(dc, new PetItem { Kind = ItemKind.Puddle, X = 80, Y = 120, Variant = variant }, 120, 0);
+                PixelAssets.DrawItem(dc, new PetItem { Kind = ItemKind.Puddle, X = 80, Y = 120, Variant = variant }, 120, 0);
             var puddle = Pixels(puddleVisual, 160, 160);
             // Samples one pixel at x 80, y 115, five rows above the puddle's anchor at y 120.
             int offset = (115 * 160 + 80) * 4;

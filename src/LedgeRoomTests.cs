@@ -10,14 +10,14 @@ internal static class LedgeRoomTests
         var checks=new List<string>();
         // UserScale is shared static state; it is restored in finally so other tests are
         // unaffected.
-        var scale=PixelV2Assets.UserScale;
+        var scale=PixelAssets.UserScale;
         try
         {
             // Every option and a representative monitor top both use the exact same rule for Hazel's sprite.
             foreach(var modelScale in new[]{.75,1.0,1.5,2.0})
             foreach(var top in new[]{0.0,180.0})
             {
-                PixelV2Assets.UserScale=modelScale;
+                PixelAssets.UserScale=modelScale;
                 var scene=HedgeScene(top);
                 // Needed headroom is the scaled sprite height plus 8, with a minimum of 100; at
                 // scale 2 this is 117.2.
@@ -27,7 +27,7 @@ internal static class LedgeRoomTests
                 Assert(!HedgehogBrain.HasLedgeRoom(scene,1500,top+required-1),$"Scale {modelScale}, monitor top {top}: insufficient headroom rejected",checks);
                 Assert(HedgehogBrain.HasLedgeRoom(scene,1500,top+required+1),$"Scale {modelScale}, monitor top {top}: sufficient headroom accepted",checks);
             }
-            PixelV2Assets.UserScale=1.0;
+            PixelAssets.UserScale=1.0;
             var tooHigh=HedgeScene();
             // A ledge at y 70 sits under 100 px from the ceiling, so it must be rejected.
             tooHigh.Room.Platforms.Add(new WindowPlatform(1,new System.Windows.Rect(200,70,500,400),"",""));
@@ -76,7 +76,7 @@ internal static class LedgeRoomTests
             File.WriteAllText(Path.Combine(directory,"failure.txt"),ex.ToString());
             return 1;
         }
-        finally{PixelV2Assets.UserScale=scale;}
+        finally{PixelAssets.UserScale=scale;}
     }
     private static void Assert(bool ok,string text,List<string> checks)
     {

@@ -41,7 +41,7 @@ public sealed class MascotView : FrameworkElement
         // rect non-negative on a zero-sized control.
         dc.PushClip(new RectangleGeometry(new Rect(1,1,Math.Max(0,ActualWidth-2),Math.Max(0,ActualHeight-2)),10,10));
         dc.DrawEllipse(null,new Pen(Art.Brush(Art.Lime,.12),1),new Point(ActualWidth/2,cy),48,48);
-        if(Kind==0)PixelV2Assets.DrawPortrait(dc,new Point(ActualWidth/2,cy),.92);
+        if(Kind==0)PixelAssets.DrawPortrait(dc,new Point(ActualWidth/2,cy),.92);
         else CompanionArt.Draw(dc,Kind,new Point(ActualWidth/2,cy+5),.94,PetPose.Sniff,0,0,true);
         Art.Text(dc,"YOUR DESKTOP FRIEND",14,12,9,Art.Muted,false,true,2000);
         // This label chain is separate from MoodExpression and adds THIRSTY and COZY, so the face

@@ -89,7 +89,7 @@ internal static class NewToyArt
                 }
             }
         }
-        var scale = PixelV2Assets.UserScale;
+        var scale = PixelAssets.UserScale;
         var floor = item.Floor(ground);
         var group = new GeometryGroup();
         for (var x = 0; x < 112; x++)
@@ -114,7 +114,7 @@ internal static class NewToyArt
         var pet = g.Pet;
         var item = pet.TargetItem!;
         var isLeaf = item.Kind == ItemKind.LeafPile;
-        var scale = PixelV2Assets.UserScale;
+        var scale = PixelAssets.UserScale;
         if (isLeaf)
         {
             // A huge rectangle minus the occlusion leaves everything visible except the

@@ -67,7 +67,7 @@ internal static class NewToyTests
                 // is reset to 1 afterwards.
                 foreach (var scale in new[] { .75, 1, 1.5 })
                 {
-                    PixelV2Assets.UserScale = scale;
+                    PixelAssets.UserScale = scale;
                     var g = Tiny();
                     var item = new PetItem { Kind = kind, X = 600, Y = 760 };
                     g.Room.Items.Add(item);
@@ -94,7 +94,7 @@ internal static class NewToyTests
                     }
                 }
 
-                PixelV2Assets.UserScale = 1;
+                PixelAssets.UserScale = 1;
                 var cancel = Tiny();
                 var removable = new PetItem { Kind = kind, X = 600, Y = 760 };
                 cancel.Room.Items.Add(removable);
@@ -119,7 +119,7 @@ internal static class NewToyTests
                     kind + " autonomous selection", ref checks);
             }
 
-            PixelV2Assets.UserScale = 1;
+            PixelAssets.UserScale = 1;
 
             var padGame = Tiny();
             // A second Use of the walking pad while it is active must slow the session, not
@@ -205,7 +205,7 @@ internal static class NewToyTests
         finally
         {
             // Restores the global scale even if a check threw.
-            PixelV2Assets.UserScale = 1;
+            PixelAssets.UserScale = 1;
         }
     }
     /// <summary>

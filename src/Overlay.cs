@@ -515,7 +515,7 @@ public sealed class Overlay : Window {
 	private void SyncInteractions() {
 		Rect PetBounds() {
 			bool hedgehog = game.Pet.Kind == CompanionKind.Hedgehog;
-			double scale = hedgehog ? PixelV2Assets.UserScale : 1;
+			double scale = hedgehog ? PixelAssets.UserScale : 1;
 			if (!hedgehog) {
 				return new Rect(game.PetPosition.X - 39, game.PetPosition.Y - 37, 82, 75);
 			}
@@ -700,7 +700,7 @@ public sealed class Overlay : Window {
 				if (game.Pet.Burrowing || game.Pet.Falling) {
 					input.Suspend();
 				} else {
-					double scale = PixelV2Assets.UserScale;
+					double scale = PixelAssets.UserScale;
 					Rect teddyBounds = new(game.PetPosition.X + (game.FacingRight ? -31 : 1) * scale, game.PetPosition.Y + 32 - 52 * scale, 30 * scale, 35 * scale);
 					if (RegionCovered(teddyBounds)) {
 						input.Suspend();
@@ -711,7 +711,7 @@ public sealed class Overlay : Window {
 			} else {
 				Rect bounds = SpriteAssets.ItemInteractionBounds(item, game.Ground);
 				if (item.Kind == ItemKind.TrashLid) {
-					bounds = PixelV2Assets.TrashLidHitBounds(item, game.Ground);
+					bounds = PixelAssets.TrashLidHitBounds(item, game.Ground);
 				}
 				if (RegionCovered(bounds)) {
 					input.Suspend();

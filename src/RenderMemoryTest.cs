@@ -52,7 +52,7 @@ internal static class RenderMemoryTest
                         bitmap.Clear(); bitmap.Render(view);
                         renders++;
                         wearPeak = Math.Max(wearPeak, RoyalWearArt.CachedFrames);
-                        framePeak = Math.Max(framePeak, PixelV2Assets.CachedFrames);
+                        framePeak = Math.Max(framePeak, PixelAssets.CachedFrames);
                         brushPeak = Math.Max(brushPeak, palette.Count);
                     }
             }

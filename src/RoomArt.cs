@@ -32,11 +32,11 @@ internal static class RoomArt
     /// Layout and physics box, bottom-centred on the item. Unlike Draw it includes the user scale,
     /// because physics and layout work in screen units.
     /// </summary>
-    public static Rect Bounds(PetItem item, double ground) => Box(item, ground, PixelV2Assets.UserScale);
+    public static Rect Bounds(PetItem item, double ground) => Box(item, ground, PixelAssets.UserScale);
 
     private static Rect Box(PetItem item, double ground, double scale)
     {
-        var size = Dimensions(item.Kind); scale *= PixelV2Assets.FloorItemScale(item.Kind);
+        var size = Dimensions(item.Kind); scale *= PixelAssets.FloorItemScale(item.Kind);
         return new(item.X - size.Width * scale / 2, item.Floor(ground) - size.Height * scale, size.Width * scale, size.Height * scale);
     }
 
@@ -55,7 +55,7 @@ internal static class RoomArt
         // A worn dress or crown is drawn on Hazel, not on the floor.
         if (HidesWhileInUse(item) || RoyalWear.Worn(item)) return;
         if (NewToyArt.DrawItem(d, item, ground) || RoyalWearArt.DrawItem(d, item, ground)
-            || PixelV2Assets.DrawItem(d, item, ground, time) || SpriteAssets.TryDrawItem(d, item, ground, time)) return;
+            || PixelAssets.DrawItem(d, item, ground, time) || SpriteAssets.TryDrawItem(d, item, ground, time)) return;
         var r = Box(item, ground, 1); var fill = Tint(item.Kind);
         var brush = Art.Brush(fill, item.Kind == ItemKind.Puddle ? .7 : 1);
         var pen = new Pen(Art.Brush(Color.FromRgb((byte)(fill.R * .5), (byte)(fill.G * .5), (byte)(fill.B * .5))), 1.5);
@@ -123,7 +123,7 @@ internal static class RoomArt
     /// </summary>
     public static void DrawTuckedBlanket(DrawingContext d, Point pet, double tuckAge, bool facingRight)
     {
-        var s = PixelV2Assets.UserScale; var face = facingRight ? 1 : -1;
+        var s = PixelAssets.UserScale; var face = facingRight ? 1 : -1;
         var settle = tuckAge < 0 ? 1 : Math.Clamp(tuckAge / .5, 0, 1); settle *= settle * (3 - 2 * settle);
         var left = pet.X - (31 + 7 * face) * s; var top = pet.Y + (12 - 10 * (1 - settle)) * s;
         var quilt = new Rect(left, top, 62 * s, 19 * s);

@@ -222,7 +222,7 @@ internal static partial class SelfTest
         Export(new TransitionStudySheet(), 1100, 490, Path.Combine(directory, "pose-transitions.png"));
         Export(new AssetBehaviorStudySheet(), 1100, 470, Path.Combine(directory, "asset-behaviors.png"));
         Export(new DrawnStateStudySheet(), 1100, 660, Path.Combine(directory, "drawn-state-continuity.png"));
-        Export(new MotionV3StudySheet(), 1100, 640, Path.Combine(directory, "hazel-motion-v3.png"));
+        Export(new MotionRigStudySheet(), 1100, 640, Path.Combine(directory, "hazel-motion-v3.png"));
         Export(new DenseLocomotionSheet(), 1100, 510, Path.Combine(directory, "dense-locomotion.png"));
         Export(new CuddleStudySheet(), 1100, 470, Path.Combine(directory, "petting-reaction.png"));
         Export(new BackpackStudySheet(), 1100, 650, Path.Combine(directory, "backpack-animation.png"));

@@ -22,7 +22,7 @@ static class SleepSpriteTests
         {
             var source=new BitmapImage(new Uri(
                 "pack://application:,,,/PixelPawsV3;component/Assets/hazel-b-sleep-v5.png"));
-            var cleaned=PixelV2Assets.Load("hazel-b-sleep-v5.png");
+            var cleaned=PixelAssets.Load("hazel-b-sleep-v5.png");
             byte[] originalPixels=Pixels(source),cleanPixels=Pixels(cleaned);
             // Four bytes per pixel in Bgra32 order, matching the layout Pixels produces.
             int stride=source.PixelWidth*4;
@@ -54,15 +54,15 @@ static class SleepSpriteTests
                 Check(removed==16,$"Frame {frame}: only the 16 detached underline pixels are removed",ref checks);
             }
 
-            Check(PixelV2Assets.SleepHasNoPaleFloorUnderlineForTest,
+            Check(PixelAssets.SleepHasNoPaleFloorUnderlineForTest,
                 "No pale underline survives at either bottom row",ref checks);
-            Check(PixelV2Assets.TuckedFloorSilhouettesHaveFlatBaseForTest,
+            Check(PixelAssets.TuckedFloorSilhouettesHaveFlatBaseForTest,
                 "Sleep and rest keep their original grounded body edges",ref checks);
             // Loading twice must return the same cached instance, so cleanup is not repeated.
-            Check(ReferenceEquals(cleaned,PixelV2Assets.Load("hazel-b-sleep-v5.png")),
+            Check(ReferenceEquals(cleaned,PixelAssets.Load("hazel-b-sleep-v5.png")),
                 "Cleanup occurs once, with the normal sprite cache",ref checks);
             // Running cleanup on an already cleaned sheet must change nothing.
-            Check(Pixels(PixelV2Assets.CleanSleepUnderline(cleaned))
+            Check(Pixels(PixelAssets.CleanSleepUnderline(cleaned))
                 .SequenceEqual(cleanPixels),
                 "Reloading a clean sprite cannot remove additional pixels",ref checks);
 
@@ -76,10 +76,10 @@ static class SleepSpriteTests
                 Art.Text(c,"Fixed · facing right",335,22,18,Art.Paper,true);
                 Art.Text(c,"Fixed · facing left",635,22,18,Art.Paper,true);
                 // Only frame 0 of the source is shown as the before picture, at 240x240.
-                var frame=PixelV2Assets.Frame(source,new Int32Rect(0,0,64,64));
+                var frame=PixelAssets.Frame(source,new Int32Rect(0,0,64,64));
                 c.DrawImage(frame,new Rect(30,40,240,240));
-                PixelV2Assets.DrawHazel(c,new Point(450,235),2.5,PetPose.Sleep);
-                PixelV2Assets.DrawHazel(c,new Point(750,235),2.5,PetPose.Sleep,0,0,false);
+                PixelAssets.DrawHazel(c,new Point(450,235),2.5,PetPose.Sleep);
+                PixelAssets.DrawHazel(c,new Point(750,235),2.5,PetPose.Sleep,0,0,false);
             }
             var bitmap=new RenderTargetBitmap(900,290,96,96,PixelFormats.Pbgra32);
             bitmap.Render(visual);

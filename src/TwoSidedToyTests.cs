@@ -104,7 +104,7 @@ internal static class TwoSidedToyTests
             File.WriteAllText(Path.Combine(directory, "failure.txt"), exception.ToString());
             return 1;
         }
-        finally { PixelV2Assets.UserScale = 1; }
+        finally { PixelAssets.UserScale = 1; }
     }
 
     /// <summary>
@@ -122,7 +122,7 @@ internal static class TwoSidedToyTests
     /// </summary>
     internal static Game CreateGame(ItemKind kind, bool fromRight, double scale, out PetItem item)
     {
-        PixelV2Assets.UserScale = scale;
+        PixelAssets.UserScale = scale;
         var g = new Game(317);
         g.Resize(1200, 800, 760);
         g.Companion();

@@ -34,7 +34,7 @@ internal static class TypingAndItemTests
         // first.
         sponge.Variant=1;toy.Time+=10000;toy.Room.Use(sponge,toy);check(toy.Message=="Ewwwww!","Soiled sponge uses its distinct response");
         check(AppIdentity.InstalledVersion.EndsWith("3.1.2"),"Installed version stamp matches the built assembly");
-        var lid=new PetItem{Kind=ItemKind.TrashLid,X=160,Y=150};var rest=PixelV2Assets.TrashLidHitBounds(lid,150);var offsetRest=PixelV2Assets.TrashLidHitBounds(new PetItem{Kind=ItemKind.TrashLid,X=260,Y=230},230);
+        var lid=new PetItem{Kind=ItemKind.TrashLid,X=160,Y=150};var rest=PixelAssets.TrashLidHitBounds(lid,150);var offsetRest=PixelAssets.TrashLidHitBounds(new PetItem{Kind=ItemKind.TrashLid,X=260,Y=230},230);
         // Moving the lid by (+100, +80) must move its hitbox by the same amount, so the box
         // follows the sprite.
         check(rest.Width>20&&rest.Height>5&&offsetRest.Top==rest.Top+80&&offsetRest.Left==rest.Left+100,"Lid hitbox follows the sprite as the lid moves");

@@ -7,7 +7,7 @@ namespace JaldeVik;
 /// <summary>
 /// Sheet showing each movement cycle as a row of eight frames, plus a row of typing-paw frames.
 /// </summary>
-internal sealed class MotionV3StudySheet : FrameworkElement
+internal sealed class MotionRigStudySheet : FrameworkElement
 {
     protected override void OnRender(DrawingContext d)
     {

@@ -9,7 +9,7 @@ namespace JaldeVik;
 /// Hazel and the scenes around her, and audits what loaded for --pixel-v3-test. It also owns the
 /// desktop scale.
 /// </summary>
-internal static class PixelV2Assets
+internal static class PixelAssets
 {
     internal const string Emoji = "hazel-b-emoji-v1.png";
     // Props, one 64x64 cell each: 0 the house, 1 the house front, 2 the apple slice.
