@@ -130,6 +130,12 @@ public sealed class Game
         Rect area = PetAreaAt(PetPosition);
         return Math.Clamp(x, area.Left + margin, area.Right - margin);
     }
+    /// <summary>
+    /// Clamps x between left + margin and right - margin. Where the span is narrower than twice the
+    /// margin the two bounds swap, so Math.Clamp keeps x between them instead of throwing.
+    /// </summary>
+    public static double ClampWithinMargin(double x, double left, double right, double margin) =>
+        Math.Clamp(x, Math.Min(left + margin, right - margin), Math.Max(left + margin, right - margin));
     public double GroundAt(Point point) => WorkAreaAt(point).Bottom;
     public double PetGroundAt(Point point) => PetAreaAt(point).Bottom;
 

@@ -99,7 +99,7 @@ public sealed partial class HedgehogBrain
                     if (burrowItem!=null) burrowItem.InUse=false;
                     burrowItem=TargetItem=null; burrowArrivalPlatform=null; burrowArrivalSupportId=0;
                     Rect area=g.PetAreaAt(g.PetPosition);
-                    burrowDestination=new Point(Math.Clamp(g.PetPosition.X,Math.Min(area.Left+80,area.Right-80),Math.Max(area.Left+80,area.Right-80)),area.Bottom-32);
+                    burrowDestination=new Point(Game.ClampWithinMargin(g.PetPosition.X,area.Left,area.Right,80),area.Bottom-32);
                 }
                 // burrowDestination is the body position, 32 px above the floor line. ExitHole is
                 // placed back at floor level.

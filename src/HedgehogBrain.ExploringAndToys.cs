@@ -126,7 +126,7 @@ public sealed partial class HedgehogBrain
     {
         stage = 5; jumpStart = g.PetPosition;
         var side = climbRightSide ? r.Right - 62 : r.Left + 62;
-        actionTarget = new Point(Math.Clamp(side, Math.Min(r.Right - 46, r.Left + 46), Math.Max(r.Left + 46, r.Right - 46)), top);
+        actionTarget = new Point(Game.ClampWithinMargin(side, r.Left, r.Right, 46), top);
         Set(PetPose.Land);
     }
     void CommentOnPlatform(Game g)
@@ -251,7 +251,7 @@ public sealed partial class HedgehogBrain
                 g.Say(Dialogue.Pick(voice, Dialogue.LiftRequest), 7);
                 return;
             }
-            BeginBurrow(g, new Point(Math.Clamp(g.PetPosition.X, Math.Min(area.Left + 55, area.Right - 55), Math.Max(area.Left + 55, area.Right - 55)), floor - 32));
+            BeginBurrow(g, new Point(Game.ClampWithinMargin(g.PetPosition.X, area.Left, area.Right, 55), floor - 32));
             g.Say(Dialogue.Pick(voice, Dialogue.TunnelHome), 3.5);
             return;
         }

@@ -196,7 +196,7 @@ public sealed partial class HedgehogBrain
             // A missing ledge comes back as a default struct with Id 0, so the pet is then placed
             // on the floor.
             if(ledge.Id!=0){
-                g.PetPosition=new(Math.Clamp(bell.X-facing*29,Math.Min(ledge.Bounds.Right-46,ledge.Bounds.Left+46),Math.Max(ledge.Bounds.Left+46,ledge.Bounds.Right-46)),ledge.Bounds.Top-32);
+                g.PetPosition=new(Game.ClampWithinMargin(bell.X-facing*29,ledge.Bounds.Left,ledge.Bounds.Right,46),ledge.Bounds.Top-32);
             }else g.PetPosition=new(g.ClampPetX(bell.X-facing*29,g.PetPosition.Y,45),bell.Floor(g.Ground)-32);
         }else g.PetPosition=new(g.ClampPetX(bell.X-facing*29,g.PetPosition.Y,45),bell.Floor(g.Ground)-32);
         if(PoseTime>bellMotionDuration){
@@ -220,7 +220,7 @@ public sealed partial class HedgehogBrain
         // ground under its centre.
         platform=ledge.Bounds;supportId=ledge.Id;platformTouchesGround=ledge.Bounds.Bottom>=g.PetGroundAt(new(ledge.Bounds.Left+ledge.Bounds.Width/2,ledge.Bounds.Bottom))-14;stage=3;
         explorePasses=0;edgePauseUntil=0;exploreUntil=Math.Max(exploreUntil,g.Time+8);
-        exploreTargetX=Math.Clamp(g.PetPosition.X,Math.Min(ledge.Bounds.Right-46,ledge.Bounds.Left+46),Math.Max(ledge.Bounds.Left+46,ledge.Bounds.Right-46));
+        exploreTargetX=Game.ClampWithinMargin(g.PetPosition.X,ledge.Bounds.Left,ledge.Bounds.Right,46);
         g.PetPosition=new(exploreTargetX,ledge.Bounds.Top-32);fallVelocity=tossVelocityX=0;
     }
     private bool BallPlayStep(Game g,double dt,PetItem item){

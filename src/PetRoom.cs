@@ -109,8 +109,7 @@ public sealed class PetRoom
             }
             // Move the dock onto the floor of its own monitor and put the cleaner back on it.
             var area=g.PetAreaAt(dockPosition);
-            // Min/Max keep the range from inverting when the area is narrower than 116 px.
-            dock.X=Math.Clamp(dock.X,Math.Min(area.Left+58,area.Right-58),Math.Max(area.Left+58,area.Right-58));dock.Y=area.Bottom;
+            dock.X=Game.ClampWithinMargin(dock.X,area.Left,area.Right,58);dock.Y=area.Bottom;
             dock.SupportId=0;dock.LastSupport=default;dock.Falling=false;dock.FallVelocity=dock.VelocityX=0;
             c.CleanerTargetId=null;c.CleanerClimbPlatformId=0;c.CleanerClimbStage=0;c.CleanRemaining=0;
             // An unpowered cleaner is docked at once instead of driving home.
