@@ -400,10 +400,10 @@ public sealed class Game
             fly.P += fly.V * dt;
             Rect area = PetAreaAt(fly.P);
             // The fly bounces off a margin inside its area: 20 px on the sides, 50 px at the top,
-            // and 100 px at the bottom.
+            // and 100 px at the bottom. An area under 150 px tall holds it at the bottom margin.
             if (fly.P.X < area.Left + 20 || fly.P.X > area.Right - 20) fly.V.X *= -1;
             if (fly.P.Y < area.Top + 50 || fly.P.Y > area.Bottom - 100) fly.V.Y *= -1;
-            fly.P = new Point(Math.Clamp(fly.P.X, area.Left + 20, area.Right - 20), Math.Clamp(fly.P.Y, area.Top + 50, area.Bottom - 100));
+            fly.P = new Point(Math.Clamp(fly.P.X, area.Left + 20, area.Right - 20), Math.Clamp(fly.P.Y, Math.Min(area.Top + 50, area.Bottom - 100), area.Bottom - 100));
         }
     }
     public void SpawnFly()

@@ -199,8 +199,9 @@ public sealed partial class HedgehogBrain
         Rect area = g.PetAreaAt(g.PetPosition);
         double x = area.Left+55+random.NextDouble()*Math.Max(1,area.Width-110);
         // A spot closer than 180 px is moved to the far side of the area, so a dig always travels
-        // a visible distance.
-        if (Math.Abs(x-g.PetPosition.X)<180) x=g.PetPosition.X<area.Left+area.Width/2 ? area.Right-70 : area.Left+70;
+        // a visible distance; it keeps the random spot's 55 px margins, so a narrow area still has
+        // ledge room for it.
+        if (Math.Abs(x-g.PetPosition.X)<180) x=Game.ClampWithinMargin(g.PetPosition.X<area.Left+area.Width/2 ? area.Right-70 : area.Left+70,area.Left,area.Right,55);
         BeginBurrow(g,new Point(x,g.Ground-32));
     }
     public void Nap(Game g, bool exhausted=false, bool openEnded=true)
