@@ -292,7 +292,9 @@ namespace JaldeVik
             }
             else
             {
-                if (Math.Abs(targetX - g.PetPosition.X) < 3)
+                // A wander point left from another area is replaced as well as a reached one.
+                var bounds = g.PetAreaAt(g.PetPosition);
+                if (Math.Abs(targetX - g.PetPosition.X) < 3 || targetX < bounds.Left || targetX > bounds.Right)
                 {
                     if (Pose != PetPose.Sniff) Set(PetPose.Sniff);
                     // Animation poses are terminal-time scenes, not permanent room states.
@@ -301,7 +303,7 @@ namespace JaldeVik
                     if (PoseTime < 3) return;
                     // A new wander point keeps 60 px from each edge. The Max(1) keeps the range
                     // positive in areas narrower than 120 px.
-                    var bounds = g.PetAreaAt(g.PetPosition); targetX = bounds.Left + 60 + random.NextDouble() * Math.Max(1, bounds.Width - 120);
+                    targetX = bounds.Left + 60 + random.NextDouble() * Math.Max(1, bounds.Width - 120);
                 }
                 goal = targetX;
             }
