@@ -449,6 +449,7 @@ public sealed partial class HedgehogBrain
         bool spin = RegisterRapidPet(g);
         if (!Asleep)
         {
+            if (TargetItem != null) TargetItem.InUse = false;
             TargetItem = null;
             Set(PetPose.Cuddle);
         }

@@ -24,6 +24,7 @@ public sealed partial class HedgehogBrain {
         // The probe point sits 1 px above the item's floor so it tests the standing spot rather
         // than the collider edge itself.
         if (!g.IsPetPointAllowed(new(item.X, item.Floor(g.Ground) - 1))) {
+            if (TargetItem != null) TargetItem.InUse = false;
             TargetItem = null;
             ThoughtItem = item.Kind;
             thoughtUntil = g.Time + 4;
@@ -39,6 +40,8 @@ public sealed partial class HedgehogBrain {
         // elsewhere must not yank it away while it is crossing. Its saved destination
         // is the far side, so it cannot backtrack into the log.
         if (ReferenceEquals(TargetItem, item) && item.Kind == ItemKind.HideLog && crossingLog) return;
+        // The item she leaves is released, as FinishItem does.
+        if (TargetItem != null) TargetItem.InUse = false;
         TargetItem = item;
         crossingLog = false;
         // Cross-monitor travel is skipped mid-fall; the fall must land first, and TargetItem stays
@@ -181,6 +184,7 @@ public sealed partial class HedgehogBrain {
         WakeEarly(g);
         // A blanket queued for after waking is discarded because the jingle takes priority.
         pendingWakeBlanket = null; pendingWakeBlanketDuration = 0;
+        if (TargetItem != null) TargetItem.InUse = false;
         if (wasAsleep) {
             // Sheet and pillow removal is a window animation, not a hedgehog move.
             // Keep the target off the bed/collider until that can finish cleanly.
@@ -210,6 +214,7 @@ public sealed partial class HedgehogBrain {
         if (!g.IsPetPointAllowed(new(ball.X, ball.Floor(g.Ground) - 1))) return;
         restingBed = pendingWakeBlanket = null;
         pendingWakeBlanketDuration = 0;
+        if (TargetItem != null) TargetItem.InUse = false;
         TargetItem = ball;
         // The run window is drawn once per throw; runUntil only ever extends, so an earlier longer
         // run is not cut short.

@@ -96,7 +96,7 @@ namespace JaldeVik
             // already fully rested.
             if (coffeeCrashPending && g.Time >= hyperUntil && !Falling && !Burrowing && !Exploring)
             {
-                coffeeCrashPending = false; hyperUntil = 0; TargetItem = null;
+                coffeeCrashPending = false; hyperUntil = 0; if (TargetItem != null) TargetItem.InUse = false; TargetItem = null;
                 Memory.Energy = Math.Min(Memory.Energy, 45);
                 Nap(g, false, false); Emote = PetEmote.Sleepy; emoteUntil = g.Time + 4;
                 g.Say(Dialogue.Pick(voice, Dialogue.CoffeeCrash), 6, false);
