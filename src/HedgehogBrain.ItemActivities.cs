@@ -251,9 +251,9 @@ public sealed partial class HedgehogBrain
             movingWithBackpack=backpackFalling=false;backpackFallLag=0;
             g.FacingRight=plush.X>=g.PetPosition.X;
             plush.InUse=true;
-            // A resumed backpack keeps its paused end time but lasts at least the put-on time; a
-            // fresh carry lasts the put-on time plus 300 to 900 s.
-            plushCarryUntil=resumingBackpack?Math.Max(g.Time+BackpackPutOnSeconds,pausedBackpackUntil):g.Time+BackpackPutOnSeconds+PlushCarrySeconds(random.NextDouble());
+            // A resumed backpack keeps its paused end time, while that pause is still running, but
+            // lasts at least the put-on time; a fresh carry lasts the put-on time plus 300 to 900 s.
+            plushCarryUntil=resumingBackpack&&g.Time<pausedBackpackUntil?Math.Max(g.Time+BackpackPutOnSeconds,pausedBackpackUntil):g.Time+BackpackPutOnSeconds+PlushCarrySeconds(random.NextDouble());
             resumingBackpack=false;
             Set(PetPose.PlushCarry);Emote=PetEmote.Heart;emoteUntil=g.Time+4;
             ChoosePlushDestination(g);
