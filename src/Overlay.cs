@@ -605,14 +605,15 @@ public sealed class Overlay : Window {
 				continue;
 			}
 			// Items are kept 55 px from the side edges and between 80 px from the top and 8 px
-			// above the bottom; a missing or non-finite height falls back to the ground.
+			// above the bottom, or their own floor where it lies lower; a missing or non-finite
+			// height falls back to the ground.
 			if (item.Kind is not (ItemKind.Roomba or ItemKind.RoombaDock)) {
 				item.X = Math.Clamp(item.X, 55, game.Width - 55);
 				if (!item.Y.HasValue) {
 					item.Y = game.GroundAt(new Point(item.X, game.PetPosition.Y));
 				}
 				if (item.Y.HasValue) {
-					item.Y = double.IsFinite(item.Y.Value) ? Math.Clamp(item.Y.Value, 80, game.Height - 8) : game.Ground;
+					item.Y = double.IsFinite(item.Y.Value) ? Math.Clamp(item.Y.Value, 80, Math.Max(game.Height - 8, game.GroundAt(new Point(item.X, item.Y.Value)))) : game.Ground;
 				}
 			}
 			// The dock never gets an input window, and any earlier one is closed.
