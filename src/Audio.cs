@@ -91,9 +91,10 @@ internal static class Audio
         }
         Random noise = new(7);
         int offset = 44;
-        double phase = 0;
         foreach (var (from, to, seconds, share) in notes)
         {
+            // Each note starts its own phase, so a rest, whose phase never moves, stays silent.
+            double phase = 0;
             int count = (int)(seconds * Rate);
             for (int i = 0; i < count; i++, offset += 2)
             {

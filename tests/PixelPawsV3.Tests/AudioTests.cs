@@ -28,6 +28,15 @@ public class AudioTests
     }
 
     [Fact]
+    public void ARestIsSilent()
+    {
+        // "hoot" rests for 0.08 s after its first note of 0.22 s, at 44,100 16-bit samples a second.
+        byte[] wave = Audio.RenderWave("hoot");
+        int start = 44 + (int)(.22 * 44100) * 2, end = start + (int)(.08 * 44100) * 2;
+        Assert.All(wave[start..end], b => Assert.Equal(0, b));
+    }
+
+    [Fact]
     public void VolumeKeepsTheHeaderAndScalesEverySample()
     {
         byte[] wave = Audio.RenderWave("chirp");
