@@ -282,6 +282,7 @@ namespace JaldeVik
                 nextFollowAt = followUntil + 35 + random.Next(25);
             }
             bool followingMouse = FollowMouse && mouseRecent > 0 && g.Time < followUntil;
+            var wander = g.PetAreaAt(g.PetPosition);
             double goal;
             if (followingMouse)
             {
@@ -293,8 +294,7 @@ namespace JaldeVik
             else
             {
                 // A wander point left from another area is replaced as well as a reached one.
-                var bounds = g.PetAreaAt(g.PetPosition);
-                if (Math.Abs(targetX - g.PetPosition.X) < 3 || targetX < bounds.Left || targetX > bounds.Right)
+                if (Math.Abs(targetX - g.PetPosition.X) < 3 || targetX < wander.Left || targetX > wander.Right)
                 {
                     if (Pose != PetPose.Sniff) Set(PetPose.Sniff);
                     // Animation poses are terminal-time scenes, not permanent room states.
@@ -303,11 +303,10 @@ namespace JaldeVik
                     if (PoseTime < 3) return;
                     // A new wander point keeps 60 px from each edge. The Max(1) keeps the range
                     // positive in areas narrower than 120 px.
-                    targetX = bounds.Left + 60 + random.NextDouble() * Math.Max(1, bounds.Width - 120);
+                    targetX = wander.Left + 60 + random.NextDouble() * Math.Max(1, wander.Width - 120);
                 }
                 goal = targetX;
             }
-            var wander = g.PetAreaAt(g.PetPosition);
             // The goal stays 55 px inside the area, so the pet never walks into a wall edge. An
             // area narrower than 110 px holds the goal at its middle.
             double wanderMid = (wander.Left + wander.Right) / 2;
