@@ -33,9 +33,9 @@ internal sealed class HazelAnimationCard(HazelAnimationCardSpec spec) : Framewor
         double floor = y + 101;
         d.DrawLine(new Pen(Art.Brush(Color.FromRgb(79, 99, 106), .70), 1), new(x + 8, floor), new(x + TileWidth - 18, floor));
         bool facingRight = true;
-        if (spec.Kind is HazelCardKind.BedRest or HazelCardKind.PuppyRest)
+        if (spec.Kind is HazelCardKind.BedRest or HazelCardKind.HouseSleep)
         {
-            var item = new PetItem { Kind = spec.Kind == HazelCardKind.BedRest ? ItemKind.Bed : ItemKind.Cushion, X = x + 91, Y = floor, Filled = true };
+            var item = new PetItem { Kind = spec.Kind == HazelCardKind.BedRest ? ItemKind.Bed : ItemKind.House, X = x + 91, Y = floor, Filled = true };
             // t runs 0 to 1 across the card so the first tile starts nesting and the last is fully
             // asleep; a single sample shows the end state.
             double t = spec.Samples <= 1 ? 1 : index / (double)(spec.Samples - 1);
@@ -44,7 +44,7 @@ internal sealed class HazelAnimationCard(HazelAnimationCardSpec spec) : Framewor
             // 1.2 and rises by 0.25 per unit of t, about 1.3 at t = 1.
             double scale = t < .58 ? t / .58 * 1.10 : 1.2 + (t - .58) * .25;
             RoomArt.Draw(d, item, floor); PixelAssets.DrawRestScene(d, item, floor, pose, scale, facingRight);
-            // Foreground goes last so the bed or cushion front covers the resting hedgehog.
+            // Foreground goes last so the bed or house front covers the resting hedgehog.
             PixelAssets.DrawRestForeground(d, item, floor);
         }
         else
@@ -80,7 +80,7 @@ internal sealed class HazelAnimationCard(HazelAnimationCardSpec spec) : Framewor
             if (spec.Pose == PetPose.Emote) HedgehogArt.DrawEmote(d, origin, emote, t, new(ActualWidth, ActualHeight));
         }
         Art.Text(d, $"{index + 1:000}", x + 10, y + 111, 8, Art.Cyan, true);
-        if (spec.Kind is not (HazelCardKind.BedRest or HazelCardKind.PuppyRest)) Art.Text(d, "R", x + TileWidth - 34, y + 111, 8, Art.Muted, true);
+        if (spec.Kind is not (HazelCardKind.BedRest or HazelCardKind.HouseSleep)) Art.Text(d, "R", x + TileWidth - 34, y + 111, 8, Art.Muted, true);
     }
 }
 

@@ -48,7 +48,7 @@ internal static class UiTheme
     }
 }
 
-internal enum HazelCardKind { Pose, Sprint, BedRest, HouseSleep, PuppyRest }
+internal enum HazelCardKind { Pose, Sprint, BedRest, HouseSleep }
 
 internal static class V3ReleaseTests
 {
