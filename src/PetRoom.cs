@@ -777,9 +777,10 @@ public sealed class PetRoom
     private void UpdateCleanerPatrol(PetItem cleaner,double dt,Game g)
     {
         // The direction timer runs down while it patrols; once it has run out the patrol turns
-        // round and a new delay is rolled.
+        // round, a new delay is rolled and a full lap starts from here, so every lap still runs
+        // the whole perimeter.
         cleaner.DirectionChangeIn-=dt;
-        if(cleaner.DirectionChangeIn<=0){cleaner.PatrolDirection=-cleaner.PatrolDirection;cleaner.DirectionChangeIn=NextCleanerDirectionDelay(random.NextDouble());}
+        if(cleaner.DirectionChangeIn<=0){cleaner.PatrolDirection=-cleaner.PatrolDirection;cleaner.DirectionChangeIn=NextCleanerDirectionDelay(random.NextDouble());InitializePatrolDistance(cleaner,g);}
         var areas=CleanerAreas(g);
         if(areas.Length>1)
         {
